@@ -1,0 +1,105 @@
+using System.Collections.ObjectModel;
+
+namespace Ixnerix.Breezer.Services
+{
+    /// <summary>
+    /// Cue points for one media file. Points are appended as added, so duplicates and unsorted
+    /// positions are kept.
+    /// </summary>
+    public class CuePoints : PropertyChangeNotifyClass
+    {
+        private readonly ObservableCollection<CuePoint> points;
+        private MediaFile media;
+
+        internal ObservableCollection<CuePoint> Points
+        {
+            get { return points; }
+        }
+
+        public int CuePointsCount
+        {
+            get { return points.Count; }
+        }
+
+        public CuePoints(MediaFile media)
+        {
+            this.media = media;
+            points = new ObservableCollection<CuePoint>();
+        }
+
+        public void AddCuePoint(int position, string label)
+        {
+            points.Add(new CuePoint(position, label));
+        }
+
+        public void AddCuePoint(int position, string label, string color)
+        {
+            points.Add(new CuePoint(position, label, color));
+        }
+
+        /// <summary>
+        /// Converts a sample position to milliseconds and drops the fraction. At 44.1 samples per
+        /// millisecond, 44100 gives 1000 and 44099 gives 999.
+        /// </summary>
+        public int GetCuePositionInMilliseconds(CuePoint point)
+        {
+            var position = (int) (point.Position/media.SamplesPerMillisecond);
+            return position;
+        }
+     }
+
+    /// <summary>
+    /// Setters raise change notifications. The constructors write the fields directly, so building
+    /// a point raises none.
+    /// </summary>
+    public class CuePoint : PropertyChangeNotifyClass
+    {
+        private string label;
+        private int position;
+        private string color;
+
+        public string Label
+        {
+            get { return label; }
+            set
+            {
+                label = value;
+                this.NotifyPropertyChanged("Label");
+            }
+        }
+
+        public int Position
+        {
+            get { return position; }
+            set
+            {
+                position = value;
+                this.NotifyPropertyChanged("Position");
+            }
+        }
+
+        public string Color
+        {
+            get { return color; }
+            set
+            {
+                color = value;
+                this.NotifyPropertyChanged("Color");
+            }
+        }
+            
+        /// <summary>
+        /// Color stays null with this overload.
+        /// </summary>
+        public CuePoint(int position, string label)
+        {
+            this.label = label;
+            this.position = position;
+        }
+
+        public CuePoint(int position, string label, string color):this(position, label)
+        {
+            this.color = color;
+        }
+    }
+}

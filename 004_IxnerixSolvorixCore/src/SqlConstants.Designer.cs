@@ -1,0 +1,78 @@
+namespace Ixnerix.Solvorix.Core {
+    using System.Reflection;
+    
+    
+    /// <summary>
+    ///   Strongly-typed and parameterized string resources.
+    /// </summary>
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
+    internal class SqlConstants {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        private static global::System.Globalization.CultureInfo resourceCulture;
+        
+        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
+        internal SqlConstants() {
+        }
+        
+        /// <summary>
+        ///   Returns the cached ResourceManager instance used by this class.
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Ixnerix.Solvorix.Core.SqlConstants", typeof(SqlConstants).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
+            }
+        }
+        
+        /// <summary>
+        ///   Overrides the current thread's CurrentUICulture property for all
+        ///   resource lookups using this strongly typed resource class.
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+        
+        internal static string DeleteBridgeCommand {
+            get {
+                return ResourceManager.GetString("DeleteBridgeCommand", resourceCulture);
+            }
+        }
+        
+        internal static string SolvorixGuidParameterDefaultName {
+            get {
+                return ResourceManager.GetString("SolvorixGuidParameterDefaultName", resourceCulture);
+            }
+        }
+        
+        internal static string ObjectRetrieveAfterSaveSelect {
+            get {
+                return ResourceManager.GetString("ObjectRetrieveAfterSaveSelect", resourceCulture);
+            }
+        }
+        
+        internal static string PrimaryKeyParameterDefaultName {
+            get {
+                return ResourceManager.GetString("PrimaryKeyParameterDefaultName", resourceCulture);
+            }
+        }
+        
+        internal static string ScopeIdentityRetrievalQuery {
+            get {
+                return ResourceManager.GetString("ScopeIdentityRetrievalQuery", resourceCulture);
+            }
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.ServiceModel;
+
+namespace Ixnerix.Shared.Licensing.IxnerixWebService
+{
+	[MessageContract(IsWrapped = false)]
+	[EditorBrowsable(EditorBrowsableState.Advanced)]
+	[GeneratedCode("System.ServiceModel", "4.0.0.0")]
+	[DebuggerStepThrough]
+	public partial class HasUpdateResponse
+	{
+		[MessageBodyMember(Order = 0, Name = "HasUpdateResponse", Namespace = "http://www.licensing-gateway.example/")]
+		public HasUpdateResponseBody Body;
+
+		public HasUpdateResponse(HasUpdateResponseBody Body)
+		{
+			this.Body = Body;
+		}
+	}
+}
