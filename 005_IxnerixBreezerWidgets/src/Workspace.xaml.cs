@@ -12,7 +12,6 @@ using Ixnerix.Shared;
 using System.Windows.Threading;
 using Ixnerix.Breezer.Services;
 using System.Runtime.Remoting;
-using Ixnerix.Breezer.LogicalElements;
 
 
 namespace Ixnerix.Breezer.Widgets

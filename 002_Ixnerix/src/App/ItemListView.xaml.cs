@@ -6,7 +6,6 @@ using System.Windows.Ink;
 using Ixnerix.Breezer.AudioKernel;
 using Ixnerix.Breezer.Services;
 using Ixnerix.Breezer.Widgets;
-using Ixnerix.Breezer.WindowsLayout;
 using Ixnerix.Solvorix.Core;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Ixnerix.Shared.Properties;
@@ -17,8 +16,6 @@ using Microsoft.Win32;
 using Microsoft.WindowsAPICodePack.Controls.WindowsPresentationFoundation;
 using Microsoft.WindowsAPICodePack.Taskbar;
 using System.Windows.Media.Animation;
-using Ixnerix.Breezer.SoundVisualization;
-using Ixnerix.Breezer.AudioKernel.AudioControls.VisualElements;
 
 namespace App
 {

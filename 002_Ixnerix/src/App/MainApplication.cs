@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using System.Windows;
-using LightAssert;
 using System.Threading;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
@@ -13,24 +12,13 @@ using Ixnerix.Breezer;
 using System.Windows.Threading;
 using Ixnerix.Breezer.Services;
 using System.ComponentModel;
-using Ixnerix.Shared.Caching;
-using Ixnerix.Shared.Analysis;
 using System.Windows.Media;
-using Ixnerix.Shared.Diagnostics;
 using System.Net.NetworkInformation;
 using System.IO.Compression;
 using System.Management;
-using Templating;
 using WPFSoundVisualizationLib;
 using NAudio.Wave;
-using Ixnerix.Shared.Music;
-using Ixnerix.Shared.Models;
-using Ixnerix.Shared.Models.Data.Dtos;
-using Ixnerix.Shared.Models.Data;
-using Ixnerix.Shared.Services.Streaming;
 using Ixnerix.Shared.Licensing;
-using Ixnerix.Shared.Models.Data.Objects;
-using Ixnerix.Breezer.Services.Streaming;
 namespace App
 {
     using global::System;

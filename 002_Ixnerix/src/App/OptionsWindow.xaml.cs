@@ -2,7 +2,6 @@ using Microsoft.Win32;
 using NAudio.Wave;
 using Ixnerix.Breezer;
 using Ixnerix.Breezer.AudioKernel;
-using Ixnerix.Breezer.Contracts;
 using Ixnerix.Breezer.Services;
 using Ixnerix.Shared;
 using Ixnerix.Shared.Licensing;

@@ -6,7 +6,6 @@ using System.Windows.Shapes;
 using Ixnerix.Breezer.AudioKernel;
 using Ixnerix.Breezer.Services;
 using Ixnerix.Breezer.Widgets;
-using Ixnerix.Breezer.WindowsLayout;
 using Ixnerix.Shared;
 
 namespace App

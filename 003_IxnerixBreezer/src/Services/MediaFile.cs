@@ -10,7 +10,6 @@ using NAudio.Wave;
 using NAudio.WindowsMediaFormat;
 using Ixnerix.Breezer.Decoders;
 using Ixnerix.Solvorix.Core;
-using Ixnerix.Solvorix.Rituals;
 
 namespace Ixnerix.Breezer.Services
 {

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Media;
 using Ixnerix.Solvorix.Core;
-using Ixnerix.Solvorix.Rituals;
 using System;
 using System.Collections.Specialized;
 

@@ -2,9 +2,6 @@ using System;
 using System.Xml;
 using System.Xml.Serialization;
 
-using Ixnerix.Solvorix.Core.Collections;
-using Ixnerix.Solvorix.Core.Configuration;
-using Ixnerix.Solvorix.Core.Diagnostics;
 using Ixnerix.Solvorix.Core.Metadata.Serialization;
 
 namespace Ixnerix.Solvorix.Core.Metadata

@@ -3,9 +3,6 @@ using System.Xml.Serialization;
 using System.Globalization;
 using System.Collections.Generic;
 
-using Ixnerix.Solvorix.Core.Configuration;
-using Ixnerix.Solvorix.Core.Collections;
-using Ixnerix.Solvorix.Core.Diagnostics;
 using Ixnerix.Solvorix.Core.Metadata.Serialization;
 
 namespace Ixnerix.Solvorix.Core.Metadata

@@ -1,9 +1,5 @@
 using System.Collections.Generic;
 
-using Ixnerix.Solvorix.Core.Configuration;
-using Ixnerix.Solvorix.Core.Collections;
-using Ixnerix.Solvorix.Core.CastOff;
-using Ixnerix.Solvorix.Core.Diagnostics;
 using Ixnerix.Solvorix.Core.Metadata.Serialization;
 
 namespace Ixnerix.Solvorix.Core.Metadata

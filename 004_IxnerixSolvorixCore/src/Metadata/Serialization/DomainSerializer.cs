@@ -6,13 +6,6 @@ using System.Collections.Generic;
 
 using Ixnerix.Solvorix.Core;
 using Ixnerix.Solvorix.Core.Sql;
-using Ixnerix.Solvorix.Core.CastOff;
-using Ixnerix.Solvorix.Core.Reflection;
-using Ixnerix.Solvorix.Core.Collections;
-using Ixnerix.Solvorix.Core.Configuration;
-using Ixnerix.Solvorix.Core.Diagnostics;
-using Ixnerix.Solvorix.Core.Objects;
-using Ixnerix.Solvorix.Core.Metadata.Configuration;
 
 namespace Ixnerix.Solvorix.Core.Metadata.Serialization
 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Data;
 using System.Globalization;
 using Ixnerix.Breezer.Services;
-using Ixnerix.Breezer.PlayLists;
 
 namespace Ixnerix.Breezer.Converters
 {

@@ -9,7 +9,6 @@ using System.Windows.Threading;
 
 using Ixnerix.Solvorix.Core;
 using Ixnerix.Shared;
-using Ixnerix.Shared.Logging;
 
 using Task = System.Threading.Tasks.Task;
 using TaskFactory = System.Threading.Tasks.TaskFactory;

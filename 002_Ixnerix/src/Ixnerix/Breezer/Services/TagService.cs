@@ -9,14 +9,8 @@ using System.Text;
 using System.Windows;
 using System.Windows.Media;
 using App;
-using DataColor.Windows;
-using Ixnerix.Breezer.Core.Interface;
-using Ixnerix.Breezer.Models;
 using Ixnerix.Breezer.Services;
-using Ixnerix.Breezer.Utils;
 using Ixnerix.Solvorix.Core;
-using Ixnerix.Solvorix.Core.Exceptions;
-using Ixnerix.Shared.Exceptions;
 using Ixnerix.Shared.Licensing;
 using Color=System.Windows.Media.Color;
 
