@@ -20,6 +20,10 @@ namespace BootstrapperUI
         /// Never reset once set, so every later progress or MSI message callback answers Cancel.
         /// </summary>
         bool cancelWork;
+        /// <summary>
+        /// Parent window that Install or Uninstall chose for the Apply that follows a completed Plan.
+        /// </summary>
+        IntPtr applyWindowHandle;
         Engine engine;
         BootstrapperApplication bootstrapperApplication;
 
@@ -113,6 +117,7 @@ namespace BootstrapperUI
         void BootstrapperApplication_PlanComplete(object sender, PlanCompleteEventArgs e)
         {
             UpdateProgressMessage("Action planned");
+            Engine.Apply(applyWindowHandle);
         }
         void BootstrapperApplication_PlanRelatedBundle(object sender, PlanRelatedBundleEventArgs e)
         {
@@ -143,9 +148,8 @@ namespace BootstrapperUI
             // again.
             BootstrapperApplication.ApplyComplete -= new EventHandler<ApplyCompleteEventArgs>(BootstrapperApplication_ApplyComplete);
 
-            UpdateProgressMessage("All done without errors");
             UpdateProgressBar(100);
-            //Since no errors, don't let the user undo the operation
+            //Don't let the user undo the operation
             Dispatcher.Invoke(new Action(() =>
             {
                 doneButton.Visibility = System.Windows.Visibility.Visible;
@@ -159,10 +163,12 @@ namespace BootstrapperUI
             if (e.Status >= 0)
             {
                 Successful = true;
+                UpdateProgressMessage("All done without errors");
             }
             else
             {
                 Successful = false;
+                UpdateProgressMessage("Failed with error 0x" + e.Status.ToString("X8"));
             }
         }
         private void doneButton_Click(object sender, RoutedEventArgs e)
@@ -194,17 +200,17 @@ namespace BootstrapperUI
                 UpdateProgressMessage("Starting up...");
                 
                 //Install
+                // PlanComplete applies it, passing this window as the parent for anything the
+                // engine shows, unlike Uninstall, which passes IntPtr.Zero.
+                applyWindowHandle = WindowHandle;
                 Engine.Plan(LaunchAction.Install);
-                // Passes this window as the parent for anything the engine shows, unlike
-                // Uninstall, which passes IntPtr.Zero.
-                Engine.Apply(WindowHandle);
 
-                Engine.Log(LogLevel.Standard, "UI uninstall end...");
+                Engine.Log(LogLevel.Standard, "UI install end...");
             }
             catch (Exception ex)
             {
                 ManageException(ex);
-                // The button is re-enabled only when Plan or Apply threw, so the user can try
+                // The button is re-enabled only when Plan threw, so the user can try
                 // again.
                 installButton.IsEnabled = true;
             }
@@ -229,8 +235,8 @@ namespace BootstrapperUI
                 UpdateProgressMessage("Starting up...");
 
                 //Uninstall
+                applyWindowHandle = IntPtr.Zero;
                 Engine.Plan(LaunchAction.Uninstall);
-                Engine.Apply(IntPtr.Zero);
 
                 Engine.Log(LogLevel.Standard, "UI Uninstall end...");
             }
