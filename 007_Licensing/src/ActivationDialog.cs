@@ -19,6 +19,9 @@ internal sealed class ActivationDialog : Form
     public ActivationDialog()
     {
         InitializeComponent();
+
+        // The Machine ID the tutorial asks the user to submit.
+        _textBoxId.Text = Ixnerix.Shared.Licensing.LicenseManager.GetMachineId();
     }
 
     /// <summary>

@@ -43,16 +43,24 @@ internal sealed class LicenseFilePicker : UserControl
     /// </summary>
     private void FileSelectorLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
     {
+        SelectFile();
+    }
+
+    /// <summary>
+    /// Lets the user pick a license file and tries to activate it; true once it activated
+    /// </summary>
+    public bool SelectFile()
+    {
         // Cancelling the picker keeps the earlier path, if there was one.
         if (_openFileDialog.ShowDialog() == DialogResult.Cancel)
-            return;
+            return false;
 
         //get the file
         _filePath = _openFileDialog.FileName;
 
         // Picking a file tries activation straight away; the Done button on the host form runs the
         // same check again.
-        ValidateSelectedFile();
+        return ValidateSelectedFile();
     }
 
     /// <summary>

@@ -72,6 +72,17 @@ internal sealed class TrialDialog : Form
         _linkLabelPurchaseOnline.LinkClicked += PurchaseOnline;
         _buttonPurchaseOnline.Click          += ButtonPurchaseOnlineOnClick;
         _buttonTryTrial.Click                += ButtonTryTrialOnClick;
+        _linkLabelActivateFile.LinkClicked   += ActivateFileOnClick;
+    }
+
+    /// <summary>
+    /// LINK: Picks a license file in the hosted control and returns DialogResult.OK once it activated
+    /// </summary>
+    private void ActivateFileOnClick(object sender, LinkLabelLinkClickedEventArgs e)
+    {
+        var purchaseUc = (LicenseFilePicker)_panelHost.Controls[0];
+        if (purchaseUc.SelectFile())
+            DialogResult = DialogResult.OK;
     }
 
     /// <summary>

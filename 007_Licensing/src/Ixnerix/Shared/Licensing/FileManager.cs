@@ -24,7 +24,7 @@ namespace Ixnerix.Shared.Licensing
 
         // This string holds the folder of the mirrored copy
         // of the data saved to isolated storage.
-        private static string _TimerPath = Path.Combine(IsolatedStorageFile.GetMachineStoreForAssembly().GetType().Assembly.Location, "fairhaven.dat");
+        private static string _TimerPath = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "fairhaven.dat")).FullName;
         private static byte[] entropy = {9, 8, 7, 6, 5};
 
         #endregion
@@ -379,7 +379,7 @@ namespace Ixnerix.Shared.Licensing
 
         internal static string GetTimerFilePath()
         {
-            String filepath = Path.Combine(_TimerPath, "trial.txt");
+            String filepath = Path.Combine(_TimerPath, License.TimerFilename);
 
             try
             {

@@ -3,7 +3,7 @@ using System.ServiceModel;
 using System.Text;
 using forms = System.Windows.Forms;
 
-using m = Ixnerix.Shared.Licensing.SSTManager;
+using m = Ixnerix.Shared.Licensing.LicenseManager;
 
 namespace Ixnerix.Shared.Licensing
 {
@@ -39,7 +39,7 @@ namespace Ixnerix.Shared.Licensing
 				case LicenseStatus.Trial:
 				case LicenseStatus.Full:
 				case LicenseStatus.Expired:
-				case LicenseStatus.UnKnown:
+				case LicenseStatus.Unknown:
 				case LicenseStatus.BetaPeriodEnded:
 					break;
 			}
@@ -88,7 +88,7 @@ namespace Ixnerix.Shared.Licensing
 		/// <returns>Stringa</returns>
 		public static string GetProductCode()
 		{
-			return SSTManager.GetProductInstance().ProductCode;
+			return LicenseManager.GetProductInstance().ProductCode;
 		}
 
 		/// <summary>
@@ -97,7 +97,7 @@ namespace Ixnerix.Shared.Licensing
 		/// <returns>Percorso http</returns>
 		public static string GetIdentityUri()
 		{
-			return SSTManager.GetIdentityUri();
+			return LicenseManager.GetIdentityUri();
 		}
 
 		/// <summary>
@@ -105,7 +105,7 @@ namespace Ixnerix.Shared.Licensing
 		/// </summary>
 		public static DateTime GetCompilationTimestamp()
 		{
-			return SSTManager.GetCompilationTimestamp();
+			return LicenseManager.GetCompilationTimestamp();
 		}
 		#endregion General
 	}
@@ -136,6 +136,14 @@ namespace Ixnerix.Shared.Licensing
 		#endregion Private fields
 
 		#region Ctors, Overrided methods
+
+		/// <summary>
+		/// Costruttore
+		/// </summary>
+		public LicenseReset()
+		{
+			this.InitializeComponent();
+		}
 
 		/// <summary>
 		/// Restituisce lo stato del ripristino della licenza
@@ -253,8 +261,8 @@ namespace Ixnerix.Shared.Licensing
 				// The installation date and the license key are both cleared before the status is
 				// reset. The running application picks up the change only after a restart, as the
 				// message to the user says.
-				Settings.ClearValue(SSTManager.GetInstallationDateKey());
-				Settings.ClearValue(SSTManager.GetLicenseKey());
+				Settings.ClearValue(LicenseManager.GetInstallationDateKey());
+				Settings.ClearValue(LicenseManager.GetLicenseKey());
 				LicenseManager.ResetStatus();
 			}
 			catch (Exception ex)
@@ -323,7 +331,7 @@ namespace Ixnerix.Shared.Licensing
 			this._btnReset.Name = "_btnReset";
 			this._btnReset.Size = new System.Drawing.Size(87, 27);
 			this._btnReset.TabIndex = 0;
-			this._btnReset.Text = "Annulla";
+			this._btnReset.Text = "Ok";
 			this._btnReset.UseVisualStyleBackColor = true;
 			// 
 			// _btnCancel
@@ -335,7 +343,7 @@ namespace Ixnerix.Shared.Licensing
 			this._btnCancel.Name = "_btnCancel";
 			this._btnCancel.Size = new System.Drawing.Size(87, 27);
 			this._btnCancel.TabIndex = 1;
-			this._btnCancel.Text = "Ok";
+			this._btnCancel.Text = "Annulla";
 			this._btnCancel.UseVisualStyleBackColor = true;
 			// 
 			// _lblDescription

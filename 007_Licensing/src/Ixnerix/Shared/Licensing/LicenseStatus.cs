@@ -28,6 +28,22 @@ namespace Ixnerix.Shared.Licensing
 		/// <summary>
 		/// Product is in beta mode
 		/// </summary>
-		Beta
+		Beta,
+		/// <summary>
+		/// No license identity: the trial is over and no license file validates
+		/// </summary>
+		IdentityMissing,
+		/// <summary>
+		/// The stored license file does not validate
+		/// </summary>
+		IdentityInvalid,
+		/// <summary>
+		/// This release is past its kill date
+		/// </summary>
+		SoftwareHasExpired,
+		/// <summary>
+		/// Product is licensed as a free edition
+		/// </summary>
+		Free
 	}
 }

@@ -45,15 +45,14 @@ namespace Ixnerix.Shared.Licensing
 		private string _path = string.Empty;
 
 		/// <summary>
-		/// Builds the single shared form the first time the class is touched. Every GetInstance
-		/// call returns this same form.
+		/// The static calls (HasUpdate, GetUpdateInfo) need no window; the single shared form is
+		/// built by the first GetInstance call.
 		/// </summary>
 		static Updater()
 		{
 			_tokenId = string.Empty;
 			_downloadPath = string.Empty;
 			_isInUse = false;
-			_instance = new Updater();
 		}
 
 		/// <summary>
@@ -66,7 +65,20 @@ namespace Ixnerix.Shared.Licensing
 
 		internal static Updater GetInstance()
 		{
+			if (_instance == null)
+				_instance = new Updater();
 			return _instance;
+		}
+
+		/// <summary>
+		/// Checks the gateway for an update and, when the user agrees, shows the window that
+		/// downloads it. A check already running is not started again.
+		/// </summary>
+		public static void CheckForUpdates(bool startMinimized)
+		{
+			if (_isInUse) return;
+			_isInUse = true;
+			Updater.GetInstance().InitiateUpdate(startMinimized);
 		}
 
 		private void LoadForm(object sender, EventArgs e)
@@ -81,6 +93,29 @@ namespace Ixnerix.Shared.Licensing
 		{
 			this.FormClosing +=new FormClosingEventHandler(this.ClosingForm);
 			this.Shown += new EventHandler(this.UpdaterShown);
+			this._OkButton.Click += new EventHandler(this.UpdateNowClick);
+			this._cancelButton.Click += new EventHandler(this.CancelClick);
+		}
+
+		/// <summary>
+		/// BUTTON: closes the window, which ClosingForm only hides
+		/// </summary>
+		private void CancelClick(object sender, EventArgs e)
+		{
+			this.Close();
+		}
+
+		/// <summary>
+		/// BUTTON: asks the gateway where the update is and downloads it
+		/// </summary>
+		private void UpdateNowClick(object sender, EventArgs e)
+		{
+			_OkButton.Enabled = false;
+			var gateway = new GatewaySoapClient(
+				new BasicHttpBinding { Security = new BasicHttpSecurity { Mode = Settings.GatewaySecurityMode }, MaxReceivedMessageSize = 33554432 },
+				new EndpointAddress(Settings.GatewayAddress)
+			);
+			this.DownloadUpdate(gateway.GetUpdateUri(_tokenId, License.ProductName));
 		}
 
 		private void UpdaterShown(object sender, EventArgs e)
@@ -125,20 +160,20 @@ namespace Ixnerix.Shared.Licensing
 			// calls use.
 			bool update = false;
 
-			// 33554432 bytes is 32 × 1024 × 1024, a 32 MiB reply limit. Transport mode means the
-			// endpoint must be HTTPS.
+			// 33554432 bytes is 32 × 1024 × 1024, a 32 MiB reply limit. The security mode follows
+			// the address: Transport for https, none for http.
 			BasicHttpBinding gatewayBinding = new BasicHttpBinding
 			{
 				Name = "GatewaySoap",
 				HostNameComparisonMode = HostNameComparisonMode.StrongWildcard,
-				Security = new BasicHttpSecurity { Mode = BasicHttpSecurityMode.Transport },
+				Security = new BasicHttpSecurity { Mode = Settings.GatewaySecurityMode },
 				OpenTimeout = TimeSpan.FromSeconds(8),
 				MaxReceivedMessageSize = 33554432
 			};
 
 			var gateway = new GatewaySoapClient(
 				gatewayBinding,
-				new EndpointAddress("https://www.ixnerix-intl.com/support/gateway/gateway.asmx")
+				new EndpointAddress(Settings.GatewayAddress)
 			);
 			// Every credential is passed through E first. The timestamp uses the invariant culture
 			// with seven fractional digits, for example 2020-01-02T03:04:05.0000000, so the text
@@ -149,7 +184,7 @@ namespace Ixnerix.Shared.Licensing
 				E(Environment.MachineName),
 				E(DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffffff", CultureInfo.InvariantCulture))
 			);
-			update = gateway.HasUpdate(_tokenId, Shared.Licensing.LicenseManager.AssemblyCompilationTimestamp, License.ProductFamily);
+			update = gateway.HasUpdate(_tokenId, Shared.Licensing.LicenseManager.AssemblyCompilationTimestamp, License.ProductName);
 			return update;
 		}
 
@@ -165,14 +200,14 @@ namespace Ixnerix.Shared.Licensing
 			{
 				Name = "GatewaySoap",
 				HostNameComparisonMode = HostNameComparisonMode.StrongWildcard,
-				Security = new BasicHttpSecurity { Mode = BasicHttpSecurityMode.Transport },
+				Security = new BasicHttpSecurity { Mode = Settings.GatewaySecurityMode },
 				OpenTimeout = TimeSpan.FromSeconds(8),
 				MaxReceivedMessageSize = 33554432
 			};
 
 			var gateway = new GatewaySoapClient(
 				gatewayBinding,
-				new EndpointAddress("https://www.ixnerix-intl.com/support/gateway/gateway.asmx")
+				new EndpointAddress(Settings.GatewayAddress)
 			);
 			_tokenId = gateway.GetAuth(
 				E(License.Serial),
@@ -180,16 +215,16 @@ namespace Ixnerix.Shared.Licensing
 				E(Environment.MachineName),
 				E(DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffffff", CultureInfo.InvariantCulture))
 			);
-			update = gateway.HasUpdate(_tokenId, Shared.Licensing.LicenseManager.AssemblyCompilationTimestamp, License.ProductFamily);
+			update = gateway.HasUpdate(_tokenId, Shared.Licensing.LicenseManager.AssemblyCompilationTimestamp, License.ProductName);
 
 			UpdateInfo info = null;
 			if (update)
 			{
-				// The readme request takes only the product family and no token. The date and size
+				// The readme request takes only the product name and no token. The date and size
 				// requests reuse the token obtained above.
-				string readme = gateway.GetUpdateReadme(License.ProductFamily);
-				DateTime date  = gateway.GetUpdateReleaseDate(_tokenId, License.ProductFamily);
-				int size  = gateway.GetUpdateSize(_tokenId, License.ProductFamily);
+				string readme = gateway.GetUpdateReadme(License.ProductName);
+				DateTime date  = gateway.GetUpdateReleaseDate(_tokenId, License.ProductName);
+				int size  = gateway.GetUpdateSize(_tokenId, License.ProductName);
 				info = new UpdateInfo(date, size, readme);
 			}
 			return info;
@@ -207,13 +242,13 @@ namespace Ixnerix.Shared.Licensing
 			{
 				Name = "GatewaySoap",
 				HostNameComparisonMode = HostNameComparisonMode.StrongWildcard,
-				Security = new BasicHttpSecurity { Mode = BasicHttpSecurityMode.Transport },
+				Security = new BasicHttpSecurity { Mode = Settings.GatewaySecurityMode },
 				OpenTimeout = TimeSpan.FromSeconds(8),
 				MaxReceivedMessageSize = 33554432
 			};
 				var gateway = new GatewaySoapClient(
 					gatewayBinding,
-					new EndpointAddress("https://www.ixnerix-intl.com/support/gateway/gateway.asmx")
+					new EndpointAddress(Settings.GatewayAddress)
 				);
 
 				_tokenId = gateway.GetAuth(
@@ -222,7 +257,7 @@ namespace Ixnerix.Shared.Licensing
 					E(Environment.MachineName),
 					E(DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffffff", CultureInfo.InvariantCulture))
 				);
-				bool update = gateway.HasUpdate(_tokenId, Shared.Licensing.LicenseManager.AssemblyCompilationTimestamp, License.ProductFamily);
+				bool update = gateway.HasUpdate(_tokenId, Shared.Licensing.LicenseManager.AssemblyCompilationTimestamp, License.ProductName);
 				if (update)
 				{
 
@@ -284,7 +319,8 @@ namespace Ixnerix.Shared.Licensing
 			WebClient client = new WebClient();
 			client.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadCompleted);
 			client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(DownloadProgress);
-			client.DownloadFile(uri, _downloadPath);
+			_progress.Style = ProgressBarStyle.Continuous;
+			client.DownloadFileAsync(uri, _downloadPath);
 		}
 
 		private void DownloadProgress(object sender, DownloadProgressChangedEventArgs e)
@@ -345,7 +381,7 @@ namespace Ixnerix.Shared.Licensing
 			string path = string.Empty;
 			// Major versions above 5 have the known-folder API. Older systems fall back to the
 			// Desktop.
-			if (Environment.OSVersion.Version.Major > 5)
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version.Major > 5)
 				SHGetKnownFolderPath(KnownFolders.KnownFolderId, 0, IntPtr.Zero, out path);
 			else
 				path = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);

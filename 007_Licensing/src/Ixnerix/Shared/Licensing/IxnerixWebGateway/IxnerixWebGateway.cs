@@ -2,6 +2,25 @@ namespace Ixnerix.Shared.Licensing.IxnerixWebGateway {
     [global::System.Diagnostics.DebuggerStepThroughAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public class GatewaySoapClient : System.ServiceModel.ClientBase<GatewaySoap>, GatewaySoap {
+        public GatewaySoapClient() {
+        }
+        
+        public GatewaySoapClient(string endpointConfigurationName) : 
+                base(endpointConfigurationName) {
+        }
+        
+        public GatewaySoapClient(string endpointConfigurationName, string remoteAddress) : 
+                base(endpointConfigurationName, remoteAddress) {
+        }
+        
+        public GatewaySoapClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(endpointConfigurationName, remoteAddress) {
+        }
+        
+        public GatewaySoapClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(binding, remoteAddress) {
+        }
+        
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
         PingResponse GatewaySoap.Ping(PingRequest request) {
             return base.Channel.Ping(request);
@@ -129,6 +148,19 @@ namespace Ixnerix.Shared.Licensing.IxnerixWebGateway {
             return retVal.Body.ReportErrorResult;
         }
         
+        public string ReportError(string ticket, string report, string message, byte[] screenshot, bool hasScreenShot, string email) {
+            ReportErrorRequest inValue = new ReportErrorRequest();
+            inValue.Body = new ReportErrorRequestBody();
+            inValue.Body.ticket = ticket;
+            inValue.Body.report = report;
+            inValue.Body.message = message;
+            inValue.Body.screenshot = screenshot;
+            inValue.Body.hasScreenShot = hasScreenShot;
+            inValue.Body.email = email;
+            ReportErrorResponse retVal = ((GatewaySoap)(this)).ReportError(inValue);
+            return retVal.Body.ReportErrorResult;
+        }
+        
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
         SaveFeedbackResponse GatewaySoap.SaveFeedback(SaveFeedbackRequest request) {
             return base.Channel.SaveFeedback(request);
@@ -144,6 +176,19 @@ namespace Ixnerix.Shared.Licensing.IxnerixWebGateway {
             inValue.Body.ticket = ticket;
             inValue.Body.message = message;
             inValue.Body.screenshot = screenshot;
+            SaveFeedbackResponse retVal = ((GatewaySoap)(this)).SaveFeedback(inValue);
+            return retVal.Body.SaveFeedbackResult;
+        }
+        
+        public string SaveFeedback(string ticket, string message, byte[] screenshot, bool hasScreenShot, string email, bool positiveFeedback) {
+            SaveFeedbackRequest inValue = new SaveFeedbackRequest();
+            inValue.Body = new SaveFeedbackRequestBody();
+            inValue.Body.ticket = ticket;
+            inValue.Body.message = message;
+            inValue.Body.screenshot = screenshot;
+            inValue.Body.hasScreenShot = hasScreenShot;
+            inValue.Body.email = email;
+            inValue.Body.positiveFeedback = positiveFeedback;
             SaveFeedbackResponse retVal = ((GatewaySoap)(this)).SaveFeedback(inValue);
             return retVal.Body.SaveFeedbackResult;
         }
@@ -685,6 +730,905 @@ namespace Ixnerix.Shared.Licensing.IxnerixWebGateway {
         
         public GetUpdateReleaseDateResponse(GetUpdateReleaseDateResponseBody Body) {
             this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class GetGatewayVersionRequestBody {
+        
+        public GetGatewayVersionRequestBody() {
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class GetUpdateReleaseDateResponseBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(Order=0)]
+        public System.DateTime GetUpdateReleaseDateResult;
+        
+        public GetUpdateReleaseDateResponseBody() {
+        }
+        
+        public GetUpdateReleaseDateResponseBody(System.DateTime GetUpdateReleaseDateResult) {
+            this.GetUpdateReleaseDateResult = GetUpdateReleaseDateResult;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class PingRequest {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="Ping", Namespace="http://gateway.example/services/2013", Order=0)]
+        public PingRequestBody Body;
+        
+        public PingRequest() {
+        }
+        
+        public PingRequest(PingRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class PingRequestBody {
+        
+        public PingRequestBody() {
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class PingResponse {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="PingResponse", Namespace="http://gateway.example/services/2013", Order=0)]
+        public PingResponseBody Body;
+        
+        public PingResponse() {
+        }
+        
+        public PingResponse(PingResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class PingResponseBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string PingResult;
+        
+        public PingResponseBody() {
+        }
+        
+        public PingResponseBody(string PingResult) {
+            this.PingResult = PingResult;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class FaultRequest {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="Fault", Namespace="http://gateway.example/services/2013", Order=0)]
+        public FaultRequestBody Body;
+        
+        public FaultRequest() {
+        }
+        
+        public FaultRequest(FaultRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class FaultRequestBody {
+        
+        public FaultRequestBody() {
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class FaultResponse {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="FaultResponse", Namespace="http://gateway.example/services/2013", Order=0)]
+        public FaultResponseBody Body;
+        
+        public FaultResponse() {
+        }
+        
+        public FaultResponse(FaultResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class FaultResponseBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string FaultResult;
+        
+        public FaultResponseBody() {
+        }
+        
+        public FaultResponseBody(string FaultResult) {
+            this.FaultResult = FaultResult;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class TrackUninstallRequest {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="TrackUninstall", Namespace="http://gateway.example/services/2013", Order=0)]
+        public TrackUninstallRequestBody Body;
+        
+        public TrackUninstallRequest() {
+        }
+        
+        public TrackUninstallRequest(TrackUninstallRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class TrackUninstallRequestBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string user;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string message;
+        
+        public TrackUninstallRequestBody() {
+        }
+        
+        public TrackUninstallRequestBody(string user, string message) {
+            this.user = user;
+            this.message = message;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class TrackUninstallResponse {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="TrackUninstallResponse", Namespace="http://gateway.example/services/2013", Order=0)]
+        public TrackUninstallResponseBody Body;
+        
+        public TrackUninstallResponse() {
+        }
+        
+        public TrackUninstallResponse(TrackUninstallResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class TrackUninstallResponseBody {
+        
+        public TrackUninstallResponseBody() {
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class TrackUpdateRequest {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="TrackUpdate", Namespace="http://gateway.example/services/2013", Order=0)]
+        public TrackUpdateRequestBody Body;
+        
+        public TrackUpdateRequest() {
+        }
+        
+        public TrackUpdateRequest(TrackUpdateRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class TrackUpdateRequestBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string productIdentity;
+        
+        public TrackUpdateRequestBody() {
+        }
+        
+        public TrackUpdateRequestBody(string productIdentity) {
+            this.productIdentity = productIdentity;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class TrackUpdateResponse {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="TrackUpdateResponse", Namespace="http://gateway.example/services/2013", Order=0)]
+        public TrackUpdateResponseBody Body;
+        
+        public TrackUpdateResponse() {
+        }
+        
+        public TrackUpdateResponse(TrackUpdateResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class TrackUpdateResponseBody {
+        
+        public TrackUpdateResponseBody() {
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class ReportErrorRequest {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="ReportError", Namespace="http://gateway.example/services/2013", Order=0)]
+        public ReportErrorRequestBody Body;
+        
+        public ReportErrorRequest() {
+        }
+        
+        public ReportErrorRequest(ReportErrorRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class ReportErrorRequestBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string ticket;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string subject;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+        public string message;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=3)]
+        public string attachment;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=4)]
+        public string userMessage;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=5)]
+        public string report;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=6)]
+        public byte[] screenshot;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(Order=7)]
+        public bool hasScreenShot;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=8)]
+        public string email;
+        
+        public ReportErrorRequestBody() {
+        }
+        
+        public ReportErrorRequestBody(string ticket, string subject, string message, string attachment, string userMessage, string report, byte[] screenshot, bool hasScreenShot, string email) {
+            this.ticket = ticket;
+            this.subject = subject;
+            this.message = message;
+            this.attachment = attachment;
+            this.userMessage = userMessage;
+            this.report = report;
+            this.screenshot = screenshot;
+            this.hasScreenShot = hasScreenShot;
+            this.email = email;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class ReportErrorResponse {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="ReportErrorResponse", Namespace="http://gateway.example/services/2013", Order=0)]
+        public ReportErrorResponseBody Body;
+        
+        public ReportErrorResponse() {
+        }
+        
+        public ReportErrorResponse(ReportErrorResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class ReportErrorResponseBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string ReportErrorResult;
+        
+        public ReportErrorResponseBody() {
+        }
+        
+        public ReportErrorResponseBody(string ReportErrorResult) {
+            this.ReportErrorResult = ReportErrorResult;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class SaveFeedbackRequest {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="SaveFeedback", Namespace="http://gateway.example/services/2013", Order=0)]
+        public SaveFeedbackRequestBody Body;
+        
+        public SaveFeedbackRequest() {
+        }
+        
+        public SaveFeedbackRequest(SaveFeedbackRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class SaveFeedbackRequestBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string ticket;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string message;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+        public byte[] screenshot;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(Order=3)]
+        public bool hasScreenShot;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=4)]
+        public string email;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(Order=5)]
+        public bool positiveFeedback;
+        
+        public SaveFeedbackRequestBody() {
+        }
+        
+        public SaveFeedbackRequestBody(string ticket, string message, byte[] screenshot, bool hasScreenShot, string email, bool positiveFeedback) {
+            this.ticket = ticket;
+            this.message = message;
+            this.screenshot = screenshot;
+            this.hasScreenShot = hasScreenShot;
+            this.email = email;
+            this.positiveFeedback = positiveFeedback;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class SaveFeedbackResponse {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="SaveFeedbackResponse", Namespace="http://gateway.example/services/2013", Order=0)]
+        public SaveFeedbackResponseBody Body;
+        
+        public SaveFeedbackResponse() {
+        }
+        
+        public SaveFeedbackResponse(SaveFeedbackResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class SaveFeedbackResponseBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string SaveFeedbackResult;
+        
+        public SaveFeedbackResponseBody() {
+        }
+        
+        public SaveFeedbackResponseBody(string SaveFeedbackResult) {
+            this.SaveFeedbackResult = SaveFeedbackResult;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class GetUpdateSizeRequest {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="GetUpdateSize", Namespace="http://gateway.example/services/2013", Order=0)]
+        public GetUpdateSizeRequestBody Body;
+        
+        public GetUpdateSizeRequest() {
+        }
+        
+        public GetUpdateSizeRequest(GetUpdateSizeRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class GetUpdateSizeRequestBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string ticket;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string product;
+        
+        public GetUpdateSizeRequestBody() {
+        }
+        
+        public GetUpdateSizeRequestBody(string ticket, string product) {
+            this.ticket = ticket;
+            this.product = product;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class GetUpdateSizeResponse {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="GetUpdateSizeResponse", Namespace="http://gateway.example/services/2013", Order=0)]
+        public GetUpdateSizeResponseBody Body;
+        
+        public GetUpdateSizeResponse() {
+        }
+        
+        public GetUpdateSizeResponse(GetUpdateSizeResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class GetUpdateSizeResponseBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(Order=0)]
+        public int GetUpdateSizeResult;
+        
+        public GetUpdateSizeResponseBody() {
+        }
+        
+        public GetUpdateSizeResponseBody(int GetUpdateSizeResult) {
+            this.GetUpdateSizeResult = GetUpdateSizeResult;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class GetUpdateUriRequest {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="GetUpdateUri", Namespace="http://gateway.example/services/2013", Order=0)]
+        public GetUpdateUriRequestBody Body;
+        
+        public GetUpdateUriRequest() {
+        }
+        
+        public GetUpdateUriRequest(GetUpdateUriRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class GetUpdateUriRequestBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string ticket;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string product;
+        
+        public GetUpdateUriRequestBody() {
+        }
+        
+        public GetUpdateUriRequestBody(string ticket, string product) {
+            this.ticket = ticket;
+            this.product = product;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class GetUpdateUriResponse {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="GetUpdateUriResponse", Namespace="http://gateway.example/services/2013", Order=0)]
+        public GetUpdateUriResponseBody Body;
+        
+        public GetUpdateUriResponse() {
+        }
+        
+        public GetUpdateUriResponse(GetUpdateUriResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class GetUpdateUriResponseBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string GetUpdateUriResult;
+        
+        public GetUpdateUriResponseBody() {
+        }
+        
+        public GetUpdateUriResponseBody(string GetUpdateUriResult) {
+            this.GetUpdateUriResult = GetUpdateUriResult;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class HasUpdateRequest {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="HasUpdate", Namespace="http://gateway.example/services/2013", Order=0)]
+        public HasUpdateRequestBody Body;
+        
+        public HasUpdateRequest() {
+        }
+        
+        public HasUpdateRequest(HasUpdateRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class HasUpdateRequestBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string ticket;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(Order=1)]
+        public System.DateTime binaryFileDate;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
+        public string product;
+        
+        public HasUpdateRequestBody() {
+        }
+        
+        public HasUpdateRequestBody(string ticket, System.DateTime binaryFileDate, string product) {
+            this.ticket = ticket;
+            this.binaryFileDate = binaryFileDate;
+            this.product = product;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class HasUpdateResponse {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="HasUpdateResponse", Namespace="http://gateway.example/services/2013", Order=0)]
+        public HasUpdateResponseBody Body;
+        
+        public HasUpdateResponse() {
+        }
+        
+        public HasUpdateResponse(HasUpdateResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class HasUpdateResponseBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(Order=0)]
+        public bool HasUpdateResult;
+        
+        public HasUpdateResponseBody() {
+        }
+        
+        public HasUpdateResponseBody(bool HasUpdateResult) {
+            this.HasUpdateResult = HasUpdateResult;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class IsKilledReleaseRequest {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="IsKilledRelease", Namespace="http://gateway.example/services/2013", Order=0)]
+        public IsKilledReleaseRequestBody Body;
+        
+        public IsKilledReleaseRequest() {
+        }
+        
+        public IsKilledReleaseRequest(IsKilledReleaseRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class IsKilledReleaseRequestBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string product;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(Order=1)]
+        public System.DateTime compilationTimeStamp;
+        
+        public IsKilledReleaseRequestBody() {
+        }
+        
+        public IsKilledReleaseRequestBody(string product, System.DateTime compilationTimeStamp) {
+            this.product = product;
+            this.compilationTimeStamp = compilationTimeStamp;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class IsKilledReleaseResponse {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="IsKilledReleaseResponse", Namespace="http://gateway.example/services/2013", Order=0)]
+        public IsKilledReleaseResponseBody Body;
+        
+        public IsKilledReleaseResponse() {
+        }
+        
+        public IsKilledReleaseResponse(IsKilledReleaseResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class IsKilledReleaseResponseBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(Order=0)]
+        public bool IsKilledReleaseResult;
+        
+        public IsKilledReleaseResponseBody() {
+        }
+        
+        public IsKilledReleaseResponseBody(bool IsKilledReleaseResult) {
+            this.IsKilledReleaseResult = IsKilledReleaseResult;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class IsLicenseBlackListedRequest {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="IsLicenseBlackListed", Namespace="http://gateway.example/services/2013", Order=0)]
+        public IsLicenseBlackListedRequestBody Body;
+        
+        public IsLicenseBlackListedRequest() {
+        }
+        
+        public IsLicenseBlackListedRequest(IsLicenseBlackListedRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class IsLicenseBlackListedRequestBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string ticket;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(Order=1)]
+        public System.Guid licenseSerial;
+        
+        public IsLicenseBlackListedRequestBody() {
+        }
+        
+        public IsLicenseBlackListedRequestBody(string ticket, System.Guid licenseSerial) {
+            this.ticket = ticket;
+            this.licenseSerial = licenseSerial;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class IsLicenseBlackListedResponse {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="IsLicenseBlackListedResponse", Namespace="http://gateway.example/services/2013", Order=0)]
+        public IsLicenseBlackListedResponseBody Body;
+        
+        public IsLicenseBlackListedResponse() {
+        }
+        
+        public IsLicenseBlackListedResponse(IsLicenseBlackListedResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class IsLicenseBlackListedResponseBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(Order=0)]
+        public bool IsLicenseBlackListedResult;
+        
+        public IsLicenseBlackListedResponseBody() {
+        }
+        
+        public IsLicenseBlackListedResponseBody(bool IsLicenseBlackListedResult) {
+            this.IsLicenseBlackListedResult = IsLicenseBlackListedResult;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class DoCheckRequest {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="DoCheck", Namespace="http://gateway.example/services/2013", Order=0)]
+        public DoCheckRequestBody Body;
+        
+        public DoCheckRequest() {
+        }
+        
+        public DoCheckRequest(DoCheckRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class DoCheckRequestBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string ticket;
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
+        public string command;
+        
+        public DoCheckRequestBody() {
+        }
+        
+        public DoCheckRequestBody(string ticket, string command) {
+            this.ticket = ticket;
+            this.command = command;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public class DoCheckResponse {
+        
+        [global::System.ServiceModel.MessageBodyMemberAttribute(Name="DoCheckResponse", Namespace="http://gateway.example/services/2013", Order=0)]
+        public DoCheckResponseBody Body;
+        
+        public DoCheckResponse() {
+        }
+        
+        public DoCheckResponse(DoCheckResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+    [global::System.Runtime.Serialization.DataContractAttribute(Namespace="http://gateway.example/services/2013")]
+    public class DoCheckResponseBody {
+        
+        [global::System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string DoCheckResult;
+        
+        public DoCheckResponseBody() {
+        }
+        
+        public DoCheckResponseBody(string DoCheckResult) {
+            this.DoCheckResult = DoCheckResult;
         }
     }
 }
