@@ -14,7 +14,7 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using System.Windows.Controls;
-using Ixnerix.Shared.Gateway;
+using Ixnerix.Shared.Licensing.IxnerixWebGateway;
 
 namespace Ixnerix.Shared
 {
@@ -201,9 +201,9 @@ namespace Ixnerix.Shared
                              {
                                  Name = "binding",
                                  HostNameComparisonMode = HostNameComparisonMode.StrongWildcard,
-                                 Security = {Mode = BasicHttpSecurityMode.None},
+                                 Security = {Mode = Ixnerix.Shared.Licensing.Settings.GatewaySecurityMode},
                              },
-                                 new EndpointAddress ("http://www.vendor.example/services/gateway.asmx"));
+                                 new EndpointAddress (Ixnerix.Shared.Licensing.Settings.GatewayAddress));
                              try
                              {
                                  var message2 = service.GetAuth (Crypt ("Send error report"), Crypt ("GATEWAY_USER_PLACEHOLDER"), Crypt ("GATEWAY_PASSWORD_PLACEHOLDER"), Crypt (DateTime.UtcNow.ToString ("u", CultureInfo.InvariantCulture)));
