@@ -87,7 +87,31 @@ namespace Ixnerix.Solvorix.Core
             /// <summary>
             /// Use this option to prevent saving of list relations
             /// </summary>
-            DoNotPersistListRelations = 64
+            DoNotPersistListRelations = 64,
+            /// <summary>
+            /// Save the entity whatever its state (used for the unsaved members of a relation list)
+            /// </summary>
+            ForceOverwrite = 128,
+            /// <summary>
+            /// The caller waits for the save to complete
+            /// </summary>
+            BlockingCall = 256,
+            /// <summary>
+            /// The save is requested from a background thread
+            /// </summary>
+            BackgroundThread = 512,
+            /// <summary>
+            /// Errors of the save are not logged
+            /// </summary>
+            DontLogErrors = 1024,
+            /// <summary>
+            /// Unhandled exceptions of the save are not reported
+            /// </summary>
+            IgnoreUnhandledExceptions = 2048,
+            /// <summary>
+            /// The entity is saved even when it is not consistent
+            /// </summary>
+            AcceptInvalid = 4096
         } ;
 
         #endregion

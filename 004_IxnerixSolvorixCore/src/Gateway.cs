@@ -94,8 +94,9 @@ namespace Ixnerix.Solvorix.Core
         }
 
         /// <summary>
-        /// This is set only by EnableRemoting or DisableRemoting, usually through Remoted. Until
-        /// one of them has run, Instance throws.
+        /// This is set only by EnableRemoting or DisableRemoting: SolvorixServer.LoadConfiguration
+        /// disables remoting, and the configuration's gateway element may enable it. Until one of
+        /// them has run, Instance throws.
         /// </summary>
         private static Gateway instance;
 
@@ -251,7 +252,7 @@ namespace Ixnerix.Solvorix.Core
                     return;
 
                 object toValue;
-                if (value.GetType().FullName == "System.Byte[]")
+                if (value is Image)
                     toValue = ImageToByteArray((Image)value, ImageFormat.Jpeg);
                 else if (value != DBNull.Value)
                     toValue = value; 
@@ -490,6 +491,7 @@ namespace Ixnerix.Solvorix.Core
                     if (propToRetrieve == null)
                         throw new SolvorixException(Messages.ToBeSupplied);
 
+                    propValue = null;
                     if (!mapping[i].Direct)
                         propValue = propToRetrieve.GetValue(entity, null);
 
@@ -811,7 +813,7 @@ namespace Ixnerix.Solvorix.Core
                     // More than one deleted row is reported as an error. The cache entry is
                     // removed only when the delete succeeds.
                     if (result > 1)
-                        throw new SolvorixException(@"Too many entities deleted. Entities deleted: {1}", result);
+                        throw new SolvorixException(@"Too many entities deleted. Entities deleted: {0}", result);
                     // When deleting an entity, remove it from cache
                     ContextServer.Cache.Remove(Gateway.GetCacheKey<T>(identity));
 
@@ -1121,21 +1123,37 @@ namespace Ixnerix.Solvorix.Core
             }
 
             // The checks run in this order. Any byte array becomes an Image. A Color comes from
-            // its string. An enum comes from its integer. An exact type match, or a Nullable
-            // target, is assigned as it is. A DBNull on any other type leaves the property
-            // unchanged.
+            // its string. An enum comes from its integer. An exact type match is assigned as it is,
+            // and a Nullable target takes the value, or null for DBNull. A DBNull on any other
+            // type leaves the property unchanged.
             if (propertyValue.GetType().FullName == "System.Byte[]")
                 property.SetValue(entity, ByteArrayToImage((byte[])propertyValue));
             else if (property.PropertyType.FullName == "System.Windows.Media.Color" && propertyValue != (object)DBNull.Value)
-                property.SetValue(entity, System.Windows.Media.ColorConverter.ConvertFromString((string)propertyValue));
+                property.SetValue(entity, ConvertToMediaColor((string)propertyValue));
             else if (propertyValue != DBNull.Value && property.PropertyType.BaseType == typeof(System.Enum))
                 property.SetValue(entity, Enum.ToObject(property.PropertyType, propertyValue));
             else if (propertyValue != DBNull.Value && property.PropertyType == propertyValue.GetType())
                 property.SetValue(entity, propertyValue);
             else if (IsNullableType(property.PropertyType))
-                property.SetValue(entity, propertyValue);
+                property.SetValue(entity, propertyValue == DBNull.Value ? null : propertyValue);
             else if (propertyValue != DBNull.Value)
                 property.SetValue(entity, propertyValue);
+        }
+
+        /// <summary>
+        /// Kept apart so that only a Color property loads WPF (PresentationCore).
+        /// </summary>
+        private static object ConvertToMediaColor(string value)
+        {
+            return System.Windows.Media.ColorConverter.ConvertFromString(value);
+        }
+
+        /// <summary>
+        /// Tells a System.Windows.Media.Color by its type name, without loading WPF.
+        /// </summary>
+        private static bool IsMediaColor(object value)
+        {
+            return value.GetType().FullName == "System.Windows.Media.Color";
         }
 
         public static void InitializeListRelations(Entity entity)
@@ -1185,7 +1203,7 @@ namespace Ixnerix.Solvorix.Core
             // Both the relation field and the "<name>DbIdentity" field receive the raw identity.
             // For example, "Customer" and "CustomerDbIdentity" both hold the key value, not the
             // entity.
-            entity.SetFieldValue(relation.PropertyName, relationIdentity);
+            entity.SetFieldValue(relation.PropertyName, relationIdentity, true);
             entity.SetFieldValue(relation.PropertyName + "DbIdentity", relationIdentity, false);
         }
 
@@ -1363,7 +1381,7 @@ namespace Ixnerix.Solvorix.Core
                 returnValue = cmd.ExecuteNonQuery();
 
                 if (returnValue > 1)
-                    throw new SolvorixException(Messages.TooManyRowsDeletedWhileDeleting, entity.Shadow.FriendlyName);
+                    throw new SolvorixException(Messages.TooManyRowsDeletedWhileDeleting, entity.Shadow.FriendlyName, entity.Shadow.DatabaseObjectName, 1, returnValue);
 
                 if (trans != null)
                     trans.Commit();
@@ -1643,7 +1661,7 @@ namespace Ixnerix.Solvorix.Core
                     {
                         setValue = Serialize<System.Drawing.Point>(setValue);
                     }
-                    else if (setValue is System.Windows.Media.Color)
+                    else if (IsMediaColor(setValue))
                     {
                         // Colors are stored as their string form. RunClrDeserialization turns that
                         // string back into a System.Windows.Media.Color.
@@ -1920,11 +1938,12 @@ namespace Ixnerix.Solvorix.Core
                 MethodInfo mi = (listObject).GetType().GetMethod("InternalSave", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
 
                 // With transactions enabled, the list saves on the parent's connection and
-                // transaction. Otherwise InternalSave is called with no arguments.
+                // transaction. Otherwise it gets the parent's connection alone, for its unsaved
+                // members.
                 if (EnableTransactions)
                     mi.Invoke(listObject, new object[] { connection, transaction });
                 else
-                    mi.Invoke(listObject, null);
+                    mi.Invoke(listObject, new object[] { connection, null });
             }
         }
 
@@ -1952,12 +1971,12 @@ namespace Ixnerix.Solvorix.Core
                     continue;
                 MethodInfo mi = (listObject).GetType().GetMethod("InternalSave", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
 
-                // Same rule as for list relations: the parent's connection and transaction are
-                // passed only when transactions are enabled.
+                // Same rule as for list relations: the parent's transaction is passed only when
+                // transactions are enabled, and the bridge rows are then written inside it.
                 if (EnableTransactions)
                     mi.Invoke(listObject, new object[] { connection, transaction });
                 else
-                    mi.Invoke(listObject, null);
+                    mi.Invoke(listObject, new object[] { connection, null });
 
             }
         }

@@ -192,7 +192,7 @@ namespace Ixnerix.Solvorix.Core
             if (!suspendTracking)
             {
 
-                ListOperation operation = new ListOperation(OperationType.Insert, owner, item.UniqueIdentifier);
+                ListOperation operation = new ListOperation(OperationType.Insert, owner, item);
                 operations.Push(operation);
             }
             Owner.IsChanged = true;
@@ -356,6 +356,11 @@ namespace Ixnerix.Solvorix.Core
         /// </summary>
         private readonly object childKey;
         /// <summary>
+        /// The child entity of an insert, whose key is read when the operation is saved, after
+        /// an unsaved child has been given its identity.
+        /// </summary>
+        private readonly Entity child;
+        /// <summary>
         /// The type of the operation which can be INSERT, UPDATE, DELETE.
         /// </summary>
         private readonly OperationType type;
@@ -381,7 +386,7 @@ namespace Ixnerix.Solvorix.Core
         /// </summary>
         public object ChildKey
         {
-            get { return childKey; }
+            get { return child != null ? child.UniqueIdentifier : childKey; }
         }
         
         /// <summary>
@@ -400,6 +405,15 @@ namespace Ixnerix.Solvorix.Core
                 this.parentKey = owner.UniqueIdentifier;
         }
 
+
+        /// <summary>
+        /// Initialize a new instance of ListOperation class on a child entity.
+        /// </summary>
+        public ListOperation(OperationType type, Entity owner, Entity child)
+            : this(type, owner, child.UniqueIdentifier)
+        {
+            this.child = child;
+        }
 
         /// <summary>
         /// Update the parent key value.

@@ -17,7 +17,7 @@ namespace Ixnerix.Solvorix.Core
         private static bool runsOnSQLCe = true;
         /// <summary>
         /// A single static connection, opened on the first request and reopened whenever it is
-        /// found not open.
+        /// found not open or the connection string has changed.
         /// </summary>
         private static IDbConnection sharedConnection;
 
@@ -64,8 +64,11 @@ namespace Ixnerix.Solvorix.Core
         /// </summary>
         internal static IDbConnection GetSharedConnection()
         {
-            if (sharedConnection == null)
+            // A new connection string (another database) replaces the shared connection.
+            if (sharedConnection == null || sharedConnection.ConnectionString != Gateway.MetadataStore.ConnectionString)
             {
+                if (sharedConnection != null)
+                    sharedConnection.Dispose();
                 sharedConnection = GetConnection();
                 sharedConnection.Open();
             }

@@ -97,8 +97,8 @@ namespace Ixnerix.Solvorix.Core
         }
 
         /// <summary>
-        /// Rosetta.GetConnection() takes its string from Gateway.MetadataStore, not from this
-        /// property.
+        /// Rosetta.GetConnection() takes its string from Gateway.MetadataStore, which follows this
+        /// property once it is set.
         /// </summary>
         public string ConnectionString
         {
@@ -233,6 +233,8 @@ namespace Ixnerix.Solvorix.Core
             configurationFilePath = file;
             // Register this server instance as the current context.
             Gateway.ContextServer = this;
+            // The local gateway serves the calls unless the configuration turns remoting on.
+            Gateway.DisableRemoting();
 
             // Deserialize the object graph containing Domains/Entities etc.        
             try

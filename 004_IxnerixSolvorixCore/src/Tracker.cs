@@ -242,7 +242,7 @@ namespace Ixnerix.Solvorix.Core
 
 		public override string ToString()
 		{
-			return string.Format("Entity: {0}, Id: {1}", entity.Shadow.Name, entity.UniqueIdentifier);
+			return string.Format("Entity: {0}, Id: {1}", entity.Shadow.EntityName, entity.UniqueIdentifier);
 		}
 	}
 }

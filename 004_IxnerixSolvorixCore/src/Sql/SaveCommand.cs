@@ -147,8 +147,9 @@ namespace Ixnerix.Solvorix.Core.Sql
 		}
 
 		public SaveCommand(WherePredicate predicate, bool outputInserted)
-			: this(string.Empty, predicate, outputInserted)
+			: this(string.Empty, predicate, false)
 		{
+			this.OutputInserted = outputInserted;
 		}
 
 		/// <summary>

@@ -261,7 +261,7 @@ namespace Ixnerix.Solvorix.Core.Sql
 			{
 				result.Append(columns[i]);
 				if (i < columns.Count - 1)
-					result.Append("'");
+					result.Append(",");
 			}
 
 			return result.ToString();

@@ -1089,9 +1089,9 @@ Set here the cache pooling interval (in seconds)
 				// reader would default to anyway.
 				writer.WriteAttributeString("column", propertyMap.ColumnName);
 
-				// Write 'retrieveAlways' attribute of the property element
+				// Write 'direct' attribute of the property element
 				if(propertyMap.Direct)
-					writer.WriteAttributeString("retrieveAlways",
+					writer.WriteAttributeString("direct",
 											  propertyMap.Direct.ToString());
 
 				if(!string.IsNullOrEmpty(propertyMap.FriendlyName))

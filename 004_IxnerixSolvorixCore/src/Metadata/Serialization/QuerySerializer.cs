@@ -114,12 +114,17 @@ namespace Ixnerix.Solvorix.Core.Metadata.Serialization
 		}
 		public static OrderBy DeserializeOrderByClause(XmlNode node) {
 			OrderBy ret = new OrderBy();
-			// These attributes are looked up by name with no namespace. Enum.Parse is
+			// The direction attribute is in Namespace, as the writer puts it. Enum.Parse is
 			// case-sensitive and throws on a name that is not a SortDirection member.
-			if (node.Attributes["direction"]!=null)
-				ret.Direction = (SortDirection)Enum.Parse(typeof(SortDirection), node.Attributes["direction"].Value);
-			if (node.Attributes["columns"]!=null)
-				ret.Columns = node.Attributes["columns"].Value.Split(new Char[] { ',' });
+			if (node.Attributes["direction", Namespace]!=null)
+				ret.Direction = (SortDirection)Enum.Parse(typeof(SortDirection), node.Attributes["direction", Namespace].Value);
+			// Each column child element names one column, as SerializeOrderByFragment writes them.
+			List<string> columns = new List<string>();
+			foreach (XmlNode columnNode in node.ChildNodes)
+				if (columnNode.LocalName == "column")
+					columns.Add(columnNode.Attributes["name", Namespace].Value);
+			if (columns.Count > 0)
+				ret.Columns = columns.ToArray();
 			return ret;
 		}
 		/// <summary>
@@ -164,7 +169,7 @@ namespace Ixnerix.Solvorix.Core.Metadata.Serialization
 					break;
 				case "like":
 					ret = new LikePredicate();
-					((ClassicPredicate)ret).RightExpression = node.Attributes["rightExpression", Namespace].Value;
+					((LikePredicate)ret).RightExpression = node.Attributes["rightExpression", Namespace].Value;
 					break;
 				default:
 					break;
