@@ -19,6 +19,9 @@ using System.Windows;
 // If you need to expose a type to COM, use [ComVisible(true)] on that type.
 [assembly: ComVisible(false)]
 
+// The tests reach the program's internal classes (ProxyLauncher, the services).
+[assembly: InternalsVisibleTo("Breezer.Tests")]
+
 [assembly: NeutralResourcesLanguage("en-EN", UltimateResourceFallbackLocation.Satellite)]
 
 [assembly: AssemblyVersion("2.0.9.0")]

@@ -36,5 +36,26 @@ namespace Ixnerix.Breezer
 		/// This is the channel name to be used for creating an Ipc Channel
 		/// </summary>
 		public const string ChannelName = "IxnerixBreezer";
+
+		/// <summary>
+		/// The audio driver names, as AudioPlayer.AudioDriver takes them.
+		/// </summary>
+		public const string IxnerixAsio = "ASIO";
+		public const string IxnerixNAudioDirectSound = "DirectSound";
+		public const string IxnerixNAudioWasapi = "WASPI";
+		public const string IxnerixNAudioWaveOut = "WaveOut";
+
+		/// <summary>
+		/// The database file the program falls back to.
+		/// </summary>
+		public const string ApplicationTempDatabase = "HashBackup.sqlite";
+
+		/// <summary>
+		/// The view modes of the file list (Settings.ViewMode).
+		/// </summary>
+		public const string Icons = "Icons";
+		public const string List = "List";
+		public const string Column = "Column";
+		public const string Tile = "Tile";
 	}
 }

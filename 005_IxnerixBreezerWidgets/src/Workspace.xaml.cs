@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Ixnerix.Breezer.AudioKernel;
+using Ixnerix.Breezer.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
 using Microsoft.Win32;
@@ -252,7 +253,7 @@ namespace Ixnerix.Breezer.Widgets
 		/// </summary>
 		public void SetLoopingMode()
 		{
-			bool loop = false;
+			bool loop = Workspace.Player.Loop;
 
 			foreach (LayeredPlayerTrack track in tracks)
 				track.Player.Loop = loop;
@@ -281,7 +282,9 @@ namespace Ixnerix.Breezer.Widgets
 			tracks.Add(trackC);
 			tracks.Add(trackD);
 
-			WireEvents();
+			// The tracks create their players in their own Loaded, which WPF raises after this
+			// window's, so the events are wired once that has run.
+			Dispatcher.BeginInvoke((Action)WireEvents, DispatcherPriority.Loaded);
 
 			OverrideClosingStrategy = false;
 			standardPlayerVolume = Settings.MasterVolume;
@@ -300,6 +303,11 @@ namespace Ixnerix.Breezer.Widgets
 				track.Player.PlaybackStopped += (s, args) => UpdatePlaybackState();
 				track.Player.PlaybackStarted += (s, args) => UpdatePlaybackState();
 			}
+
+			// Breezer's own player leads the layers: its UI play and stop and its looping state.
+			Workspace.Player.PlaybackStarted += Player_PlaybackStarted;
+			Workspace.Player.PlaybackStopped += Player_PlaybackStopped;
+			Workspace.Player.LoopingStateChanged += Player_LoopingStateChanged;
 
 			muteWorkspaceButton.Checked += muteWorkspaceButton_Checked;
 			muteWorkspaceButton.Unchecked += muteWorkspaceButton_Checked;
@@ -413,6 +421,7 @@ namespace Ixnerix.Breezer.Widgets
 
 		private void MuteOnMinimize_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
+			Settings.MuteOnMinimize = !Settings.MuteOnMinimize;
 		}
 		#endregion
 
@@ -463,11 +472,11 @@ namespace Ixnerix.Breezer.Widgets
 			{
 				if (Muted)
 				{
-					track.Unmute();
+					track.Mute();
 				}
 				else
 				{
-					track.Mute();
+					track.Unmute();
 				}
 			}
 		}

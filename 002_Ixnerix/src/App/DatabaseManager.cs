@@ -129,19 +129,12 @@ namespace App
                     File.Delete(databaseEntry.Filename);
                 }
             }
+            // With the first entry removed, the one after it becomes active; otherwise the one
+            // above the removed one does, e.g. removing index 3 activates index 2. The neighbour is
+            // read before the removal; OnDeleteCanExecute ensures at least two entries.
+            DatabaseEntry nextActive = DatabaseList.Items[selectedIndex == 0 ? 1 : selectedIndex - 1] as DatabaseEntry;
             Context.Settings.AvailableDatabases.Remove(databaseEntry);
-            // With the first entry removed, the new first item becomes active; otherwise the one
-            // above the removed one does, e.g. removing index 3 activates index 2. This relies on
-            // the list still showing the removed state before RefreshView, and on at least two
-            // entries, which OnDeleteCanExecute enforces.
-            if (selectedIndex == 0)
-            {
-                Context.Settings.AvailableDatabases.SetActiveDatabase(DatabaseList.Items[0] as DatabaseEntry);
-            }
-            else
-            {
-                Context.Settings.AvailableDatabases.SetActiveDatabase(DatabaseList.Items[selectedIndex - 1] as DatabaseEntry);
-            }
+            Context.Settings.AvailableDatabases.SetActiveDatabase(nextActive);
             RefreshView();
         }
         private void OnBackupExecuted(object d, System.Windows.Input.ExecutedRoutedEventArgs e)
@@ -248,10 +241,10 @@ namespace App
                 int hashCacheCount = (int)Gateway.ExecuteScalarCommandTo(databaseEntry.ConnectionString, "select count(*) from tblHashCacheEntry", new object[0]);
                 int soundCount = (int)Gateway.ExecuteScalarCommandTo(databaseEntry.ConnectionString, "select count(*) from tblSound", new object[0]);
                 int aliasCount = (int)Gateway.ExecuteScalarCommandTo(databaseEntry.ConnectionString, "select count (*) from tblSoundAlias", new object[0]);
-                StatsText.Text = string.Format("Sounds: {0}\nTags: {1}\nAliases: {2}", new object[]
+                StatsText.Text = string.Format("Sounds: {0}\nHashes: {1}\nAliases: {2}", new object[]
                 {
-                    hashCacheCount,
                     soundCount,
+                    hashCacheCount,
                     aliasCount,
                 });
             }

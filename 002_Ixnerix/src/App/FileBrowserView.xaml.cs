@@ -18,7 +18,7 @@ namespace App
             {
                 // Runs each time the sequence is enumerated, so it reflects the selection at that
                 // moment.
-                foreach (var v in ((System.Windows.Controls.ListBox)fileListBox).SelectedItems)
+                foreach (var v in ((System.Windows.Controls.ListBox)fileList).SelectedItems)
                     yield return v as Ixnerix.Breezer.Services.FileSystemItem;
             }
         }

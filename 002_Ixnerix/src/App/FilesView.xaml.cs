@@ -167,6 +167,9 @@ namespace App
 
         private static void OnSelectedFolderChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            // The list shows the new folder's items.
+            ServiceLocator.GetSearchService().UpdateView();
+
             if (((FileBrowserView)d).SelectedFolderChanged != null)
             {
                 ((FileBrowserView)d).SelectedFolderChanged(((FileBrowserView)d), System.EventArgs.Empty);
@@ -306,7 +309,7 @@ namespace App
 
         void cmdSetRating_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            double rating = Convert.ToDouble(e.Parameter);
+            int rating = Convert.ToInt32(e.Parameter);
             foreach (FileSystemItem item in EnumerateItems())
             {
                 item.Rating = rating;
@@ -915,11 +918,11 @@ namespace App
                     // Escape is swallowed for the whole view, including the search box.
                     e.Handled = true;
                 }
-                else if (e.Key == Key.Back && SearchBarPath.Length > 1)
+                else if (e.Key == Key.Back && SearchBarPath.Length > 0)
                 {
-                    // This removes two characters, so "drums" becomes "dru". With one character or
-                    // none, the key passes on unchanged.
-                    SearchBarPath = SearchBarPath.Substring(0, SearchBarPath.Length - 2);
+                    // This removes the last character, so "drums" becomes "drum". With none, the
+                    // key passes on unchanged.
+                    SearchBarPath = SearchBarPath.Substring(0, SearchBarPath.Length - 1);
                     e.Handled = true;
                 }
             }
@@ -1003,7 +1006,7 @@ namespace App
                 }
                 else
                 {
-                    statusText += String.Format(Strings.FilesView_SetupControlCaptionFilterSingle, tagTextA);
+                    statusText += String.Format(Strings.FilesView_SetupControlCaptionFilterMultiple, tagTextA);
                 }
 
                 if (ServiceLocator.GetSearchService().PerformOrSearchOnTagSearch)
@@ -1102,7 +1105,7 @@ namespace App
         {
             if (GetContext().CurrentFile != null)
             {
-                Clipboard.SetData("Preferred DropEffect", GetContext().CurrentFile.FileName);
+                Clipboard.SetText(GetContext().CurrentFile.FileName);
                 Workspace.ShowStatusMessage(StringLibrary.FilesView_CopyFilePathDialogMessage);
             }
         }

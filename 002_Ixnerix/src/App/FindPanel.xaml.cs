@@ -73,12 +73,12 @@ namespace App
       Initialize();
 
       // Initalize bindings
-      var currentFolderBinding = new Binding("CurrentFolderPath") { Source = ServiceLocator.GetContext(), Mode = BindingMode.TwoWay };
-      var currentSelectedFileName = new Binding("CurrentSelectedFileName") { Source = ServiceLocator.GetContext(), Mode = BindingMode.TwoWay };
+      var currentFolderBinding = new Binding("CurrentFolder") { Source = ServiceLocator.GetContext(), Mode = BindingMode.TwoWay };
+      var currentSelectedFile = new Binding("CurrentFile") { Source = ServiceLocator.GetContext(), Mode = BindingMode.TwoWay };
 
       FolderListView.SetBinding(FolderTreeView.SelectedFolderProperty, currentFolderBinding);
-      FileList.SetBinding(FileBrowserView.CurrentFolderPathBindingProperty, currentFolderBinding);
-      FileList.SetBinding(FileBrowserView.SelectedFileNameBindingProperty, currentSelectedFileName);
+      FileList.SetBinding(FileBrowserView.SelectedFolderProperty, currentFolderBinding);
+      FileList.SetBinding(FileBrowserView.SelectedFileProperty, currentSelectedFile);
 
       // Settings are restored after the bindings exist, so the restored folder reaches both panes;
       // the tree is then resynced to that path explicitly.
@@ -90,7 +90,7 @@ namespace App
     private void Initialize()
     {
       FolderListView.AddSelectedFolderChangedHandler(OnFolderPaneFolderNavigationCompleted);
-      FileList.CurrentSelectedFileChanged(OnFilesPaneCurrentSelectedFileChanged);
+      FileList.AddSelectedFileChanged(OnFilesPaneCurrentSelectedFileChanged);
 
       ((Thumb)ColumnSplitter).DragCompleted += OnSplitterResizeCompleted;
       Context.Settings.PropertyChanged += OnSettingsPropertyChanged;
@@ -145,7 +145,7 @@ namespace App
 
       Tag tag = e.Parameter as Tag;
       // If the parameter is not a Tag, tag becomes null and is passed on unchanged.
-      tagService.AddTagToFiles(tag, FileList.GetSelectedFiles());
+      tagService.AddTagToFiles(tag, FileList.EnumerateItems());
 
     }
 
@@ -216,6 +216,17 @@ namespace App
     private void OnNavigateToCurrentFolderExecuted(object sender, ExecutedRoutedEventArgs e)
     {
       FolderListView.RefreshTreeForPath(ServiceLocator.GetContext().CurrentFolderPath);
+    }
+
+    private void OnPlayAllCanExecute(object sender, CanExecuteRoutedEventArgs e)
+    {
+      // Enabled only with at least two files in the view.
+      e.CanExecute = (ServiceLocator.GetContext().CurrentFileView.Count > 1);
+    }
+
+    private void OnPlayAllExecuted(object sender, ExecutedRoutedEventArgs e)
+    {
+      ServiceLocator.GetContext().StartBatchPlayOnCurrentView();
     }
     #endregion
 

@@ -36,11 +36,11 @@ namespace App
         }
 
         /// <summary>
-        /// Closing with a true result is all this does; Path is not set here, so a caller reads
-        /// whatever was bound or assigned to Path before.
+        /// Takes the folder chosen in the browser as Path and closes with a true result.
         /// </summary>
         private void LocatePath(object sender, RoutedEventArgs e)
         {
+            Path = FolderBrowser.SelectedPath;
             DialogResult = true;
         }
     }

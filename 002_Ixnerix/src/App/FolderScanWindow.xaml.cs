@@ -115,9 +115,9 @@ namespace App
 
         void _closing(object sender, CancelEventArgs e)
         {
-            // Closing is refused while the scan is still running or has faulted. The user then
-            // sees the summary text and the cancel button instead.
-            if (!_oTask.IsCompleted || _oTask.IsFaulted)
+            // Closing is refused while the scan is still running. The user then sees the summary
+            // text and the cancel button instead.
+            if (!_oTask.IsCompleted)
             {
                 e.Cancel = true;
 

@@ -255,7 +255,11 @@ namespace App
 
         private void OnCutFolderExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            Clipboard.SetFileDropList(new StringCollection() { SelectedFolder.Path });
+            // The drop effect marks the folder as cut, so the paste moves it.
+            var data = new DataObject();
+            data.SetFileDropList(new StringCollection() { SelectedFolder.Path });
+            data.SetData("Preferred DropEffect", new MemoryStream(BitConverter.GetBytes((int)DragDropEffects.Move)));
+            Clipboard.SetDataObject(data, true);
         }
 
         private void OnPasteExecuted(object sender, ExecutedRoutedEventArgs e)
@@ -272,7 +276,10 @@ namespace App
                 oDestFiles[i] = Path.Combine(SelectedFolder.Path, System.IO.Path.GetFileName(oFiles[i]));
             }
 
-            var job = new PasteJob() { SourcePaths = oFiles, DestinationPaths = oDestFiles };
+            var dropEffect = Clipboard.GetData("Preferred DropEffect") as MemoryStream;
+            bool move = dropEffect != null && (dropEffect.ReadByte() & (int)DragDropEffects.Move) != 0;
+
+            var job = new PasteJob() { SourcePaths = oFiles, DestinationPaths = oDestFiles, Move = move };
             // The paste runs off the UI thread on its own thread, which is set to a
             // single-threaded apartment before it starts.
             var thread = new Thread(job.Run);
@@ -422,6 +429,16 @@ namespace App
         private void OnRenameOk(object sender, EventArgs e)
         {
             RenamePopup.IsOpen = false;
+
+            try
+            {
+                Directory.Move(SelectedFolder.Path, Path.Combine(Path.GetDirectoryName(SelectedFolder.Path), RenameForm.NewName));
+                Ixnerix.Breezer.CommandLibrary.RefreshView.Execute(null, this);
+            }
+            catch (Exception ex)
+            {
+                ServiceLocator.GetUIService().ShowUIError(ex.Message, "Rename failed");
+            }
         }
 
         private void OnLimitSearchClick(object sender, RoutedEventArgs e)
@@ -892,10 +909,11 @@ namespace App
         {
             var selectedItem = AppHelpers.FindTreeViewItem(FolderTree, FolderTree.SelectedItem);
             // For a top-level item, the owning control is the TreeView itself, so the cast to
-            // TreeViewItem yields null.
+            // TreeViewItem yields null and the selection stays.
             var parentItem = ItemsControl.ItemsControlFromItemContainer(selectedItem) as TreeViewItem;
 
-            parentItem.IsSelected = true;
+            if (parentItem != null)
+                parentItem.IsSelected = true;
         }
 
         private TreeViewItem FindContainingTreeViewItem(UIElement element)
@@ -952,6 +970,20 @@ namespace App
         {
             public string[] SourcePaths;
             public string[] DestinationPaths;
+            public bool Move;
+
+            /// <summary>
+            /// Copies each source to its destination, or moves it after a cut, through the shell,
+            /// which shows its own progress and conflict dialogs.
+            /// </summary>
+            public void Run()
+            {
+                var operation = new ShellFileOperation();
+                operation.Operation = Move ? ShellFileOperation.FileOperations.FO_MOVE : ShellFileOperation.FileOperations.FO_COPY;
+                operation.SourceFiles = SourcePaths;
+                operation.DestFiles = DestinationPaths;
+                operation.DoOperation();
+            }
         }
     }
 }

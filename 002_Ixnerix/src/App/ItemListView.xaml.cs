@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Windows;
@@ -34,6 +35,20 @@ namespace App
                     return null;
                 // Null when nothing is selected or the selected item is not a Tag.
                 return tagListBox.SelectedItem as Tag;
+            }
+        }
+
+        /// <summary>
+        /// Lazy expression which will return an IEnumerable of all TagRows in the tag list
+        /// </summary>
+        private IEnumerable<TagRow> TagRows
+        {
+            // Items that are not TagRow yield null instead of being skipped.
+            get
+            {
+                // Re-reads Items on every enumeration, so results follow later list changes.
+                foreach (var v in ((System.Collections.IEnumerable)tagListBox.Items))
+                    yield return v as TagRow;
             }
         }
 

@@ -132,15 +132,16 @@ namespace App {
         }
 
         /// <summary>
-        /// Bindings go on the main window so the commands work regardless of which element has
-        /// focus.
+        /// Bindings go on the window holding the scrubber, so the commands work regardless of which
+        /// element has focus.
         /// </summary>
         private void RegisterCommandBindings() {
-            Application.Current.MainWindow.CommandBindings.Add(new CommandBinding(CommandLibrary.SnapScrubberToCuePoints, new ExecutedRoutedEventHandler(OnToggleSnap), CanExecuteCueCommand));
-            Application.Current.MainWindow.CommandBindings.Add(new CommandBinding(CommandLibrary.GoToPrevinousCuePoint, new ExecutedRoutedEventHandler(OnGoToPreviousCuePoint), CanExecuteCueCommand));
-            Application.Current.MainWindow.CommandBindings.Add(new CommandBinding(CommandLibrary.GoToNextCuePoint, new ExecutedRoutedEventHandler(OnGoToNextCuePoint), CanExecuteCueCommand));
-            Application.Current.MainWindow.CommandBindings.Add(new CommandBinding(CommandLibrary.ToggleCueTicks, OnToggleCueTicks, CanExecuteCueCommand));
-            Application.Current.MainWindow.CommandBindings.Add(new CommandBinding(CommandLibrary.ClearRepeatRange, OnClearRepeatRange, CanClearRepeatRange));
+            Window window = Window.GetWindow(this);
+            window.CommandBindings.Add(new CommandBinding(CommandLibrary.SnapScrubberToCuePoints, new ExecutedRoutedEventHandler(OnToggleSnap), CanExecuteCueCommand));
+            window.CommandBindings.Add(new CommandBinding(CommandLibrary.GoToPrevinousCuePoint, new ExecutedRoutedEventHandler(OnGoToPreviousCuePoint), CanExecuteCueCommand));
+            window.CommandBindings.Add(new CommandBinding(CommandLibrary.GoToNextCuePoint, new ExecutedRoutedEventHandler(OnGoToNextCuePoint), CanExecuteCueCommand));
+            window.CommandBindings.Add(new CommandBinding(CommandLibrary.ToggleCueTicks, OnToggleCueTicks, CanExecuteCueCommand));
+            window.CommandBindings.Add(new CommandBinding(CommandLibrary.ClearRepeatRange, OnClearRepeatRange, CanClearRepeatRange));
         }
 
         private void OnToggleCueTicks(object d, ExecutedRoutedEventArgs e) {
@@ -285,6 +286,9 @@ namespace App {
         /// </summary>
         protected override void RefreshMedia() {
             ScrubSlider.IsEnabled = Media != null;
+            if (Media != null) {
+                ScrubSlider.Maximum = Media.Length.TotalMilliseconds;
+            }
             if (Media != null && Media.HasCuePoints) {
                 DoubleCollection values = new DoubleCollection(Media.Cues.CuePointsCount);
                 foreach (CuePoint point in Media.Cues.Points) {

@@ -26,7 +26,6 @@ namespace App
     using global::System.Data;
     using global::System.Linq;
     using global::System.Windows;
-    using global::LightAssert;
     /// <summary>
     /// Interaction logic for App.xaml
     /// </summary>
@@ -71,7 +70,7 @@ namespace App
 
             // A second instance does not start services; it brings the existing window forward,
             // then saves settings and shuts itself down.
-            if (!doingMaintenenceOnly) { PreventMultipleInstance(); if (!isFirstInstance) ShutdownServices(); }
+            if (!doingMaintenenceOnly) { PreventMultipleInstance(); if (!isFirstInstance) { ShutdownServices(); return; } }
 
             ApplicationFileChecker.SetProductPath("Files.xml");
 
@@ -147,12 +146,16 @@ namespace App
         {
             globalExceptionHandler.Initialize();
 
+            ValidateLicense();
+
             if (Context.Settings.FirstRun)
             {
                 try
                 {
                     FirstRunWindow firstRunWindow = new FirstRunWindow();
                     firstRunWindow.ShowDialog();
+                    // Setup is complete: the services the main window uses start now.
+                    ServiceLocator.Initialize(false);
 
                     // Fires once, 5000 ms after the setup dialog closes; a period of -1 stops it
                     // from repeating. The callback runs on a thread-pool thread.
@@ -160,6 +163,7 @@ namespace App
                 }
                 catch (Exception ex)
                 {
+                    if (ServiceLocator.GetUIService() == null) ServiceLocator.Initialize(false);
                     ServiceLocator.GetUIService().ShowErrorBox(Strings.ErrorLoadingFirstRun + ex.Message);
                 }
             }
@@ -223,11 +227,10 @@ namespace App
 
         static void PreventMultipleInstance()
         {
-            // A zero timeout tests ownership without waiting. The mutex is released at once, so
-            // only a process holding it at this very moment counts as the first instance.
+            // A zero timeout tests ownership without waiting. The first instance keeps the mutex
+            // until it shuts down, so every later instance finds it taken.
             if (mutex.WaitOne(TimeSpan.Zero, true))
             {
-                mutex.ReleaseMutex();
                 isFirstInstance = true;
                 return;
             }
@@ -251,10 +254,10 @@ namespace App
 
         internal static void RestartApplication()
         {
-            // The new process starts before the shutdown of this one, so this instance no longer
-            // holds the mutex when shutdown reaches it.
-            Process.Start("Forum", "-logintoken:disabled");
+            // This instance releases the mutex before the new process starts, so the new one
+            // counts as the first instance.
             ShutdownServices();
+            Process.Start("Forum", "-logintoken:disabled");
         }
 
         /// <summary>
@@ -274,9 +277,9 @@ namespace App
 
         static void ReleaseAndShutdown()
         {
-            // Waits at most 2 seconds for the mutex. It is released only if acquired here, so
-            // shutdown never blocks indefinitely on it.
-            if (mutex.WaitOne(TimeSpan.FromSeconds(2), true)) mutex.ReleaseMutex();
+            // Only the first instance holds the mutex; it is released once, on the first of the
+            // shutdown calls.
+            if (isFirstInstance) { isFirstInstance = false; mutex.ReleaseMutex(); }
             // The proxy process is closed only when it was both launched and still has a process
             // object.
             if (ProxyLauncher.IsLaunched() && ProxyLauncher.GetLaunchedProcess() != null)
@@ -338,6 +341,8 @@ namespace App
             // The constructor runs the startup checks before the XAML resources are loaded and the
             // message loop starts.
             MainApplication app = new MainApplication();
+            // A second instance has already handed over to the first one and shut down.
+            if (!isFirstInstance && !app.doingMaintenenceOnly) return;
             app.LoadComponents();
             app.Run();
         }

@@ -27,8 +27,8 @@ namespace App
     public sealed partial class OptionsWindow : Window
     {
         /// <summary>
-        /// Set by a failed driver switch or a chosen database file; ApplyChanges then opens the
-        /// support page after saving.
+        /// Set by a failed driver switch or a chosen database file; ApplyChanges then restarts the
+        /// application after saving.
         /// </summary>
         bool requestRestart;
 
@@ -138,7 +138,7 @@ namespace App
         private void lnkCopyResults_Click(object sender, RoutedEventArgs e)
         {
             string tempFile = Path.GetTempFileName();
-            WriteDataTableToFile(Gateway.RequestDataTable(StoredProceduresLibrary.USP_LISTCOMPONENTS), tempFile);
+            WriteDataTableToFile(Ixnerix.Solvorix.Core.Gateway.RequestDataTable(StoredProceduresLibrary.USP_LISTCOMPONENTS), tempFile);
             Process.Start("notepad.exe", tempFile);
         }
 
@@ -274,12 +274,14 @@ namespace App
         }
 
         /// <summary>
-        /// Cancel reloads the stored settings, discarding values changed while the dialog was open.
+        /// Cancel reloads the stored settings, discarding values changed while the dialog was open,
+        /// and puts back the main window's stored background.
         /// </summary>
         private void lnkReloadUserSettings_Click(object sender, RoutedEventArgs e)
         {
             Context.Settings.Reload();
             Close();
+            ServiceLocator.GetUIService().MainWindow.UpdateWindowBackground();
         }
 
         private void lnkResetUserSettings_Click(object sender, RoutedEventArgs e)
@@ -326,9 +328,7 @@ namespace App
 
         private void btnSwapWelcome_Click(object sender, RoutedEventArgs e)
         {
-            // Here a confirmed prompt returns early, so the flag is set only when the user
-            // declines.
-            if (ServiceLocator.GetUIService().AskForConfirmation(LocalizedStrings.Global.Notifications[13]))
+            if (!ServiceLocator.GetUIService().AskForConfirmation(LocalizedStrings.Global.Notifications[13]))
                 return;
             Context.Settings.FirstRun = true;
             ServiceLocator.GetUIService().ShowInfoBox(LocalizedStrings.Global.Notifications[3]);
@@ -336,8 +336,7 @@ namespace App
 
         private void btnDeleteAllMessages_Click(object sender, RoutedEventArgs e)
         {
-            // As above, the file is deleted only when the prompt is declined.
-            if (ServiceLocator.GetUIService().AskForConfirmation(LocalizedStrings.Global.Notifications[16]))
+            if (!ServiceLocator.GetUIService().AskForConfirmation(LocalizedStrings.Global.Notifications[16]))
                 return;
 
             // Checked first so a missing notifications file is not an error.
@@ -430,7 +429,7 @@ namespace App
             // The tile size equals the image size, so the bitmap repeats at its natural size with
             // Stretch.None.
             imageBrush.Viewport = new Rect(0, 0, imageBrush.ImageSource.Width, imageBrush.ImageSource.Height);
-            Resources["BackgroundImageUri"] = imageBrush;
+            ServiceLocator.GetUIService().MainWindow.Resources["BackgroundImageUri"] = imageBrush;
         }
 
         private void ApplyChanges()
@@ -527,7 +526,7 @@ namespace App
             Context.Settings.Save();
 
             if (requestRestart)
-                AppHelpers.OpenSupportPage(true);
+                MainApplication.RestartApplication();
         }
 
         private void lnkBrezerFeaturesPage_Click(object sender, RoutedEventArgs e)

@@ -34,6 +34,22 @@ namespace App
         }
 
         /// <summary>
+        /// GetPadding
+        /// </summary>
+        public virtual Thickness GetPadding()
+        {
+            return Padding;
+        }
+
+        /// <summary>
+        /// SetPadding
+        /// </summary>
+        public virtual void SetPadding(Thickness value)
+        {
+            Padding = value;
+        }
+
+        /// <summary>
         /// Gets or sets the position.
         /// </summary>
         /// <value>

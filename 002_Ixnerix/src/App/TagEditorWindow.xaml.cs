@@ -47,6 +47,10 @@ namespace App
                 // A tag not yet persisted counts as new, which decides whether delete and new-tag
                 // buttons show.
                 isNewTag = !value.Persisted;
+                // Set on every assignment: the editor is one cached widget, shown again for other
+                // tags, and Loaded runs only once.
+                deleteButton.Visibility = isNewTag ? Visibility.Visible : Visibility.Collapsed;
+                newTagButton.Visibility = isNewTag ? Visibility.Visible : Visibility.Collapsed;
 
                 // With no parent the placement choice is hidden; otherwise ticking the
                 // under-parent option unticks top-level.
@@ -75,8 +79,6 @@ namespace App
             // loaded; SelectedTag must not be null at this point.
             Title = string.Format(StringTable.dz(-1674140429), SelectedTag.Name);
             WireEvents();
-            deleteButton.Visibility = isNewTag ? Visibility.Visible : Visibility.Collapsed;
-            newTagButton.Visibility = isNewTag ? Visibility.Visible : Visibility.Collapsed;
             nameTextBox.SelectAll();
             nameTextBox.Focus();
         }

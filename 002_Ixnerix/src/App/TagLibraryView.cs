@@ -222,10 +222,10 @@ namespace App
         private void ToggleTagViewHandler(object sender, ExecutedRoutedEventArgs e)
         {
             // Only these two modes switch back and forth; any other ViewMode value stays the same.
-            if (Context.Settings.ViewMode == "FileViewMode")
-                Context.Settings.ViewMode = "MediaViewMode";
-            else if (Context.Settings.ViewMode == "MediaViewMode")
-                Context.Settings.ViewMode = "FileViewMode";
+            if (Context.Settings.ViewMode == "TreePreview")
+                Context.Settings.ViewMode = "ListPreview";
+            else if (Context.Settings.ViewMode == "ListPreview")
+                Context.Settings.ViewMode = "TreePreview";
             ServiceLocator.GetUIService().ShowTip("View mode changed, click the button again to toggle the view.");
         }
 
@@ -314,9 +314,8 @@ namespace App
 
             fileDialog.Filter = "Serialized Tags (*.sqlite)|*.sqlite";
             fileDialog.OverwritePrompt = true;
-            // The parameter is compared by reference to "COPY", so only the literal string counts
-            // as copy; any other value, or none, means move.
-            fileDialog.Title = (e.Parameter == "COPY" ? "COPY" : "MOVE") + " files tagged with '" + SelectedTag.Name + "' to...";
+            // A "COPY" parameter copies; any other value, or none, means move.
+            fileDialog.Title = ("COPY".Equals(e.Parameter) ? "COPY" : "MOVE") + " files tagged with '" + SelectedTag.Name + "' to...";
 
             // Show save file dialog box
             if (fileDialog.ShowDialog() != true)
@@ -342,9 +341,9 @@ namespace App
             {
                 SourceFiles = sourceFiles,
                 DestFiles = destinationFile,
-                Operation = e.Parameter == "COPY" ? Ixnerix.Shared.Shell.ShellFileOperation.FileOperations.FO_COPY : Ixnerix.Shared.Shell.ShellFileOperation.FileOperations.FO_MOVE,
+                Operation = "COPY".Equals(e.Parameter) ? Ixnerix.Shared.Shell.ShellFileOperation.FileOperations.FO_COPY : Ixnerix.Shared.Shell.ShellFileOperation.FileOperations.FO_MOVE,
                 OperationFlags = Ixnerix.Shared.Shell.ShellFileOperation.ShellFileOperationFlags.FOF_NOCONFIRMATIONS,
-                ProgressTitle = e.Parameter == "COPY" ? "Copying..." : "Moving...",
+                ProgressTitle = "COPY".Equals(e.Parameter) ? "Copying..." : "Moving...",
             };
 
             fileOperation.DoOperation();

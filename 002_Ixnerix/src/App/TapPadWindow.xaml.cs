@@ -197,10 +197,8 @@ namespace App
             //Prepare for export
             ValidateBpm();
 
-            var cuesList = Media.TapPadCues.Points.ToList();
-            // Removes from a copy only, so existing TrackCmd cues stay in Media and a second
-            // export adds a second set.
-            cuesList.RemoveAll(c => c.Type == CuePointType.TrackCmd);
+            foreach (var cue in Media.TapPadCues.Points.Where(c => c.Type == CuePointType.TrackCmd).ToList())
+                Media.TapPadCues.Points.Remove(cue);
 
             //STEP tempo
             var beatTempo = 60000.0/CalculatedBPM*1000/1000/2;
@@ -225,8 +223,8 @@ namespace App
             //Prepare for export
             ValidateBpm();
 
-            var cuesList = Media.TapPadCues.Points.ToList();
-            cuesList.RemoveAll(c => c.Type == CuePointType.Bar);
+            foreach (var cue in Media.TapPadCues.Points.Where(c => c.Type == CuePointType.Bar).ToList())
+                Media.TapPadCues.Points.Remove(cue);
 
             //STEP tempo
             var barTempo = 60000.0/CalculatedBPM*1000/1000;
@@ -251,8 +249,8 @@ namespace App
             //Prepare for export
             ValidateBpm();
 
-            var cuesList = Media.TapPadCues.Points.ToList();
-            cuesList.RemoveAll(c => c.Type == CuePointType.Beat);
+            foreach (var cue in Media.TapPadCues.Points.Where(c => c.Type == CuePointType.Beat).ToList())
+                Media.TapPadCues.Points.Remove(cue);
 
             //STEP tempo
             var beatTempo = ComputeInterval();

@@ -72,19 +72,19 @@ namespace App
          // A view mode that matches none of these constants leaves every toggle unchecked.
          switch (mode)
          {
-            case Constants.Icons:
+            case "TreePreview":
                thirdModeToggle.IsChecked = true;
                break;
 
-            case Constants.List:
+            case "ListPreview":
                secondModeToggle.IsChecked = true;
                break;
 
-            case Constants.Column:
+            case "TreeNListPreview":
                fourthModeToggle.IsChecked = true;
                break;
 
-            case Constants.Tile:
+            case "DefaultView":
                firstModeToggle.IsChecked = true;
                break;
          }
@@ -105,8 +105,8 @@ namespace App
          recentSearchPopup.Opened += new EventHandler(RecentSearchesPopup_Opened);
          caseSensitiveBox.Unchecked += new RoutedEventHandler(CaseSensitiveButtonUnChecked_Click);
          caseSensitiveBox.Checked += new RoutedEventHandler(CaseSensitiveCheckBox_Checked);
-         recentSearchArea.MouseUp += new MouseButtonEventHandler(FilterOptionsButton_Click);
-         filterArea.MouseUp += new MouseButtonEventHandler(RecentSearchesBorder_MouseUp);
+         recentSearchArea.MouseUp += new MouseButtonEventHandler(RecentSearchesBorder_MouseUp);
+         filterArea.MouseUp += new MouseButtonEventHandler(FilterOptionsButton_Click);
          ServiceLocator.GetHistoryService().HistoryChanged +=
             new EventHandler(History_HistoryChanged);
          ServiceLocator.GetSearchService().FilterCleared +=
@@ -240,7 +240,7 @@ namespace App
          {
             historyButton.ToolTip = string.Format("Back to tag '{0}'", entry.TagEntriesAsString());
          }
-         else if (entry.Entry == HistoryEntryType.Query)
+         else if (entry.Entry == HistoryEntryType.FullTextSearch)
          {
             historyButton.ToolTip = string.Format("Back to search '{0}'", entry.Query);
          }

@@ -23,6 +23,7 @@ namespace App
 		public PlayerControl()
 		{
 			this.InitializeComponent();
+			Loaded += OnLoaded;
 		}
 
 		/// <summary>
@@ -426,6 +427,7 @@ namespace App
 		/// <param name="e">The <see cref="System.Windows.Input.ExecutedRoutedEventArgs"/> instance containing the event data.</param>
 		private void OnExecutePreviewOnFileSelection(object sender, ExecutedRoutedEventArgs e)
 		{
+			Context.Settings.PreviewOnFileSelection = !Context.Settings.PreviewOnFileSelection;
 			if (Context.Settings.PreviewOnFileSelection == true)
 			{
 				Workspace.ShowStatusMessageUnsafe("Preview on file selection enabled.");
@@ -517,12 +519,12 @@ namespace App
 			// following Play then starts over instead of continuing.
 			if (Context.Settings.RestartOnPlayButtonClick == true && ApplicationBar.IsPlaying == true)
 			{
-				ApplicationBar.Stop(interrupt: true);
+				ApplicationBar.Stop(fromUI: true);
 			}
 
 			// Playback is started before subscribers are notified, so handlers observe a playing
 			// player.
-			ApplicationBar.Play(interrupt: true);
+			ApplicationBar.Play(fromUI: true);
 
 			// Notification
 			EventHandler handler = playbackStarted;
@@ -542,7 +544,7 @@ namespace App
 			if (ApplicationBar.IsPlaying == false)
 				return;
 
-			ApplicationBar.Stop(interrupt: true);
+			ApplicationBar.Stop(fromUI: true);
 
 			EventHandler handler = playbackStopped;
 			if (handler != null)
@@ -587,7 +589,7 @@ namespace App
 				return;
 
 			int index = GetContext().CurrentFileView.IndexOf(Media);
-			if (index + 1 >= GetContext().CurrentFileView.Count - 1)
+			if (index + 1 >= GetContext().CurrentFileView.Count)
 				return;
 
 			// Only MediaFile entries become current. A non-media neighbour leaves the selection
@@ -607,7 +609,7 @@ namespace App
 				return;
 
 			int index = GetContext().CurrentFileView.IndexOf(Media);
-			if (index - 1 < 1)
+			if (index - 1 < 0)
 				return;
 
 			if (GetContext().CurrentFileView[index - 1] is MediaFile)

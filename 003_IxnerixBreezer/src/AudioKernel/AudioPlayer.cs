@@ -673,9 +673,9 @@ namespace Ixnerix.Breezer.AudioKernel
                 else if (this.lastLoopPlayerFlag == true)
                 {
                     // The old range is kept only while looping is on. The end is clamped to the
-                    // new file's length, for example an old end of 90,000 ms with a 60,000 ms file
+                    // new stream's length, for example an old end of 90,000 ms with a 60,000 ms file
                     // gives 60,000. The start is not clamped.
-                    this.RepeatEnd = oldRepeatEnd > media.Length.TotalMilliseconds ? (long)media.Length.TotalMilliseconds : oldRepeatEnd;
+                    this.RepeatEnd = oldRepeatEnd > this.Duration ? (long)this.Duration : oldRepeatEnd;
                     this.RepeatStart = oldRepeatStart;
 
                     this.Position = Convert.ToInt32(this.RepeatStart);
@@ -986,8 +986,14 @@ namespace Ixnerix.Breezer.AudioKernel
 
         float[] fullLevelData;
 
-        public void InitializeVisualizationEngine()
+        /// <summary>
+        /// The FFT size the spectrum display asks for.
+        /// </summary>
+        int fftDataSize = (int)FFTDataSize.FFT1024;
+
+        public void InitializeVisualizationEngine(int? dataSize = null)
         {
+            if (dataSize.HasValue) fftDataSize = dataSize.Value;
             // The compressed array holds left/right pairs, so the point count is rounded up to
             // even, for example 1001 to 1002. This method attaches the worker handlers, so call it
             // once before loading files. Without it the worker has no work to do, and a second

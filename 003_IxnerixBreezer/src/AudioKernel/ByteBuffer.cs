@@ -174,7 +174,7 @@ namespace Ixnerix.Breezer.AudioKernel
 
         public void Clear()
         {
-            
+            this.startIndex = this.endIndex = 0;
         }
     }
 }

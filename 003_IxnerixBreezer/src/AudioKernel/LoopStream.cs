@@ -112,9 +112,8 @@ namespace Ixnerix.Breezer.AudioKernel
                 return 0;
             }
 
-            // Requests accumulate across calls, and whole blocks are pulled until the buffer holds
-            // more than the total. Once it does, the total is reset.
-            requestedBlockBytes += numBytes;
+            // Whole blocks are pulled until the buffer holds more than this request.
+            requestedBlockBytes = numBytes;
 
             int c = 0;
 
@@ -153,7 +152,7 @@ namespace Ixnerix.Breezer.AudioKernel
                     if ((RepeatEnd != -1) && (RepeatStart != -1)) {
                         if (innerStream != null) {
                             if (innerStream.CurrentTime.TotalMilliseconds >= RepeatEnd) {
-                                innerStream.Position = repeatStart;
+                                CurrentTime = TimeSpan.FromMilliseconds(repeatStart);
                             }
                         }
                     }
@@ -200,7 +199,7 @@ namespace Ixnerix.Breezer.AudioKernel
                         cachedAudioBufferReadyEventArgs.Rebuild(floatBuffer, AudioSamplesAggregator)))
                         );
                 }
-                Buffer.BlockCopy(floatBuffer, 0, buffer, 0, buffer.Length / 4);
+                Buffer.BlockCopy(floatBuffer, 0, buffer, 0, buffer.Length);
                 try {
                     // Samples are treated as interleaved stereo: even indices are left and odd are
                     // right. With an odd length or a single channel the index goes out of range,

@@ -388,9 +388,8 @@ namespace Ixnerix.Breezer.Decoders
           error = REXProxy.REXGetSliceInfo(nativeHandle, x, sizeof(REXProxy.REXSliceInfo), sliceinfoptr);
           CheckREXAPIReturnValue(error, "N/A");
 
-          REXSlice slice = new REXSlice(info, sliceInfo, x, nativeHandle);
           // The position is in frames, not bytes.
-          slice.SetPosition(absoluteTotalLength);
+          REXSlice slice = new REXSlice(info, sliceInfo, x, nativeHandle, absoluteTotalLength);
           absoluteTotalLength += sliceInfo.fSampleLength;
           this.cues.Add(slice);
 

@@ -56,21 +56,16 @@ namespace Ixnerix.Breezer.Decoders
     }
 
     /// <summary>
-    /// The base cue starts at 0, and ReadMetadata sets the real start through SetPosition. The
+    /// The base cue starts at the slice's start frame, which ReadMetadata passes in. The
     /// handle must still be open, because GetDuration reads the next slice.
     /// </summary>
-    public REXSlice(REXProxy.REXInfo info, REXProxy.REXSliceInfo slice, int index, uint handle)
-      : base(0, "Slice")
+    public REXSlice(REXProxy.REXInfo info, REXProxy.REXSliceInfo slice, int index, uint handle, int position)
+      : base(position, "Slice")
     {
       this.info = info;
       this.slice = slice;
       this.index = index;
       this.duration = this.GetDuration(handle);
-    }
-
-    internal void SetPosition(int position)
-    {
-      this.Position = position;
     }
 
     /// <summary>

@@ -12,6 +12,10 @@ namespace Ixnerix.Breezer.Services
         System,
         Unknown,
         SilenceMark,
-        Annotation
+        Annotation,
+        Track,
+        TrackCmd,
+        Bar = Measure,
+        Tap = TapPad
     }
 }

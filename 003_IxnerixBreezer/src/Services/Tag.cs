@@ -243,7 +243,10 @@ namespace Ixnerix.Breezer.Services
         /// </summary>
         public Tag()
         {
-            this.childs.CollectionChanged += new NotifyCollectionChangedEventHandler(childs_ListChanged);
+            // Entity's constructor makes the list from the Childs relation of the loaded mapping;
+            // without a mapping there is no list to follow.
+            if (this.childs != null)
+                this.childs.CollectionChanged += new NotifyCollectionChangedEventHandler(childs_ListChanged);
         }
         void childs_ListChanged(object sender, NotifyCollectionChangedEventArgs e)
         {

@@ -150,6 +150,15 @@ namespace Ixnerix.Breezer
         public static RoutedUICommand OpenDatabaseSwitcher;
         public static RoutedUICommand MarkAsActiveDatabase;
         public static RoutedUICommand AddTagToView;
+        public static RoutedUICommand AddTagToFiles;
+        public static RoutedUICommand AnalyzeFolder;
+        public static RoutedUICommand RecenterTagTree;
+        public static RoutedUICommand MuteLayeredPlayerTracks;
+        public static RoutedUICommand ClearLayeredPlayerTracks;
+        public static RoutedUICommand PlayLayerOnly;
+        public static RoutedUICommand Export;
+        public static RoutedUICommand ToggleNoteDisplayVisibility;
+        public static RoutedUICommand MuteOnMinimize;
 
         private static Dispatcher dp;
 
@@ -369,6 +378,16 @@ namespace Ixnerix.Breezer
             // not overlap.
             MarkAsActiveDatabase = new RoutedUICommand("OpenDatabaseManagementTools", "OpenDatabaseManagementTools",
                                                        typeof (CommandLibrary));
+            AddTagToFiles = new RoutedUICommand("Add category to all files in view", "AddTagToFiles", typeof (CommandLibrary));
+            AnalyzeFolder = new RoutedUICommand("Analyze folder", "AnalyzeFolder", typeof (CommandLibrary));
+            RecenterTagTree = new RoutedUICommand("Recenter category tree", "RecenterTagTree", typeof (CommandLibrary));
+            MuteLayeredPlayerTracks = new RoutedUICommand("Mute layers", "MuteLayeredPlayerTracks", typeof (CommandLibrary));
+            ClearLayeredPlayerTracks = new RoutedUICommand("Clear layers", "ClearLayeredPlayerTracks", typeof (CommandLibrary));
+            PlayLayerOnly = new RoutedUICommand("Play layers only", "PlayLayerOnly", typeof (CommandLibrary));
+            Export = new RoutedUICommand("Export layers", "Export", typeof (CommandLibrary));
+            ToggleNoteDisplayVisibility = new RoutedUICommand("Toggle note display", "ToggleNoteDisplayVisibility",
+                                                              typeof (CommandLibrary));
+            MuteOnMinimize = new RoutedUICommand("Mute when minimized", "MuteOnMinimize", typeof (CommandLibrary));
             // Dispatcher.CurrentDispatcher returns the dispatcher of the calling thread, creating
             // one if that thread has none. Because this runs in the static constructor, dp belongs
             // to whichever thread first touches CommandLibrary. If that is a worker thread rather

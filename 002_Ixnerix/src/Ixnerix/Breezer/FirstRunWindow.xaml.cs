@@ -118,7 +118,7 @@ namespace Ixnerix.Breezer
 
         /// <summary>
         /// Errors are reported here and not rethrown, so the continuation in DoFirstRun always
-        /// runs.
+        /// runs. Its questions, the service start and the error report run on the UI thread.
         /// </summary>
         private static void Test()
         {
@@ -136,13 +136,13 @@ namespace Ixnerix.Breezer
                     // this user already has a database created
                     string message = "Hey, this looks like you've run Breezer before! There is already a database at " + databaseFilename + ". Do you want to keep it, maybe add to it?";
                     
-                    if (MessageBox.Show(message, Context.BrandingOptions.ProductName, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.No)
+                    if (Ask(message, MessageBoxImage.Question) == MessageBoxResult.No)
                     {
                         // ask them if they want to burn it down
                         overwrite = false; 
 
                         // Second confirmation. Answering No here still keeps the database.
-                        if (MessageBox.Show("Are you sure you don't want to keep it???\r\n\r\nF I N A L   C H A N C E - THIS CANNOT BE UNDONE\r\n\r\nAre you really totally sure?", Context.BrandingOptions.ProductName, MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
+                        if (Ask("Are you sure you don't want to keep it???\r\n\r\nF I N A L   C H A N C E - THIS CANNOT BE UNDONE\r\n\r\nAre you really totally sure?", MessageBoxImage.Exclamation) == MessageBoxResult.No)
                             overwrite = false;
                         else
                             overwrite = true;
@@ -168,8 +168,8 @@ namespace Ixnerix.Breezer
                 Context.Settings.AvailableDatabases.SetActiveDatabase(databaseFilename);
 
                 // Done after the active database is set, and before ResetDatabase, which needs the
-                // services.
-                ServiceLocator.Initialize(true);
+                // services; on the UI thread, which the services' windows and timers belong to.
+                Application.Current.Dispatcher.Invoke((Action)(() => ServiceLocator.Initialize(true)));
 
                 // now we load this up and create the tables
                 if (overwrite)
@@ -197,15 +197,23 @@ namespace Ixnerix.Breezer
                 Context.Settings.WorkspaceWindowBounds = new Rect(30, 15, WpfScreen.Primary.WorkingArea.Width - 60, WpfScreen.Primary.WorkingArea.Height - 10); 
 
                 if (SharedMethods.IsVistaOrHigher)
-                    Context.Settings.AudioDriver = "WasapiOut";
+                    Context.Settings.AudioDriver = Constants.IxnerixNAudioWasapi;
                 else
-                    Context.Settings.AudioDriver = "DirectSoundOut";
+                    Context.Settings.AudioDriver = Constants.IxnerixNAudioDirectSound;
             }
             catch (Exception ex)
             {
                  string filename = global::App.MainApplication.GetExceptionHandler().WriteExceptionReport(ex);
-                 ErrorReportingView.ShowErrorReport(filename, string.Empty);
+                 Application.Current.Dispatcher.Invoke((Action)(() => ErrorReportingView.ShowErrorReport(filename, string.Empty)));
             }
+        }
+
+        /// <summary>
+        /// Asks a yes/no question on the UI thread; Test runs on a pool thread.
+        /// </summary>
+        private static MessageBoxResult Ask(string message, MessageBoxImage image)
+        {
+            return (MessageBoxResult)Application.Current.Dispatcher.Invoke((Func<MessageBoxResult>)(() => MessageBox.Show(message, Context.BrandingOptions.ProductName, MessageBoxButton.YesNo, image)));
         }
     }
 }

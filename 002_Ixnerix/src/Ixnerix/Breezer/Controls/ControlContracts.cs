@@ -1,3 +1,4 @@
+using Ixnerix.Breezer.AudioKernel;
 using Ixnerix.Breezer.Services;
 
 namespace Ixnerix.Breezer.Controls

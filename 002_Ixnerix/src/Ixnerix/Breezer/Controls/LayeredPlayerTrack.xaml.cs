@@ -4,6 +4,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Ixnerix.Breezer.AudioKernel;
 using Ixnerix.Breezer.Services;
 using WPFSoundVisualizationLib;
 
@@ -113,7 +114,9 @@ namespace Ixnerix.Breezer.Controls
             volumeControl.RegisterSoundPlayer(player);
             spectrumAnalyzer.RegisterSoundPlayer(player);
             waveformTimeline.RegisterSoundPlayer(player);
-            this.spectrumAnalyzer.IsFrequencyScaleLinear = ServiceBase.Settings.IsLayeredPlayerSpectrumAnalyzerLinear;
+            // The note display's own Loaded, which follows this one, needs its player.
+            noteDisplay.Player = player;
+            this.spectrumAnalyzer.IsFrequencyScaleLinear = Context.Settings.IsLayeredPlayerSpectrumAnalyzerLinear;
 
             WireEvents();
             SyncUI();
@@ -185,7 +188,7 @@ namespace Ixnerix.Breezer.Controls
                 var clipboard = (string[]) e.Data.GetData(DataFormats.FileDrop, true);
                 foreach (var item in clipboard)
                 {
-                    if (!ServiceBase.Settings.SupportedExtensions.Contains(Path.GetExtension(item).ToLower())) continue;
+                    if (!Context.Settings.SupportedExtensions.Contains(Path.GetExtension(item).ToLower())) continue;
                     acceptDrop = true;
                     break;
                 }
@@ -212,19 +215,27 @@ namespace Ixnerix.Breezer.Controls
             {
                 foreach (var file in clipboard)
                 {
-                    if (!ServiceBase.Settings.SupportedExtensions.Contains(Path.GetExtension(file).ToLower()))
+                    if (!Context.Settings.SupportedExtensions.Contains(Path.GetExtension(file).ToLower()))
                         continue;
 
-                    this.Media = new MediaFile(file);
-                    player.Load(this.Media, false);
-                    // After each load, the track volume and the main player's loop setting are
-                    // applied to the player.
-                    player.Volume = this.Volume;
-                    player.Loop = Workspace.Player.Loop;
-                    SyncUI();
+                    this.Load(file);
                 }
             }
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// Loads the file into this track without playing it.
+        /// </summary>
+        public void Load(string file)
+        {
+            this.Media = new MediaFile(Path.GetDirectoryName(file), Path.GetFileName(file));
+            player.Load(this.Media, false);
+            // After each load, the track volume and the main player's loop setting are
+            // applied to the player.
+            player.Volume = this.Volume;
+            player.Loop = Workspace.Player.Loop;
+            SyncUI();
         }
 
         private void ChangeSpectrumAnalyzerScalingMode_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -233,16 +244,16 @@ namespace Ixnerix.Breezer.Controls
             switch (e.Parameter as string)
             {
                 case "Decibel":
-                    ServiceBase.Settings.WaveScrubberSpecrumAnalyzerScaling =
-                        this.spectrumAnalyzer.BarHeightScaling = BarHeightScalingStyles.Decibel;
+                    Context.Settings.WaveScrubberSpecrumAnalyzerScaling =
+                        this.spectrumAnalyzer.BarHeightScaling = WPFSoundVisualizationLib.BarHeightScalingStyles.Decibel;
                     break;
                 case "Sqrt":
-                    ServiceBase.Settings.WaveScrubberSpecrumAnalyzerScaling =
-                        this.spectrumAnalyzer.BarHeightScaling = BarHeightScalingStyles.Sqrt;
+                    Context.Settings.WaveScrubberSpecrumAnalyzerScaling =
+                        this.spectrumAnalyzer.BarHeightScaling = WPFSoundVisualizationLib.BarHeightScalingStyles.Sqrt;
                     break;
                 case "Linear":
-                    ServiceBase.Settings.WaveScrubberSpecrumAnalyzerScaling =
-                        this.spectrumAnalyzer.BarHeightScaling = BarHeightScalingStyles.Linear;
+                    Context.Settings.WaveScrubberSpecrumAnalyzerScaling =
+                        this.spectrumAnalyzer.BarHeightScaling = WPFSoundVisualizationLib.BarHeightScalingStyles.Linear;
                     break;
             }
         }
@@ -250,7 +261,7 @@ namespace Ixnerix.Breezer.Controls
         private void ToggleSpectrumAnalyzerLinearity_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             this.spectrumAnalyzer.IsFrequencyScaleLinear = !this.spectrumAnalyzer.IsFrequencyScaleLinear;
-            ServiceBase.Settings.IsWaveScrubberSpectrumAnalyzerLinear = this.spectrumAnalyzer.IsFrequencyScaleLinear;
+            Context.Settings.IsLayeredPlayerSpectrumAnalyzerLinear = this.spectrumAnalyzer.IsFrequencyScaleLinear;
         }
 
         private void LayeredPlayerTrackToggleLooping_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -94,13 +94,13 @@ namespace Ixnerix.Breezer.Services
                     if( this.SchemaVersion < 2.10f ) {
                         try {
                             UpgradeSchemaTo21();
-                        } catch(System.Exception ex) {ServiceLocator.GetUIService().ShowErrorBox("Error upgrading schema to 2.1", ex);}
+                        } catch(System.Exception ex) {MessageBox.Show("Error upgrading schema to 2.1\r\n" + ex.Message, Ixnerix.Breezer.Services.Context.BrandingOptions.ProductName, MessageBoxButton.OK, MessageBoxImage.Hand);}
                     }
                     
                     if( this.SchemaVersion < 2.20f  ) {
                         try {
                             UpgradeSchemaTo22();
-                        } catch(System.Exception ex) {ServiceLocator.GetUIService().ShowErrorBox("Error upgrading schema to 2.2", ex);}
+                        } catch(System.Exception ex) {MessageBox.Show("Error upgrading schema to 2.2\r\n" + ex.Message, Ixnerix.Breezer.Services.Context.BrandingOptions.ProductName, MessageBoxButton.OK, MessageBoxImage.Hand);}
                     }
                     
                     if( Settings.IsHashingBackupTableActive ) {

@@ -2,13 +2,84 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Threading;
-using Res = Breezer.Resources.Localization;
+using System.ComponentModel;
+using System.Windows.Media;
 
 namespace Ixnerix.Breezer.Services
 {
     [Serializable]
-    public class FileSystemItem : DependencyObject
+    public class FileSystemItem : DependencyObject, INotifyPropertyChanged
     {
+        [NonSerialized]
+        private FileSystemItemShadow shadow;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// The database record of this item, once it has been looked up.
+        /// </summary>
+        public FileSystemItemShadow Shadow
+        {
+            get { return shadow; }
+            set { shadow = value; }
+        }
+
+        /// <summary>
+        /// Attaches the looked-up record and announces what depends on it.
+        /// </summary>
+        public void SetShadow(FileSystemItemShadow shadow)
+        {
+            this.shadow = shadow;
+            NotifyPropertyChanged("Shadow");
+            NotifyPropertyChanged("Rating");
+        }
+
+        /// <summary>
+        /// The full path of the item.
+        /// </summary>
+        public virtual String FullName
+        {
+            get { return System.IO.Path.Combine(Path, Name); }
+        }
+
+        /// <summary>
+        /// The rating kept in the item's record; -1 clears it. Setting it saves the record.
+        /// </summary>
+        public int Rating
+        {
+            get { return shadow == null ? -1 : shadow.Rating; }
+            set
+            {
+                if (shadow == null) return;
+                shadow.Rating = value;
+                shadow.Save(Ixnerix.Solvorix.Core.Entity.SaveOptions.BackgroundThread);
+                NotifyPropertyChanged("Rating");
+            }
+        }
+
+        /// <summary>
+        /// Indicates if the item exists on the disk.
+        /// </summary>
+        public virtual bool Exists
+        {
+            get { return File.Exists(FullName) || Directory.Exists(FullName); }
+        }
+
+        /// <summary>
+        /// The brush the item is drawn with.
+        /// </summary>
+        public virtual Brush Color
+        {
+            get { return Brushes.Black; }
+        }
+
+        protected internal void NotifyPropertyChanged(string propertyName)
+        {
+            var handler = PropertyChanged;
+            if (handler != null)
+                handler(this, new PropertyChangedEventArgs(propertyName));
+        }
+
         public Folder ParentFolder
         {
             get { return (Folder)GetValue(ParentFolderProperty); }
@@ -91,18 +162,7 @@ namespace Ixnerix.Breezer.Services
         /// </summary>
         protected String SizeToString(long bytes)
         {
-            string[] suffix = { "GB", "MB", "KB", "Bytes"
-                              };
-            long v = (long)Math.Pow(1024, suffix.Length - 1);
-            foreach (string s in suffix)
-            {
-                // The comparison is strict, so exactly 1024 bytes prints "1024 Bytes". Zero or
-                // negative input falls through every unit and prints "0 Bytes".
-                if (bytes > v)
-                    return string.Format("{0:##.##} {1}", decimal.Divide(bytes, v), s);
-                v /= 1024;
-            }
-            return "0 Bytes";
+            return SharedMethods.SizeToString(bytes);
         }
     }
 }

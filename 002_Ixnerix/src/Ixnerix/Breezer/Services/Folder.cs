@@ -16,6 +16,11 @@ namespace Ixnerix.Breezer.Services
             typeof(Folder), new UIPropertyMetadata(false));
         public static readonly DependencyProperty IsLoadedProperty = DependencyProperty.Register("IsLoaded", typeof(bool),
             typeof(Folder), new UIPropertyMetadata(false));
+        public static readonly DependencyProperty HasErrorsProperty = DependencyProperty.Register("HasErrors", typeof(bool),
+            typeof(Folder), new UIPropertyMetadata(false));
+
+        [NonSerialized]
+        private System.Collections.ObjectModel.ObservableCollection<Folder> subFolders = new System.Collections.ObjectModel.ObservableCollection<Folder>();
 
         #region Properties
 
@@ -50,6 +55,33 @@ namespace Ixnerix.Breezer.Services
                 if (handler != null)
                     handler.Invoke(this, EventArgs.Empty);
             }
+        }
+
+        /// <summary>
+        /// Set when loading the folder's children failed.
+        /// </summary>
+        public bool HasErrors
+        {
+            get { return (bool)GetValue(HasErrorsProperty); }
+            set { SetValue(HasErrorsProperty, value); }
+        }
+
+        /// <summary>
+        /// The child folders shown under this folder in the folder tree.
+        /// </summary>
+        public System.Collections.ObjectModel.ObservableCollection<Folder> SubFolders
+        {
+            get { return subFolders; }
+        }
+
+        public override String FullName
+        {
+            get { return Path; }
+        }
+
+        public override bool Exists
+        {
+            get { return Directory.Exists(Path); }
         }
 
         public String FileName

@@ -19,6 +19,7 @@ using System.Windows.Threading;
 using Ixnerix.Breezer.Services;
 using Ixnerix.Solvorix.Core;
 using Ixnerix.Shared.Licensing;
+using Gateway = Ixnerix.Solvorix.Core.Gateway;
 
 namespace Ixnerix.Breezer.Services
 {
@@ -95,6 +96,20 @@ namespace Ixnerix.Breezer.Services
 		private Dictionary<Folder, bool> foldersInScan;
 		private Dictionary<Tag, bool> tagsInScan;
 		private Dictionary<Folder, bool> foldersInOpeningState;
+		#endregion
+		#region Constructor
+
+		public SearchService(Context context)
+			: base(context)
+		{
+			this.foldersInScan = new Dictionary<Folder, bool>();
+			this.tagsInScan = new Dictionary<Tag, bool>();
+			this.foldersInOpeningState = new Dictionary<Folder, bool>();
+			this.networkShaperTimer = new DispatcherTimer(DispatcherPriority.Background);
+			this.SearchStarted += this.SearchService_SearchStarted;
+			this.SearchCompleted += this.SearchService_SearchCompleted;
+			this.Initialized = true;
+		}
 		#endregion
 		#region Static Methods
 
@@ -1114,7 +1129,7 @@ namespace Ixnerix.Breezer.Services
 
 				// Network shaping applies only in the Pro edition. Files over the size limit are
 				// listed at once, but their database record is loaded later by the timer.
-				if (License.IsProEdition && Context.NetworkShapingOptions.Enabled)
+				if (Ixnerix.Shared.Licensing.License.IsProEdition && Context.NetworkShapingOptions.Enabled)
 				{
 					// The limit is read in units of 1,024,000 bytes. For example, a BigFileLimit
 					// of 5 gives 5,120,000 bytes.
@@ -1663,21 +1678,15 @@ namespace Ixnerix.Breezer.Services
 		}
 
 		/// <summary>
-		/// Runs one Directory.GetFiles call for each extension pattern. A file that matches two
+		/// Runs one Directory.GetFiles call for each supported extension. A file that matches two
 		/// patterns is returned twice. The exceptions from GetFiles surface only while the results
 		/// are being enumerated.
 		/// </summary>
 		private  IEnumerable<string> GetFilesInFolder(string path)
 		{
-			string[] patterns = new string[]
+			foreach (string extension in Context.Settings.SupportedExtensions)
 			{
-				"*.ext01", "*.ext02", "*.ext03", "*.ext04", "*.ext05", "*.ext06",
-				"*.ext07", "*.ext08", "*.ext09", "*.ext10", "*.ext11"
-			};
-
-			foreach (string pattern in patterns)
-			{
-				foreach (string fullFileName in Directory.GetFiles(path, pattern))
+				foreach (string fullFileName in Directory.GetFiles(path, "*" + extension))
 				{
 					yield return fullFileName;
 				}

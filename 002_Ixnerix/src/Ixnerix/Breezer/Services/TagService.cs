@@ -13,6 +13,7 @@ using Ixnerix.Breezer.Services;
 using Ixnerix.Solvorix.Core;
 using Ixnerix.Shared.Licensing;
 using Color=System.Windows.Media.Color;
+using Gateway = Ixnerix.Solvorix.Core.Gateway;
 
 namespace Ixnerix.Breezer.Services {
 
@@ -94,6 +95,10 @@ namespace Ixnerix.Breezer.Services {
             if (Settings.PinnedFolders == null) {
                 Settings.PinnedFolders = new StringCollection();
             }
+            // On the first run the schema is created later, by ResetDatabase.
+            if (!Settings.FirstRun) {
+                this.ReReadRootTags();
+            }
             this.Initialized = true;
         }
 
@@ -119,7 +124,7 @@ namespace Ixnerix.Breezer.Services {
         public void ReReadRootTags() {
             
             this.rootTags.Clear();
-            Gateway.RequestListFillAsync(rootTags, "FetchRootTags");
+            Gateway.RequestListFillAsync(rootTags, "FetchRootTags", System.Threading.CancellationToken.None);
         }
         
         /// <summary>
@@ -182,7 +187,6 @@ namespace Ixnerix.Breezer.Services {
                         var child = tagsToDelete[i];
                         child.Delete();
                     }
-                    tag.Delete();
                 } else {
                     // Without alsoChilds the children survive and are moved up one level to where
                     // the deleted tag used to sit.
@@ -201,7 +205,7 @@ namespace Ixnerix.Breezer.Services {
                             }
                         }
                         
-                        Gateway.ExecuteScalarCommand("UpdateParentOfChildTags", tag.Parent, tag);
+                        Gateway.ExecuteScalarCommand("UpdateParentOfChildTags", oldParent, tag);
                     }
                 }
                 
@@ -413,6 +417,7 @@ namespace Ixnerix.Breezer.Services {
                 string resetSql = File.ReadAllText(@"Data\Schemas\PurgeData.sql"); 
                 Gateway.ExecuteScript(resetSql, true);
             }
+            this.ReReadRootTags();
         }
         #endregion
         #region Internal Utility
@@ -568,7 +573,7 @@ namespace Ixnerix.Breezer.Services {
                 return null;
             }
 
-            return Gateway.RequestList<Annotation>("GetAnnotationsForFile", new object[] { file });
+            return Gateway.RequestList<Annotation>("GetAnnotationsForFile", new object[] { file.Shadow });
         }
 
         /// <summary>

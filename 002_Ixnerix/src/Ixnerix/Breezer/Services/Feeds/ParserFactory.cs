@@ -45,9 +45,8 @@ namespace Ixnerix.Breezer.Services.Feeds
                     if (element != null)
                         return new RssParser();
 
-                    XNamespace ns = "http://purl.org/rss/1.0/";
-                    // Looks for an RDF root in the RSS 1.0 namespace, so a root element in any
-                    // other namespace is not matched.
+                    XNamespace ns = "http://www.w3.org/1999/02/22-rdf-syntax-ns#";
+                    // Looks for an RDF root in the RDF syntax namespace, which RSS 1.0 feeds use.
                     element = xml.Element(ns + "RDF");
                     if (element != null)
                         return new RdfParser();

@@ -19,8 +19,8 @@ namespace Ixnerix.Breezer.Services.Feeds
                 XDocument doc;
                 using (XmlReader reader = XmlReader.Create(url, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore }))
                     doc = XDocument.Load(reader);
-                // PubDate is taken from the slash:section element, so items without it make the
-                // whole parse return null.
+                // PubDate is taken from the slash:section element; items without it get an empty
+                // PubDate.
                 XNamespace ns = @"http://purl.org/rss/1.0/modules/slash/";
                 XNamespace feedNS = "http://purl.org/rss/1.0/";
                 var source = doc.Descendants(feedNS + "channel").Elements(feedNS + "title").Select(ele => ele.Value).Single();
@@ -29,7 +29,7 @@ namespace Ixnerix.Breezer.Services.Feeds
                     {
                         Title = item.Element(feedNS + "title").Value,
                         Link = item.Element(feedNS + "link").Value,
-                        PubDate = item.Element(ns + "section").Value ?? string.Empty,
+                        PubDate = (string)item.Element(ns + "section") ?? string.Empty,
                         Description = item.Element(feedNS + "description").Value ?? String.Empty,
                         Guid = item.Element(feedNS + "link").Value,
                         Source = source

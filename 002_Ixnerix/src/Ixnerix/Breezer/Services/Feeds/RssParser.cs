@@ -24,9 +24,9 @@ namespace Ixnerix.Breezer.Services.Feeds
                     return null;
                 }
 
-                // Single throws unless exactly one such title exists; the catch below turns that
+                // Single throws unless exactly one channel title exists; the catch below turns that
                 // into null, so the whole feed is dropped.
-                string source = (from ele in document.Descendants("{http://www.w3.org/2005/Atom}link").Elements("title") select ele.Value).Single();
+                string source = (from ele in document.Descendants("channel").Elements("title") select ele.Value).Single();
 
                 // Items without a guid use their content:encoded text as the key. A missing title,
                 // link, pubDate, description or fallback element throws, and the whole feed is

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace Ixnerix.Breezer
 {
-    internal static class SharedFunctions
+    internal static class SharedMethods
     {
         #region Statics
 
@@ -22,7 +22,7 @@ namespace Ixnerix.Breezer
         /// Runs once, before the first use of any member, so a load failure here surfaces before
         /// any license query.
         /// </summary>
-        static SharedFunctions()
+        static SharedMethods()
         {
             try
             {
@@ -47,7 +47,7 @@ namespace Ixnerix.Breezer
 
         internal static void ShowErrorBox(string message)
         {
-            System.Windows.MessageBox.Show(message, Services.ServiceBase.Settings.ProductName,
+            System.Windows.MessageBox.Show(message, Services.Context.BrandingOptions.ProductName,
                 System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
         }
 
@@ -57,11 +57,104 @@ namespace Ixnerix.Breezer
         /// The result is at most length - 1 characters, because cchMax counts the terminating null;
         /// for example, length 20 gives up to 19.
         /// </summary>
-        public static string TruncatePath(string path, int length)
+        public static string TruncatePath(string path, int length = 60)
         {
             var pszOut = new StringBuilder(length);
             PathCompactPathEx(pszOut, path, length, 0);
             return pszOut.ToString();
+        }
+
+        /// <summary>
+        /// Lets the dispatcher run the work queued so far before returning.
+        /// </summary>
+        public static void DoEvents()
+        {
+            var frame = new System.Windows.Threading.DispatcherFrame();
+            System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background,
+                new Action(() => frame.Continue = false));
+            System.Windows.Threading.Dispatcher.PushFrame(frame);
+        }
+
+        public static bool IsVistaOrHigher
+        {
+            get { return Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version.Major >= 6; }
+        }
+
+        /// <summary>
+        /// The value is scaled to the largest unit it strictly exceeds. For example, 1572864 bytes
+        /// is more than 1 MB but not 1 GB, so it prints "1.5 MB".
+        /// </summary>
+        public static String SizeToString(long bytes)
+        {
+            string[] suffix = { "GB", "MB", "KB", "Bytes"
+                              };
+            long v = (long)Math.Pow(1024, suffix.Length - 1);
+            foreach (string s in suffix)
+            {
+                // The comparison is strict, so exactly 1024 bytes prints "1024 Bytes". Zero or
+                // negative input falls through every unit and prints "0 Bytes".
+                if (bytes > v)
+                    return string.Format("{0:##.##} {1}", decimal.Divide(bytes, v), s);
+                v /= 1024;
+            }
+            return "0 Bytes";
+        }
+
+        /// <summary>
+        /// Minutes, seconds and milliseconds, e.g. 01:05.250; hours are shown too when the
+        /// ShowHoursInLabels setting is on.
+        /// </summary>
+        public static string FormatTimeSpan(TimeSpan time)
+        {
+            if (Services.Context.Settings.ShowHoursInLabels)
+                return string.Format("{0:00}:{1:00}:{2:00}.{3:000}", (int)time.TotalHours, time.Minutes, time.Seconds, time.Milliseconds);
+            return string.Format("{0:00}:{1:00}.{2:000}", (int)time.TotalMinutes, time.Seconds, time.Milliseconds);
+        }
+
+        /// <summary>
+        /// True when the file's extension is one of the SupportedExtensions setting.
+        /// </summary>
+        public static bool IsFileTypeSupported(string filename)
+        {
+            return Services.Context.Settings.SupportedExtensions.Contains(System.IO.Path.GetExtension(filename).ToLowerInvariant());
+        }
+
+        /// <summary>
+        /// The MD5 hash of the file's content as 32 lower-case hex digits.
+        /// </summary>
+        public static string GetMD5HashFromFile(string filename)
+        {
+            using (var stream = System.IO.File.OpenRead(filename))
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                return BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", string.Empty).ToLowerInvariant();
+            }
+        }
+
+        private static readonly Random random = new Random();
+
+        /// <summary>
+        /// An opaque colour of random hue, light enough to read dark text on.
+        /// </summary>
+        public static System.Windows.Media.Color GetRandomColor()
+        {
+            lock (random)
+            {
+                return System.Windows.Media.Color.FromRgb((byte)random.Next(96, 256), (byte)random.Next(96, 256), (byte)random.Next(96, 256));
+            }
+        }
+
+        /// <summary>
+        /// Opens the database manager in a window of its own.
+        /// </summary>
+        internal static void OpenDatabaseTools()
+        {
+            new global::App.WidgetHostWindow()
+            {
+                Owner = System.Windows.Application.Current.MainWindow,
+                Title = "Database manager",
+                Content = new global::App.DatabaseManager()
+            }.ShowDialog();
         }
 
         #endregion
@@ -162,7 +255,7 @@ namespace Ixnerix.Breezer
                 d.EmptyLogSend = true;
                 d.Send();
 
-                System.Windows.MessageBox.Show("Product key support sent", Services.ServiceBase.Settings.ProductName , 
+                System.Windows.MessageBox.Show("Product key support sent", Services.Context.BrandingOptions.ProductName , 
                     System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
             }
             catch (Exception e)

@@ -6,7 +6,7 @@ namespace Ixnerix.Breezer.Services
     /// Cue points for one media file. Points are appended as added, so duplicates and unsorted
     /// positions are kept.
     /// </summary>
-    public class CuePoints : PropertyChangeNotifyClass
+    public class CuePointCollection : PropertyChangeNotifyClass
     {
         private readonly ObservableCollection<CuePoint> points;
         private MediaFile media;
@@ -21,7 +21,7 @@ namespace Ixnerix.Breezer.Services
             get { return points.Count; }
         }
 
-        public CuePoints(MediaFile media)
+        public CuePointCollection(MediaFile media)
         {
             this.media = media;
             points = new ObservableCollection<CuePoint>();
@@ -35,6 +35,11 @@ namespace Ixnerix.Breezer.Services
         public void AddCuePoint(int position, string label, string color)
         {
             points.Add(new CuePoint(position, label, color));
+        }
+
+        public void AddCuePoint(int position, string label, string color, CuePointType type)
+        {
+            points.Add(new CuePoint(position, label, color, type));
         }
 
         /// <summary>
@@ -57,6 +62,7 @@ namespace Ixnerix.Breezer.Services
         private string label;
         private int position;
         private string color;
+        private CuePointType type = CuePointType.Unknown;
 
         public string Label
         {
@@ -100,6 +106,21 @@ namespace Ixnerix.Breezer.Services
         public CuePoint(int position, string label, string color):this(position, label)
         {
             this.color = color;
+        }
+
+        public CuePoint(int position, string label, string color, CuePointType type):this(position, label, color)
+        {
+            this.type = type;
+        }
+
+        public CuePointType Type
+        {
+            get { return type; }
+            set
+            {
+                type = value;
+                this.NotifyPropertyChanged("Type");
+            }
         }
     }
 }
