@@ -76,11 +76,14 @@ namespace App
                 Rectangle rectangle = (Rectangle)e.OriginalSource;
                 // Needs a selected entry; with nothing selected SelectedEntry returns null.
                 SelectedEntry().Color = ((SolidColorBrush)rectangle.Fill).Color;
+                RefreshView();
             }
         }
         private void OnRandomColorClick(object d, RoutedEventArgs e)
         {
             SelectedEntry().Color = ServiceLocator.GetTagService().GetRandomColor();
+            // DatabaseEntry raises no change events, so the list is refreshed to show the colour.
+            RefreshView();
         }
         /// <summary>
         /// The link opens the folder holding the file, not the file, via the path's directory name.
@@ -95,7 +98,7 @@ namespace App
             }
             try
             {
-                string text = System.IO.Path.GetDirectoryName(PathLink.NavigateUri.AbsolutePath);
+                string text = System.IO.Path.GetDirectoryName(PathLink.NavigateUri.LocalPath);
                 Process.Start(text);
             }
             catch (Exception ex)

@@ -257,7 +257,7 @@ namespace App
             // This instance releases the mutex before the new process starts, so the new one
             // counts as the first instance.
             ShutdownServices();
-            Process.Start("Forum", "-logintoken:disabled");
+            Process.Start(System.Reflection.Assembly.GetEntryAssembly().Location, "-logintoken:disabled");
         }
 
         /// <summary>

@@ -256,6 +256,11 @@ namespace Ixnerix.Breezer
             ServiceLocator.GetUIService().ToggleWidgetVisibility<TapPadWindow>();
         }
 
+        private void OnToggleLayeredPlayerWindowVisibility(object sender, ExecutedRoutedEventArgs e)
+        {
+            (Widgets.LayeredPlayerWindow.Instance ?? new Widgets.LayeredPlayerWindow()).ToggleVisibility();
+        }
+
         private void OnOpenDatabaseManagementTools(object sender, ExecutedRoutedEventArgs e)
         {
             SharedMethods.OpenDatabaseTools();

@@ -885,7 +885,7 @@ namespace Ixnerix.Breezer.Services {
                 // The tag gets a generated name and colour and is not saved here; the user renames
                 // or edits it in the editor window that follows.
                 var tag = this.CreateTag(this.GetRandomName(), this.GetRandomColor(), false, parent);
-                var widget = new TagEditorWindow(null);
+                var widget = new TagEditorWindow(Context.Player);
                 widget.SelectedTag = tag;
                 widget.ShowDialog();
             } catch (Exception ex) {

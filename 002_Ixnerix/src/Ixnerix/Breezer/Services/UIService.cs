@@ -205,10 +205,8 @@ namespace Ixnerix.Breezer.Services
             {
                 T widget = GetWidgetInstance<T>();
 
-                if (widget.Visibility == Visibility.Visible)
-                    widget.Hide();
-                else
-                    widget.Show();
+                // Showing also brings the widget up to the media that changed while it was hidden.
+                widget.ToggleVisibility();
             }
             catch
             {
