@@ -51,11 +51,12 @@ namespace Ixnerix.Breezer
 		public const string ApplicationTempDatabase = "HashBackup.sqlite";
 
 		/// <summary>
-		/// The view modes of the file list (Settings.ViewMode).
+		/// The view modes of the browser (Settings.ViewMode), by the names BrowserLayout lays its
+		/// panes out by: folder tree, tag list, both, or neither.
 		/// </summary>
-		public const string Icons = "Icons";
-		public const string List = "List";
-		public const string Column = "Column";
-		public const string Tile = "Tile";
+		public const string Icons = "TreePreview";
+		public const string List = "ListPreview";
+		public const string Column = "TreeNListPreview";
+		public const string Tile = "DefaultView";
 	}
 }

@@ -241,7 +241,7 @@ namespace Breezer.Tests
             Gateway.ExecuteScalarCommand("INSERT INTO TagsForFile (File, Tag) VALUES (@0, @1)", file, synth);
             Gateway.ExecuteScalarCommand("INSERT INTO Annotations (File, Position, Text) VALUES (@0, 4410, 'drop')", file);
             Assert.Equal(1, Gateway.ExecuteScalarCommand("SELECT COUNT (*) FROM TagsForFile WHERE Tag=@0", synth));
-            Assert.Equal("kick.wav", Gateway.ExecuteScalarCommand("SELECT Filename FROM TAGFILE WHERE TAG_ID = " + synth));
+            Assert.Equal("kick.wav", Gateway.ExecuteScalarCommand("SELECT Filename FROM TAGFILE WHERE TAG_ID = @0", synth));
             Assert.Equal("drop", Gateway.RequestDataTable("GetAnnotationsForFile", file).Rows[0]["Text"]);
             Assert.Contains("FileSystemItems", Gateway.RequestDataTable("USP_LISTCOMPONENTS").Rows.Cast<System.Data.DataRow>().Select(r => (string)r["Name"]));
         }

@@ -72,19 +72,19 @@ namespace App
          // A view mode that matches none of these constants leaves every toggle unchecked.
          switch (mode)
          {
-            case "TreePreview":
+            case Constants.Icons:
                thirdModeToggle.IsChecked = true;
                break;
 
-            case "ListPreview":
+            case Constants.List:
                secondModeToggle.IsChecked = true;
                break;
 
-            case "TreeNListPreview":
+            case Constants.Column:
                fourthModeToggle.IsChecked = true;
                break;
 
-            case "DefaultView":
+            case Constants.Tile:
                firstModeToggle.IsChecked = true;
                break;
          }

@@ -987,13 +987,11 @@ namespace Ixnerix.Breezer.AudioKernel
         float[] fullLevelData;
 
         /// <summary>
-        /// The FFT size the spectrum display asks for.
+        /// dataSize is the FFT size a spectrum display asks for; this player hands out no FFT
+        /// data, so it is not kept.
         /// </summary>
-        int fftDataSize = (int)FFTDataSize.FFT1024;
-
         public void InitializeVisualizationEngine(int? dataSize = null)
         {
-            if (dataSize.HasValue) fftDataSize = dataSize.Value;
             // The compressed array holds left/right pairs, so the point count is rounded up to
             // even, for example 1001 to 1002. This method attaches the worker handlers, so call it
             // once before loading files. Without it the worker has no work to do, and a second

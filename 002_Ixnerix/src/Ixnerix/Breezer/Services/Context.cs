@@ -18,7 +18,6 @@ namespace Ixnerix.Breezer.Services
 
         public static readonly DependencyProperty CurrentFileProperty = DependencyProperty.Register("CurrentFile", typeof(MediaFile), typeof(Context), new UIPropertyMetadata(null, OnCurrentFileChanged));
         public static readonly DependencyProperty CurrentFolderProperty = DependencyProperty.Register("CurrentFolder", typeof(Folder), typeof(Context), new UIPropertyMetadata(null, OnCurrentFolderChanged));
-        public static readonly DependencyProperty CurrentSelectedFileNameProperty = DependencyProperty.Register("CurrentSelectedFileName", typeof(string), typeof(Context), new UIPropertyMetadata(string.Empty));
         public static readonly DependencyProperty CurrentFolderPathProperty = DependencyProperty.Register("CurrentFolderPath", typeof(string), typeof(Context), new UIPropertyMetadata(string.Empty, OnCurrentFolderPathChanged));
 
         private static AudioPlayer player;
@@ -172,15 +171,6 @@ namespace Ixnerix.Breezer.Services
         {
             get { return (Folder)GetValue(CurrentFolderProperty); }
             set { SetValue(CurrentFolderProperty, value); }
-        }
-
-        /// <summary>
-        /// The name of the file selected in the file list.
-        /// </summary>
-        public string CurrentSelectedFileName
-        {
-            get { return (string)GetValue(CurrentSelectedFileNameProperty); }
-            set { SetValue(CurrentSelectedFileNameProperty, value); }
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ using Ixnerix.Solvorix.Core;
 namespace Ixnerix.Breezer.Services
 {
     /// <summary>
-    /// A file's content hash kept in the hash backup table (table FileHashes), so a moved or
+    /// A file's content hash kept in the hash backup table (table tblHashCacheEntry), so a moved or
     /// renamed file can be found again.
     /// </summary>
     public class FileHash : Entity

@@ -19,18 +19,6 @@ namespace Ixnerix.Breezer.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("False")]
-        public bool AlwaysUseRawSearch {
-            get {
-                return ((bool)(this["AlwaysUseRawSearch"]));
-            }
-            set {
-                this["AlwaysUseRawSearch"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("True")]
         public bool AskForTagOperationConfirmation {
             get {
@@ -165,36 +153,12 @@ namespace Ixnerix.Breezer.Properties {
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("True")]
-        public bool EnableGlassWindow {
-            get {
-                return ((bool)(this["EnableGlassWindow"]));
-            }
-            set {
-                this["EnableGlassWindow"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("True")]
         public bool EnableSingleClickReplay {
             get {
                 return ((bool)(this["EnableSingleClickReplay"]));
             }
             set {
                 this["EnableSingleClickReplay"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("True")]
-        public bool EnableSingleClickReplayInWaveScrubber {
-            get {
-                return ((bool)(this["EnableSingleClickReplayInWaveScrubber"]));
-            }
-            set {
-                this["EnableSingleClickReplayInWaveScrubber"] = value;
             }
         }
         
@@ -219,18 +183,6 @@ namespace Ixnerix.Breezer.Properties {
             }
             set {
                 this["EnableWaspiExclusiveMode"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1/news.rss")]
-        public string FeedUri {
-            get {
-                return ((string)(this["FeedUri"]));
-            }
-            set {
-                this["FeedUri"] = value;
             }
         }
         
@@ -333,18 +285,6 @@ namespace Ixnerix.Breezer.Properties {
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("False")]
-        public bool IsWaveScrubberSpectrumAnalyzerLinear {
-            get {
-                return ((bool)(this["IsWaveScrubberSpectrumAnalyzerLinear"]));
-            }
-            set {
-                this["IsWaveScrubberSpectrumAnalyzerLinear"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("False")]
         public bool IsWidgetMenuOpen {
             get {
                 return ((bool)(this["IsWidgetMenuOpen"]));
@@ -392,54 +332,6 @@ namespace Ixnerix.Breezer.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("2000-01-01")]
-        public global::System.DateTime LastNewsCheck {
-            get {
-                return ((global::System.DateTime)(this["LastNewsCheck"]));
-            }
-            set {
-                this["LastNewsCheck"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("2000-01-01")]
-        public global::System.DateTime LastUpdateCheck {
-            get {
-                return ((global::System.DateTime)(this["LastUpdateCheck"]));
-            }
-            set {
-                this["LastUpdateCheck"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("100,100,800,400")]
-        public global::System.Windows.Rect LayeredPlayerBounds {
-            get {
-                return ((global::System.Windows.Rect)(this["LayeredPlayerBounds"]));
-            }
-            set {
-                this["LayeredPlayerBounds"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("2")]
-        public int LayeredPlayerTracks {
-            get {
-                return ((int)(this["LayeredPlayerTracks"]));
-            }
-            set {
-                this["LayeredPlayerTracks"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("250")]
         public double LeftPanelWidth {
             get {
@@ -476,18 +368,6 @@ namespace Ixnerix.Breezer.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("2")]
-        public int MachinePerformanceLevel {
-            get {
-                return ((int)(this["MachinePerformanceLevel"]));
-            }
-            set {
-                this["MachinePerformanceLevel"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("1")]
         public float MasterVolume {
             get {
@@ -512,18 +392,6 @@ namespace Ixnerix.Breezer.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("1")]
-        public int MinCuePointsNumber {
-            get {
-                return ((int)(this["MinCuePointsNumber"]));
-            }
-            set {
-                this["MinCuePointsNumber"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("False")]
         public bool MuteOnMinimize {
             get {
@@ -531,18 +399,6 @@ namespace Ixnerix.Breezer.Properties {
             }
             set {
                 this["MuteOnMinimize"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("False")]
-        public bool MuteTheWorkspace {
-            get {
-                return ((bool)(this["MuteTheWorkspace"]));
-            }
-            set {
-                this["MuteTheWorkspace"] = value;
             }
         }
         
@@ -579,18 +435,6 @@ namespace Ixnerix.Breezer.Properties {
             }
             set {
                 this["ParentFolderLabelText"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("")]
-        public string PayPalButtonId {
-            get {
-                return ((string)(this["PayPalButtonId"]));
-            }
-            set {
-                this["PayPalButtonId"] = value;
             }
         }
         
@@ -728,30 +572,6 @@ namespace Ixnerix.Breezer.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("")]
-        public string Selene {
-            get {
-                return ((string)(this["Selene"]));
-            }
-            set {
-                this["Selene"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("False")]
-        public bool ShowAdvancedFilePropertiesPanel {
-            get {
-                return ((bool)(this["ShowAdvancedFilePropertiesPanel"]));
-            }
-            set {
-                this["ShowAdvancedFilePropertiesPanel"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("True")]
         public bool ShowAlsoTaggedChilds {
             get {
@@ -788,18 +608,6 @@ namespace Ixnerix.Breezer.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("False")]
-        public bool ShowLayeredPlayerOnStartup {
-            get {
-                return ((bool)(this["ShowLayeredPlayerOnStartup"]));
-            }
-            set {
-                this["ShowLayeredPlayerOnStartup"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("True")]
         public bool ShowScrubberCueTicks {
             get {
@@ -807,18 +615,6 @@ namespace Ixnerix.Breezer.Properties {
             }
             set {
                 this["ShowScrubberCueTicks"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("True")]
-        public bool ShowSpectrumAnalyzerInLayeredPlayer {
-            get {
-                return ((bool)(this["ShowSpectrumAnalyzerInLayeredPlayer"]));
-            }
-            set {
-                this["ShowSpectrumAnalyzerInLayeredPlayer"] = value;
             }
         }
         
@@ -879,18 +675,6 @@ namespace Ixnerix.Breezer.Properties {
             }
             set {
                 this["SnapScrubberToCuePoints"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("32")]
-        public int SpectrumAnalyzerBands {
-            get {
-                return ((int)(this["SpectrumAnalyzerBands"]));
-            }
-            set {
-                this["SpectrumAnalyzerBands"] = value;
             }
         }
         
@@ -1035,18 +819,6 @@ namespace Ixnerix.Breezer.Properties {
             }
             set {
                 this["WaveScrubberSpecrumAnalyzerScaling"] = value;
-            }
-        }
-        
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("1")]
-        public float WaveformVerticalExageration {
-            get {
-                return ((float)(this["WaveformVerticalExageration"]));
-            }
-            set {
-                this["WaveformVerticalExageration"] = value;
             }
         }
         
