@@ -8,13 +8,10 @@ namespace Ixnerix.Shared
     /// </summary>
     public class BackgroundExceptionDetectedEventArgs : EventArgs
     {
-        public BackgroundExceptionDetectedEventArgs(Exception exception, string exceptionReportPath)
+        public BackgroundExceptionDetectedEventArgs(string exceptionReportPath)
         {
-            this.Exception = exception;
             this.ExceptionReportPath = exceptionReportPath;
         }
-
-        public Exception Exception { get; private set; }
 
         /// <summary>
         /// The file the report was written to.

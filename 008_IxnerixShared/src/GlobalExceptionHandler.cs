@@ -92,7 +92,7 @@ namespace Ixnerix.Shared
             EventHandler<BackgroundExceptionDetectedEventArgs> handler = this.BackgroundExceptionDetected;
             if (handler != null)
             {
-                handler(this, new BackgroundExceptionDetectedEventArgs(exception, path));
+                handler(this, new BackgroundExceptionDetectedEventArgs(path));
             }
 
             if (this.showBackgroundReport && Application.Current != null)

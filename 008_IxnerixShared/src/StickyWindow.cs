@@ -14,6 +14,8 @@ namespace Ixnerix.Shared
     /// </summary>
     public class StickyWindow
     {
+        /// <summary>Distance in pixels within which an edge snaps.</summary>
+        private const int StickGap = 20;
         private const int WM_SIZING = 0x0214;
         private const int WM_MOVING = 0x0216;
         private const int WMSZ_LEFT = 1, WMSZ_RIGHT = 2, WMSZ_TOP = 3, WMSZ_TOPLEFT = 4, WMSZ_TOPRIGHT = 5, WMSZ_BOTTOM = 6, WMSZ_BOTTOMLEFT = 7, WMSZ_BOTTOMRIGHT = 8;
@@ -40,15 +42,11 @@ namespace Ixnerix.Shared
         {
             this.window = window;
             this.handle = new WindowInteropHelper(window).Handle;
-            this.StickGap = 20;
 
             HwndSource.FromHwnd(this.handle).AddHook(this.WndProc);
             stickyWindows.Add(this);
             window.Closed += (sender, e) => stickyWindows.Remove(this);
         }
-
-        /// <summary>Distance in pixels within which an edge snaps.</summary>
-        public int StickGap { get; set; }
 
         public bool StickOnMove { get; set; }
 
@@ -74,8 +72,8 @@ namespace Ixnerix.Shared
                 int dx = int.MaxValue, dy = int.MaxValue;
                 foreach (RECT target in this.Targets())
                 {
-                    bool overlapsY = rect.Top <= target.Bottom + this.StickGap && rect.Bottom >= target.Top - this.StickGap;
-                    bool overlapsX = rect.Left <= target.Right + this.StickGap && rect.Right >= target.Left - this.StickGap;
+                    bool overlapsY = rect.Top <= target.Bottom + StickGap && rect.Bottom >= target.Top - StickGap;
+                    bool overlapsX = rect.Left <= target.Right + StickGap && rect.Right >= target.Left - StickGap;
                     if (overlapsY)
                     {
                         if (left) { dx = Closer(dx, target.Left - rect.Left); dx = Closer(dx, target.Right - rect.Left); }
@@ -89,14 +87,14 @@ namespace Ixnerix.Shared
                     }
                 }
 
-                if (Math.Abs(dx) <= this.StickGap)
+                if (Math.Abs(dx) <= StickGap)
                 {
                     // A move shifts both sides; a resize only the one being dragged.
                     if (left) rect.Left += dx;
                     if (right) rect.Right += dx;
                 }
 
-                if (Math.Abs(dy) <= this.StickGap)
+                if (Math.Abs(dy) <= StickGap)
                 {
                     if (top) rect.Top += dy;
                     if (bottom) rect.Bottom += dy;

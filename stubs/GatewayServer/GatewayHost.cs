@@ -1,7 +1,7 @@
 // Stand-in for the vendor's SOAP web gateway (gateway.asmx), which can't be had: it answers the
-// gateway client of Ixnerix.Licensing (IxnerixWebGateway) over HTTP on 127.0.0.1. Update
-// operations answer from <data>/releases.xml and <data>/files, error reports and feedback are
-// written to <data>/reports, and every licence check is refused.
+// gateway client of Ixnerix.Licensing (IxnerixWebGateway) over HTTP on 127.0.0.1, with the
+// operations the program calls. Update operations answer from <data>/releases.xml and
+// <data>/files, error reports are written to <data>/reports, and every licence check is refused.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -124,34 +124,18 @@ namespace GatewayServer
             object result;
             switch (name)
             {
-                case "Ping": result = "OK"; break;
-                case "Fault": throw new GatewayFault("Fault requested.");
-                case "GetServerUtcTimestamp": result = DateTime.UtcNow; break;
-                case "GetGatewayVersion": result = "GatewayServer stand-in"; break;
                 case "GetAuth":
                     string ticket = Guid.NewGuid().ToString("N");
                     lock (_tickets) _tickets.Add(ticket);
                     result = ticket;
                     break;
-                case "TrackUninstall":
-                case "TrackUpdate":
-                    Directory.CreateDirectory(ReportsFolder);
-                    File.AppendAllText(Path.Combine(ReportsFolder, "tracking.log"), name + " " + string.Join(" ", operation.Elements().Select(e => (string)e)) + Environment.NewLine);
-                    result = null;
-                    break;
                 case "ReportError":
-                case "SaveFeedback":
                     CheckTicket(arg("ticket"));
-                    result = Store(name, operation);
+                    result = Store(operation);
                     break;
-                case "GetLicenseInformation":
                 case "DoCheck":
                     CheckTicket(arg("ticket"));
                     result = "REFUSED: this gateway grants no licence.";
-                    break;
-                case "IsLicenseBlackListed":
-                    CheckTicket(arg("ticket"));
-                    result = true;
                     break;
                 case "GetUpdateReadme":
                     result = (string)Release(arg("product")).Element("readme");
@@ -173,11 +157,6 @@ namespace GatewayServer
                     CheckTicket(arg("ticket"));
                     result = "http://127.0.0.1:" + Port + "/files/" + Uri.EscapeDataString(Path.GetFileName(UpdateFile(Release(arg("product")))));
                     break;
-                case "IsKilledRelease":
-                    XElement killed = FindRelease(arg("product"));
-                    result = killed != null && killed.Attribute("killedBefore") != null &&
-                        XmlConvert.ToDateTime(arg("compilationTimeStamp"), XmlDateTimeSerializationMode.Utc) < Date(killed, "killedBefore");
-                    break;
                 default:
                     throw new GatewayFault("Unknown operation " + name + ".");
             }
@@ -196,11 +175,11 @@ namespace GatewayServer
                     throw new GatewayFault("Not authenticated: call GetAuth first.");
         }
 
-        /// <summary>Writes a report or feedback, with its screenshot, to the reports folder.</summary>
-        private string Store(string name, XElement operation)
+        /// <summary>Writes an error report, with its screenshot, to the reports folder.</summary>
+        private string Store(XElement operation)
         {
             Directory.CreateDirectory(ReportsFolder);
-            string id = name + "-" + DateTime.UtcNow.ToString("yyyyMMddHHmmssfff", CultureInfo.InvariantCulture) + "-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string id = "ReportError-" + DateTime.UtcNow.ToString("yyyyMMddHHmmssfff", CultureInfo.InvariantCulture) + "-" + Guid.NewGuid().ToString("N").Substring(0, 8);
             var text = new StringBuilder();
             foreach (XElement field in operation.Elements())
             {
@@ -213,7 +192,7 @@ namespace GatewayServer
                 text.AppendLine(field.Name.LocalName + ": " + field.Value);
             }
             File.WriteAllText(Path.Combine(ReportsFolder, id + ".txt"), text.ToString());
-            return "Thank you, your " + (name == "ReportError" ? "error report" : "feedback") + " was received (" + id + ").";
+            return "Thank you, your error report was received (" + id + ").";
         }
 
         private XElement FindRelease(string product)

@@ -42,18 +42,3 @@ namespace Microsoft.WindowsAPICodePack.Taskbar
         }
     }
 }
-
-// ItemListView names these namespaces in using directives but calls none of their types.
-namespace Microsoft.WindowsAPICodePack.Dialogs
-{
-    internal static class NamespaceAnchor
-    {
-    }
-}
-
-namespace Microsoft.WindowsAPICodePack.Controls.WindowsPresentationFoundation
-{
-    internal static class NamespaceAnchor
-    {
-    }
-}

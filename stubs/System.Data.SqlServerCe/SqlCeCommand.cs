@@ -1,6 +1,6 @@
 // Stand-in for SQL Server Compact's SqlCeCommand, SqlCeParameter(Collection) and SqlCeDataAdapter.
 // Commands run on SQLite through Mono.Data.Sqlite. The SQL Compact dialect the ORM writes is turned
-// into SQLite's (table hints, TOP n, @@IDENTITY, N'..', + joining strings, INFORMATION_SCHEMA key views),
+// into SQLite's (table hints, TOP n, @@IDENTITY, + joining strings, INFORMATION_SCHEMA key views),
 // results are read at once and handed back with SQL Compact's value types (declared INT is Int32, COUNT
 // is Int32), and SQL Compact's lack of stored procedures is made up for: "CREATE PROCEDURE name AS
 // statement" stores the statement in the table __procedures, and a command whose whole text is that
@@ -20,7 +20,7 @@ namespace System.Data.SqlServerCe
         private const string proceduresTable = "__procedures";
         private static readonly Regex procedureCall = new Regex(@"^\s*\[?([A-Za-z_][\w.]*)\]?\s*;?\s*$");
         private static readonly Regex procedureCreation = new Regex(@"^\s*CREATE\s+PROC(EDURE)?\s+\[?([A-Za-z_][\w.]*)\]?\s+AS\s+(.+)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-        private static readonly Regex tableHints = new Regex(@"\bWITH\s*\(\s*(NOLOCK|ROWLOCK|NOWAIT|UPDLOCK|HOLDLOCK|XLOCK|PAGLOCK|TABLOCKX?|READPAST|READUNCOMMITTED|READCOMMITTED|REPEATABLEREAD|SERIALIZABLE)(\s*,\s*(NOLOCK|ROWLOCK|NOWAIT|UPDLOCK|HOLDLOCK|XLOCK|PAGLOCK|TABLOCKX?|READPAST|READUNCOMMITTED|READCOMMITTED|REPEATABLEREAD|SERIALIZABLE))*\s*\)", RegexOptions.IgnoreCase);
+        private static readonly Regex tableHints = new Regex(@"\bWITH\s*\(\s*(NOLOCK|ROWLOCK|NOWAIT)(\s*,\s*(NOLOCK|ROWLOCK|NOWAIT))*\s*\)", RegexOptions.IgnoreCase);
         private static readonly Regex top = new Regex(@"^(\s*SELECT\s+(DISTINCT\s+)?)TOP\s*\(?\s*(\d+)\s*\)?(\s+WITH\s+TIES)?", RegexOptions.IgnoreCase);
         private static readonly Regex identity = new Regex(@"@@IDENTITY\b", RegexOptions.IgnoreCase);
         private static readonly Regex concatenation = new Regex(@"(?<=')\s*\+\s*(?=@\w|')|(?<=@\w+)\s*\+\s*(?=')");
@@ -238,8 +238,7 @@ namespace System.Data.SqlServerCe
         }
 
         /// <summary>
-        /// Splits the text on the semicolons that stand outside literals, quoted names and comments,
-        /// and drops the N of N'..' literals.
+        /// Splits the text on the semicolons that stand outside literals, quoted names and comments.
         /// </summary>
         private static List<string> Split(string text)
         {
@@ -261,8 +260,6 @@ namespace System.Data.SqlServerCe
                     Add(statements, current);
                     continue;
                 }
-                if ((c == 'N' || c == 'n') && i + 1 < text.Length && text[i + 1] == '\'' && (i == 0 || !(char.IsLetterOrDigit(text[i - 1]) || text[i - 1] == '_')))
-                    continue;
                 current.Append(c);
                 if (c == '\'' || c == '"')
                     closing = c;

@@ -1,7 +1,6 @@
 // Stand-in for the WPFSoundVisualizationLib renderer, which is not served (PLAN.md "Outside code").
-// It holds only the members Breezer calls; the two controls keep the player they are given and
-// draw plainly: the spectrum analyzer draws nothing, the waveform timeline draws the player's
-// waveform points as a line.
+// It holds only the members Breezer calls, and draws plainly: the spectrum analyzer draws nothing,
+// the waveform timeline draws the player's waveform points as a line.
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -41,17 +40,15 @@ namespace WPFSoundVisualizationLib
         Linear
     }
 
-    /// <summary>Plain spectrum analyzer: keeps its settings and player, draws no bars.</summary>
+    /// <summary>Plain spectrum analyzer: keeps its settings, draws no bars.</summary>
     public class SpectrumAnalyzer : Control
     {
-        public ISoundPlayer SoundPlayer { get; private set; }
         public FFTDataSize FFTComplexity { get; set; } = FFTDataSize.FFT2048;
         public bool IsFrequencyScaleLinear { get; set; }
         public BarHeightScalingStyles BarHeightScaling { get; set; } = BarHeightScalingStyles.Decibel;
 
         public void RegisterSoundPlayer(ISoundPlayer soundPlayer)
         {
-            SoundPlayer = soundPlayer;
         }
     }
 

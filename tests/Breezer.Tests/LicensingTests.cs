@@ -11,20 +11,31 @@ namespace Breezer.Tests
 {
     /// <summary>
     /// Licence engine and gateway client. The engine keeps its state on the machine, so each test
-    /// clears the installation date and the stored licence before and after it. Tests that set
-    /// the gateway address share the "Gateway" collection, so they don't run at once.
+    /// starts with the installation date and the stored licence cleared, and puts the machine's
+    /// own back after it: the tests restart no trial. Tests that set the gateway address share
+    /// the "Gateway" collection, so they don't run at once.
     /// </summary>
     [Collection("Gateway")]
     public class LicensingTests : IDisposable
     {
+        private readonly string installedBefore;
+        private readonly byte[] licenceBefore;
+
         public LicensingTests()
         {
+            installedBefore = FileManager.ReadLicenseFile(LicenseManager.GetInstallationDateKey());
+            licenceBefore = FileManager.TimerFileExists() ? File.ReadAllBytes(LicenseManager.GetLicenseFilePath()) : null;
             Clear();
         }
 
         public void Dispose()
         {
             Clear();
+            if (!string.IsNullOrEmpty(installedBefore))
+                FileManager.WriteLicenseFile(LicenseManager.GetInstallationDateKey(), installedBefore);
+            if (licenceBefore != null)
+                File.WriteAllBytes(LicenseManager.GetLicenseFilePath(), licenceBefore);
+            LicenseManager.ResetStatus();
         }
 
         private static void Clear()
@@ -123,12 +134,19 @@ namespace Breezer.Tests
             using (var host = new GatewayHost(data))
             {
                 host.Start();
-                var gateway = new GatewaySoapClient(new BasicHttpBinding(), new EndpointAddress(host.Address));
-                string ticket = gateway.GetAuth("key", License.Owner, Environment.MachineName, DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture));
-                Assert.True(gateway.IsLicenseBlackListed(ticket, Guid.NewGuid()));
-                Assert.StartsWith("REFUSED", gateway.DoCheck(ticket, "EVALUATE " + LicenseManager.GetMachineId()));
-                Assert.Throws<FaultException>(() => gateway.DoCheck("not a ticket", "EVALUATE"));
-                Directory.Delete(data, true);
+                Settings.GatewayAddress = host.Address;
+                try
+                {
+                    // As PurchaseEvaluationOnline asks for an evaluation licence.
+                    var gateway = new GatewaySoapClient(new BasicHttpBinding { Security = { Mode = Settings.GatewaySecurityMode } }, new EndpointAddress(Settings.GatewayAddress));
+                    string ticket = gateway.GetAuth(License.Serial, License.Owner, Environment.MachineName, DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture));
+                    Assert.StartsWith("REFUSED", gateway.DoCheck(ticket, "EVALUATE " + License.ProductName + ";" + LicenseManager.GetMachineId() + ";user@example.org"));
+                }
+                finally
+                {
+                    Settings.GatewayAddress = null;
+                    Directory.Delete(data, true);
+                }
             }
         }
     }

@@ -8,13 +8,11 @@ using Ixnerix.Breezer.AudioKernel;
 using Ixnerix.Breezer.Services;
 using Ixnerix.Breezer.Widgets;
 using Ixnerix.Solvorix.Core;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using Ixnerix.Shared.Properties;
 using Ixnerix.Shared;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Microsoft.Win32;
-using Microsoft.WindowsAPICodePack.Controls.WindowsPresentationFoundation;
 using Microsoft.WindowsAPICodePack.Taskbar;
 using System.Windows.Media.Animation;
 

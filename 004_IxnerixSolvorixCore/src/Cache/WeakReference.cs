@@ -15,7 +15,6 @@ namespace Ixnerix.Solvorix.Core.Cache
         public new T Target
         {
             get { return base.Target as T; }
-            set { base.Target = value; }
         }
     }
 }
