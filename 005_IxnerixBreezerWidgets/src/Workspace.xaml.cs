@@ -100,6 +100,14 @@ namespace Ixnerix.Breezer.Widgets
 		private static void MuteStandardPlayerPropertyChanged(DependencyObject sender,
 																DependencyPropertyChangedEventArgs e)
 		{
+			if ((bool)e.NewValue)
+			{
+				Workspace.Player.Mute();
+			}
+			else
+			{
+				Workspace.Player.Unmute();
+			}
 		}
 		#endregion
 		#region IsSpectrumAnlyzerVisible
@@ -313,6 +321,8 @@ namespace Ixnerix.Breezer.Widgets
 			muteWorkspaceButton.Unchecked += muteWorkspaceButton_Checked;
 			Closing += LayeredPlayerWindow_Closing;
 			StateChanged += LayeredPlayerWindow_StateChanged;
+			// Closing disables the layers and hides the window; showing it again enables them.
+			IsVisibleChanged += (s, args) => { if (IsVisible) Enable(); };
 		}
 
 		private void LayeredPlayerWindow_StateChanged(object sender, EventArgs e)
@@ -341,6 +351,7 @@ namespace Ixnerix.Breezer.Widgets
 
 		private void muteWorkspaceButton_Checked(object sender, RoutedEventArgs e)
 		{
+			MuteStandardPlayer = muteWorkspaceButton.IsChecked == true;
 		}
 
 		#region LayeredPlayerWindow_Closing

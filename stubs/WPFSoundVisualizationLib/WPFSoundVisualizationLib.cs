@@ -56,6 +56,7 @@ namespace WPFSoundVisualizationLib
     public class WaveformTimeline : Control
     {
         private IWaveformPlayer player;
+        private float[] clearedPoints;
 
         public void RegisterSoundPlayer(ISoundPlayer soundPlayer)
         {
@@ -65,9 +66,11 @@ namespace WPFSoundVisualizationLib
             InvalidateVisual();
         }
 
+        /// <summary>Clears the drawing and keeps the player: its next waveform points are drawn.</summary>
         public void Clear()
         {
-            RegisterSoundPlayer(null);
+            clearedPoints = player == null ? null : player.WaveformData;
+            InvalidateVisual();
         }
 
         private void OnPlayerPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -80,7 +83,7 @@ namespace WPFSoundVisualizationLib
         {
             base.OnRender(drawingContext);
             float[] points = player == null ? null : player.WaveformData;
-            if (points == null || points.Length < 4 || ActualWidth <= 0) return;
+            if (points == null || points == clearedPoints || points.Length < 4 || ActualWidth <= 0) return;
             var pen = new Pen(Foreground ?? Brushes.Black, 1);
             double middle = ActualHeight / 2, step = ActualWidth / (points.Length / 2);
             for (int i = 0; i + 1 < points.Length; i += 2)

@@ -86,6 +86,11 @@ namespace Ixnerix.Breezer.Controls
         #region Event Handling
         private void WireEvents()
         {
+            // The slider runs over the player's range, 0 to 1, starts at Value and sets the
+            // registered player's volume on each move.
+            slider.Maximum = 1;
+            slider.Value = Value;
+            slider.ValueChanged += (sender, e) => player.Volume = Value = (float)e.NewValue;
         }
         #endregion
 
@@ -128,8 +133,8 @@ namespace Ixnerix.Breezer.Controls
             this.player = player;
             // player must not be null; it is dereferenced here.
             this.player.OnVolumeChange += Player_OnVolumeChange;
-            // This is a one-time snapshot: nothing here writes Value back to the player or follows
-            // later volume changes.
+            // A one-time snapshot for the slider, which writes its moves back to the player
+            // (WireEvents); later volume changes of the player are not followed.
             Value = player.Volume;
             
             // The mute button gets the same player so its icon tracks it.

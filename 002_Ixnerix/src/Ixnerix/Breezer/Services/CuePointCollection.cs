@@ -37,9 +37,9 @@ namespace Ixnerix.Breezer.Services
             points.Add(new CuePoint(position, label, color));
         }
 
-        public void AddCuePoint(int position, string label, string color, CuePointType type)
+        public void AddCuePoint(int position, string label, string category, CuePointType type)
         {
-            points.Add(new CuePoint(position, label, color, type));
+            points.Add(new CuePoint(position, label, category, type));
         }
 
         /// <summary>
@@ -108,7 +108,11 @@ namespace Ixnerix.Breezer.Services
             this.color = color;
         }
 
-        public CuePoint(int position, string label, string color, CuePointType type):this(position, label, color)
+        /// <summary>
+        /// category is the tap pad's group name ("Track", "Tap", "Start"), not a colour, so Color
+        /// stays null and the marker takes the timeline's default colour.
+        /// </summary>
+        public CuePoint(int position, string label, string category, CuePointType type):this(position, label)
         {
             this.type = type;
         }
