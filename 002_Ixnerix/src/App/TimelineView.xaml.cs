@@ -71,36 +71,36 @@ namespace App
 		public MediaFile Media
 		{
 			get { return (MediaFile)GetValue(MediaProperty); }
-			set { SetValue(MediaProperty, value); }
+			set
+			{
+				if (value == Media) return;
+
+				// The old collections are unhooked before the value changes, so only the current
+				// media's collections drive updates.
+				if (Media != null)
+				{
+					Media.TapPadCues.Points.CollectionChanged -= cues_PointsChanged;
+					if (Media.Shadow != null) Media.Shadow.Annotations.CollectionChanged -= annotations_PointsChanged;
+				}
+
+				SetValue(MediaProperty, value);
+
+				if (Media != null)
+				{
+					Media.TapPadCues.Points.CollectionChanged += cues_PointsChanged;
+					// The record is looked up in the background and may not be there yet.
+					if (Media.Shadow != null) Media.Shadow.Annotations.CollectionChanged += annotations_PointsChanged;
+				}
+			}
 		}
 
 		public static readonly DependencyProperty MediaProperty =
 			DependencyProperty.Register("Media", typeof(MediaFile),
 			typeof(TimelineView), new UIPropertyMetadata(null, OnMediaFileChanged));
 
-		/// <summary>
-		/// Runs for the CLR setter and for bindings alike. The old media's collections are
-		/// unhooked, so only the current media's collections drive updates; annotations are hooked
-		/// only when the media's record (Shadow) has been looked up.
-		/// </summary>
 		private static void OnMediaFileChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			var view = (TimelineView)d;
-			var oldMedia = (MediaFile)e.OldValue;
-			var newMedia = (MediaFile)e.NewValue;
-			if (oldMedia != null)
-			{
-				oldMedia.TapPadCues.Points.CollectionChanged -= view.cues_PointsChanged;
-				if (oldMedia.Shadow != null) oldMedia.Shadow.Annotations.CollectionChanged -= view.annotations_PointsChanged;
-			}
-
-			if (newMedia != null)
-			{
-				newMedia.TapPadCues.Points.CollectionChanged += view.cues_PointsChanged;
-				if (newMedia.Shadow != null) newMedia.Shadow.Annotations.CollectionChanged += view.annotations_PointsChanged;
-			}
-
-			view.UpdateLayout();
+			((TimelineView)d).UpdateLayout();
 		}
 
 		#endregion

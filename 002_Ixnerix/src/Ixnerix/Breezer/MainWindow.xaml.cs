@@ -208,7 +208,10 @@ namespace Ixnerix.Breezer
             BindToCurrentFile(searchBar, MediaPanel.MediaProperty);
             BindToCurrentFile(transport, MediaPanel.MediaProperty);
             BindToCurrentFile(scrubber, MediaPanel.MediaProperty);
-            BindToCurrentFile(timeline, TimelineView.MediaProperty);
+            // The timeline hooks the file's cue collections in its Media setter, which a binding skips.
+            Context context = ServiceLocator.GetContext();
+            timeline.Media = context.CurrentFile;
+            context.CurrentFileChanged += (s, args) => timeline.Media = context.CurrentFile;
 
             UpdateWindowBackground();
 
