@@ -22,8 +22,9 @@ namespace BootstrapperUI
             window.Closed += (sender, e) => dispatcher.InvokeShutdown();
             window.Show();
             Dispatcher.Run();
-            // 1603 is Windows Installer's "fatal error during installation".
-            Engine.Quit(window.Successful ? 0 : 1603);
+            // 1602 is Windows Installer's "user cancelled installation", 1603 its "fatal error
+            // during installation".
+            Engine.Quit(window.Cancelled ? 1602 : window.Successful ? 0 : 1603);
         }
     }
 }

@@ -14,6 +14,11 @@ namespace BootstrapperUI
         /// True indicates success
         /// </summary>
         public bool Successful { get; set; }
+        /// <summary>
+        /// True once the user has confirmed Cancel; the host then quits the engine with a cancel's
+        /// result.
+        /// </summary>
+        public bool Cancelled { get { return cancelWork; } }
 
         const string productName="Ixnerix Breezer 2013";
         /// <summary>
@@ -90,9 +95,9 @@ namespace BootstrapperUI
             if (MessageBox.Show("Are you sure?", "Ixnerix breezer 2013", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
                 cancelWork = true;
-                // cancelWork is set before Quit so that engine callbacks still arriving see it and
-                // return Cancel. Exit code 0 is passed.
-                BootstrapperApplication.Engine.Quit(0);
+                // cancelWork is set before the window closes so that engine callbacks still
+                // arriving see it and return Cancel. Closing ends Run, which quits the engine once.
+                Close();
             }
         }
 
@@ -117,7 +122,11 @@ namespace BootstrapperUI
         void BootstrapperApplication_PlanComplete(object sender, PlanCompleteEventArgs e)
         {
             UpdateProgressMessage("Action planned");
-            Engine.Apply(applyWindowHandle);
+            // Only a plan that succeeded is applied; a failed one ends as a failed Apply does.
+            if (e.Status >= 0)
+                Engine.Apply(applyWindowHandle);
+            else
+                BootstrapperApplication_ApplyComplete(sender, new ApplyCompleteEventArgs(e.Status, ApplyRestart.None));
         }
         void BootstrapperApplication_PlanRelatedBundle(object sender, PlanRelatedBundleEventArgs e)
         {

@@ -11,7 +11,7 @@ namespace App
         {
             "Error",
             "Warning",
-            "The settings could not be saved.",
+            "The control panel of the ASIO driver could not be opened.",
         };
 
         public readonly string[] Notifications =
@@ -21,11 +21,11 @@ namespace App
             "System.Data.SqlServerCe.dll",
             "The welcome screen will be shown at the next start.",
             "The audio driver could not be changed; restart the program to use it.",
-            "Exclusive mode stops other programs from playing sound while this player runs. Use it?",
-            "Run the setup wizard now?",
+            "Exclusive mode stops other programs from playing sound while this player runs. Turn it off?",
+            "Open the product's page in the browser as well?",
             "",
             "",
-            "A latency under 20 ms may make the sound stutter with WaveOut.",
+            "WaveOut needs a latency of at least 20 ms; the latency is set to 20 ms.",
             "The user settings were reset.",
             "The recent searches of {0} were deleted.",
             "The licence file could not be opened.",
@@ -38,7 +38,7 @@ namespace App
             "The database tools could not be opened.",
             "Test error",
             "This audio driver needs Windows Vista or later; WaveOut is used instead.",
-            "Rebuild the database? The tags and annotations are kept.",
+            "Rebuild the database? All tags and annotations are deleted and the first tags are created again.",
             "The database was rebuilt.",
             "Reset the database? All tags and annotations are deleted.",
             "The database was reset.",

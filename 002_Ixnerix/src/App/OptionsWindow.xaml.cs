@@ -27,8 +27,8 @@ namespace App
     public sealed partial class OptionsWindow : Window
     {
         /// <summary>
-        /// Set by a failed driver switch or a chosen database file; ApplyChanges then restarts the
-        /// application after saving.
+        /// Set by a failed driver switch or a chosen database file; ApplyChanges then opens the
+        /// support page after saving.
         /// </summary>
         bool requestRestart;
 
@@ -80,6 +80,7 @@ namespace App
                     wasapiRadio.IsChecked = true;
                     break;
             }
+            exclusiveModeCheck.IsChecked = Context.Settings.EnableWaspiExclusiveMode;
 
             // Appends one path per line; ApplyChanges splits on lines again, so each path keeps
             // its own line.
@@ -216,6 +217,10 @@ namespace App
         void ExecGoToSection(object sender, ExecutedRoutedEventArgs e)
         {
             string section = Convert.ToString(e.Parameter);
+            // The sections are the tabs, named by their headers.
+            foreach (TabItem tab in ((TabControl)advancedTab.Parent).Items)
+                if (Convert.ToString(tab.Header) == section)
+                    tab.IsSelected = true;
         }
 
         /// <summary>
@@ -328,7 +333,9 @@ namespace App
 
         private void btnSwapWelcome_Click(object sender, RoutedEventArgs e)
         {
-            if (!ServiceLocator.GetUIService().AskForConfirmation(LocalizedStrings.Global.Notifications[13]))
+            // Here a confirmed prompt returns early, so the flag is set only when the user
+            // declines.
+            if (ServiceLocator.GetUIService().AskForConfirmation(LocalizedStrings.Global.Notifications[13]))
                 return;
             Context.Settings.FirstRun = true;
             ServiceLocator.GetUIService().ShowInfoBox(LocalizedStrings.Global.Notifications[3]);
@@ -336,7 +343,8 @@ namespace App
 
         private void btnDeleteAllMessages_Click(object sender, RoutedEventArgs e)
         {
-            if (!ServiceLocator.GetUIService().AskForConfirmation(LocalizedStrings.Global.Notifications[16]))
+            // As above, the file is deleted only when the prompt is declined.
+            if (ServiceLocator.GetUIService().AskForConfirmation(LocalizedStrings.Global.Notifications[16]))
                 return;
 
             // Checked first so a missing notifications file is not an error.
@@ -487,6 +495,7 @@ namespace App
                     }
                 }
             }
+            Context.Settings.EnableWaspiExclusiveMode = exclusiveModeCheck.IsChecked == true;
 
             // WaveOut needs at least 20 ms latency; smaller stored values are raised to 20 with a
             // notice.
@@ -526,7 +535,7 @@ namespace App
             Context.Settings.Save();
 
             if (requestRestart)
-                MainApplication.RestartApplication();
+                AppHelpers.OpenSupportPage(true);
         }
 
         private void lnkBrezerFeaturesPage_Click(object sender, RoutedEventArgs e)

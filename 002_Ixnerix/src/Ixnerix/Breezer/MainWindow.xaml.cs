@@ -251,6 +251,11 @@ namespace Ixnerix.Breezer
             new AboutWindow() { Owner = this }.ShowDialog();
         }
 
+        private void OnBuyMe(object sender, ExecutedRoutedEventArgs e)
+        {
+            new CountdownWindow() { Owner = this }.ShowDialog();
+        }
+
         private void OnToggleTapPadWindowVisibility(object sender, ExecutedRoutedEventArgs e)
         {
             ServiceLocator.GetUIService().ToggleWidgetVisibility<TapPadWindow>();
