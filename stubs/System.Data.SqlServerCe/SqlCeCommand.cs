@@ -1,6 +1,6 @@
 // Stand-in for SQL Server Compact's SqlCeCommand, SqlCeParameter(Collection) and SqlCeDataAdapter.
 // Commands run on SQLite through Mono.Data.Sqlite. The SQL Compact dialect the ORM writes is turned
-// into SQLite's (table hints, TOP n, @@IDENTITY, + joining strings, INFORMATION_SCHEMA key views),
+// into SQLite's (table hints, TOP n, @@IDENTITY, + joining strings, INFORMATION_SCHEMA key views and TABLES),
 // results are read at once and handed back with SQL Compact's value types (declared INT is Int32, COUNT
 // is Int32), and SQL Compact's lack of stored procedures is made up for: "CREATE PROCEDURE name AS
 // statement" stores the statement in the table __procedures, and a command whose whole text is that
@@ -26,8 +26,10 @@ namespace System.Data.SqlServerCe
         private static readonly Regex concatenation = new Regex(@"(?<=')\s*\+\s*(?=@\w|')|(?<=@\w+)\s*\+\s*(?=')");
         private static readonly Regex keyColumnUsage = new Regex(@"INFORMATION_SCHEMA\.(KEY|CONSTRAINT)_COLUMN_USAGE", RegexOptions.IgnoreCase);
         private static readonly Regex tableConstraints = new Regex(@"INFORMATION_SCHEMA\.TABLE_CONSTRAINTS", RegexOptions.IgnoreCase);
+        private static readonly Regex tables = new Regex(@"INFORMATION_SCHEMA\.TABLES\b", RegexOptions.IgnoreCase);
         private const string keyColumnUsageView = "(SELECT NULL AS CONSTRAINT_CATALOG, NULL AS CONSTRAINT_SCHEMA, 'PK_' || m.name AS CONSTRAINT_NAME, NULL AS TABLE_CATALOG, NULL AS TABLE_SCHEMA, m.name AS TABLE_NAME, p.name AS COLUMN_NAME, p.pk AS ORDINAL_POSITION FROM sqlite_master AS m, pragma_table_info(m.name) AS p WHERE m.type = 'table' AND p.pk > 0)";
         private const string tableConstraintsView = "(SELECT NULL AS CONSTRAINT_CATALOG, NULL AS CONSTRAINT_SCHEMA, 'PK_' || m.name AS CONSTRAINT_NAME, NULL AS TABLE_CATALOG, NULL AS TABLE_SCHEMA, m.name AS TABLE_NAME, 'PRIMARY KEY' AS CONSTRAINT_TYPE, 'NO' AS IS_DEFERRABLE, 'NO' AS INITIALLY_DEFERRED FROM sqlite_master AS m WHERE m.type = 'table' AND EXISTS (SELECT 1 FROM pragma_table_info(m.name) AS p WHERE p.pk > 0))";
+        private const string tablesView = "(SELECT m.name AS TABLE_NAME, upper(m.type) AS TABLE_TYPE FROM sqlite_master AS m WHERE m.type IN ('table', 'view') AND m.name NOT LIKE 'sqlite_%' AND m.name <> '" + proceduresTable + "')";
 
         private string commandText;
         private SqlCeConnection connection;
@@ -293,6 +295,7 @@ namespace System.Data.SqlServerCe
             statement = concatenation.Replace(statement, " || ");
             statement = keyColumnUsage.Replace(statement, keyColumnUsageView);
             statement = tableConstraints.Replace(statement, tableConstraintsView);
+            statement = tables.Replace(statement, tablesView);
             Match limit = top.Match(statement);
             if (limit.Success)
                 statement = statement.Substring(0, limit.Index) + limit.Groups[1].Value + statement.Substring(limit.Index + limit.Length) + " LIMIT " + limit.Groups[3].Value;

@@ -226,20 +226,20 @@ namespace Breezer.Tests
         [Fact]
         public void TheResetSchemaHoldsTheLibraryAndItsNamedProcedures()
         {
-            Assert.Equal("2.2", Gateway.ExecuteScalarCommand("SELECT Value FROM Parameters WHERE Name= 'Schema'"));
+            Assert.Equal("2.2", Gateway.ExecuteScalarCommand("SELECT Value FROM Parameters WHERE Name=@0", "Schema"));
             Assert.Equal(new[] { "Drums", "Bass", "Synth", "Vocals", "FX" }, Names(Gateway.RequestDataTable("TagList")));
 
             int drums = (int)Gateway.ExecuteScalarCommand("SELECT Id FROM Tags WHERE Name=@0", "Drums");
             int synth = (int)Gateway.ExecuteScalarCommand("SELECT Id FROM Tags WHERE Name=@0", "Synth");
-            Gateway.ExecuteScalarCommand("UPDATE Tags SET Parent=@0 WHERE Name IN ('Bass', 'FX')", drums);
+            Gateway.ExecuteScalarCommand("UPDATE Tags SET Parent=@0 WHERE Name IN (@1, @2)", drums, "Bass", "FX");
             Assert.Equal(new[] { "Drums", "Synth", "Vocals" }, Names(Gateway.RequestDataTable("FetchRootTags")));
             Gateway.ExecuteScalarCommand("UpdateParentOfChildTags", synth, drums);
             Assert.Equal(2, Gateway.ExecuteScalarCommand("SELECT COUNT(*) FROM Tags WHERE Parent=@0", synth));
 
-            Gateway.ExecuteScalarCommand("INSERT INTO FileSystemItems (Folder, Filename, Hash) VALUES (@0, 'kick.wav', 'h1')", folder);
-            int file = (int)Gateway.ExecuteScalarCommand("SELECT Id FROM FileSystemItems WHERE Filename='kick.wav'");
+            Gateway.ExecuteScalarCommand("INSERT INTO FileSystemItems (Folder, Filename, Hash) VALUES (@0, @1, @2)", folder, "kick.wav", "h1");
+            int file = (int)Gateway.ExecuteScalarCommand("SELECT Id FROM FileSystemItems WHERE Filename=@0", "kick.wav");
             Gateway.ExecuteScalarCommand("INSERT INTO TagsForFile (File, Tag) VALUES (@0, @1)", file, synth);
-            Gateway.ExecuteScalarCommand("INSERT INTO Annotations (File, Position, Text) VALUES (@0, 4410, 'drop')", file);
+            Gateway.ExecuteScalarCommand("INSERT INTO Annotations (File, Position, Text) VALUES (@0, @1, @2)", file, 4410, "drop");
             Assert.Equal(1, Gateway.ExecuteScalarCommand("SELECT COUNT (*) FROM TagsForFile WHERE Tag=@0", synth));
             Assert.Equal("kick.wav", Gateway.ExecuteScalarCommand("SELECT Filename FROM TAGFILE WHERE TAG_ID = @0", synth));
             Assert.Equal("drop", Gateway.RequestDataTable("GetAnnotationsForFile", file).Rows[0]["Text"]);

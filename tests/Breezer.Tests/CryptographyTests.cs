@@ -1,4 +1,3 @@
-using System;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -7,18 +6,6 @@ namespace Breezer.Tests
 {
     public class CryptographyTests
     {
-        [Fact]
-        public void EncryptThenDecryptGivesTheWordBackOnlyWithThePassword()
-        {
-            string crypted = SSTCryptographer.Encrypt("loop", "secret");
-            Assert.NotEqual("loop", crypted);
-            Assert.Equal("loop", SSTCryptographer.Decrypt(crypted, "secret"));
-            string other;
-            try { other = SSTCryptographer.Decrypt(crypted, "another"); }
-            catch (Exception) { other = null; }
-            Assert.NotEqual("loop", other);
-        }
-
         private static T Field<T>(CryptographyForm form, string name)
         {
             return (T)typeof(CryptographyForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Data;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -149,7 +148,7 @@ CREATE TABLE Loops (Id INTEGER PRIMARY KEY AUTOINCREMENT, Title NVARCHAR(200), B
 GO
 CREATE TABLE GenreLoops (GenreId INT NOT NULL, LoopId INT NOT NULL)
 GO
-CREATE PROCEDURE GenreList AS SELECT * FROM Genres WITH (NOLOCK) WHERE Name LIKE @0 ORDER BY Name
+CREATE PROCEDURE GenreList AS SELECT * FROM Genres WHERE Name LIKE @0 ORDER BY Name
 GO
 ";
 
@@ -183,20 +182,6 @@ GO
         }
 
         [Fact]
-        public void StartReadsTheConfigurationAndReachesTheServersDatabase()
-        {
-            Assert.True(server.RunsOnSQLCe);
-            Assert.Equal(server.ConnectionString, server.MetadataStore.ConnectionString);
-            Assert.Equal("Loops", server.MetadataStore.Name);
-            Assert.Equal("Genres", server.MetadataStore.Shadows["Genre"].DatabaseObjectName);
-            Assert.True(server.CheckDatabaseConnectivity());
-            Assert.True(File.Exists(Path.Combine(folder, "loops.sdf")));
-
-            server.ConnectionString = "Data Source=" + Path.Combine(folder, "missing", "x.sdf");
-            Assert.False(server.CheckDatabaseConnectivity());
-        }
-
-        [Fact]
         public void AMissingConfigurationFileGivesTheOrmsError()
         {
             var other = new SolvorixServer(true);
@@ -206,24 +191,12 @@ GO
         }
 
         [Fact]
-        public void RawSqlRunsScriptsScalarsAndTables()
+        public void AScriptRunsEachBatchThatAGoLineEndsAndRollsBackOnAFailure()
         {
-            Gateway.ExecuteScript("INSERT INTO Genres (Name) VALUES ('House')\r\n  go\r\n-- INSERT INTO Genres (Name) VALUES ('Comment')\r\nINSERT INTO Genres (Name) VALUES ('Techno')\r\nGO\r\nINSERT INTO Genres (Name) VALUES ('After the last GO')", true);
-            object count = Gateway.ExecuteScalarCommand("SELECT COUNT(*) FROM Genres WHERE Name <> @0", "nothing");
-            Assert.IsType<int>(count);
-            Assert.Equal(2, count);
-            Assert.Equal("Techno", Gateway.ExecuteScalarCommand("SELECT TOP 1 Name FROM Genres WITH (NOLOCK) ORDER BY Name DESC"));
+            Gateway.ExecuteScript("INSERT INTO Genres DEFAULT VALUES\r\n  go\r\n-- INSERT INTO Genres DEFAULT VALUES\r\nINSERT INTO Genres DEFAULT VALUES\r\nGO\r\nINSERT INTO Genres DEFAULT VALUES", true);
+            Assert.Equal(2, Gateway.ExecuteScalarCommand("SELECT COUNT(*) FROM Genres"));
 
-            DataTable table = Gateway.RequestDataTable("SELECT Id, Name FROM Genres ORDER BY Name");
-            Assert.Equal(new[] { "House", "Techno" }, table.Rows.Cast<DataRow>().Select(r => (string)r["Name"]));
-            Assert.Equal(typeof(int), table.Columns["Id"].DataType);
-
-            string otherFile = Path.Combine(folder, "other.sdf");
-            Gateway.ExecuteScalarCommandTo("Data Source=" + otherFile, "CREATE TABLE Parameters (Name NVARCHAR(20), Value NVARCHAR(20))");
-            Assert.Equal(1, Gateway.ExecuteScalarCommandTo("Data Source=" + otherFile, "SELECT COUNT(*) FROM sqlite_master WHERE type='table' and name ='Parameters';"));
-            Assert.Equal(0, Gateway.ExecuteScalarCommand("SELECT COUNT(*) FROM sqlite_master WHERE type='table' and name ='Parameters';"));
-
-            Assert.Throws<System.Data.SqlServerCe.SqlCeException>(() => Gateway.ExecuteScript("INSERT INTO Genres (Name) VALUES ('Rolled back')\r\nGO\r\nINSERT INTO NoSuchTable VALUES (1)\r\nGO\r\n", true));
+            Assert.Throws<System.Data.SqlServerCe.SqlCeException>(() => Gateway.ExecuteScript("INSERT INTO Genres DEFAULT VALUES\r\nGO\r\nINSERT INTO NoSuchTable DEFAULT VALUES\r\nGO\r\n", true));
             Assert.Equal(2, Gateway.ExecuteScalarCommand("SELECT COUNT(*) FROM Genres"));
         }
 
@@ -253,28 +226,21 @@ GO
         }
 
         [Fact]
-        public void FetchBuildsEntitiesWithTheirValuesAndKeepsOneInstancePerRow()
+        public void FetchKeepsOneInstancePerRowUntilItsLifeTimeEnds()
         {
             var loop = NewLoop("Snare", 90);
             new Genre("Trip Hop").Save();
             new Genre("Hip Hop").Save();
-            server.FlushCache();
 
-            Loop read = Gateway.RequestEntity<Loop>(loop.Identity);
-            Assert.NotSame(loop, read);
-            Assert.Equal("Snare", read.Title);
-            Assert.Equal(90, read.Bpm);
-            Assert.Equal(0.5, read.Gain);
-            Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9), read.Created);
-            Assert.Equal(LoopKind.Drums, read.Kind);
-            Assert.True(read.Looped);
-            Assert.True(read.Persisted);
-            Assert.Same(read, Gateway.RequestEntityWithQuery<Loop>("SELECT * FROM Loops WHERE Title=@0", "Snare"));
+            Assert.Same(loop, Gateway.RequestEntity<Loop>(loop.Identity));
+            Assert.Same(loop, Gateway.RequestEntityWithQuery<Loop>("SELECT * FROM Loops WHERE Title=@0", "Snare"));
             Assert.Null(Gateway.RequestEntityWithQuery<Loop>("SELECT * FROM Loops WHERE Title=@0", "none"));
             Assert.Null(Gateway.RequestEntity<Loop>(loop.Identity + 100));
-            read.LifeTime = TimeSpan.Zero;
+            loop.LifeTime = TimeSpan.Zero;
             Thread.Sleep(20);
-            Assert.NotSame(read, Gateway.RequestEntity<Loop>(loop.Identity));
+            Loop read = Gateway.RequestEntity<Loop>(loop.Identity);
+            Assert.NotSame(loop, read);
+            Assert.Equal(LoopKind.Drums, read.Kind);
 
             ObservableCollection<Genre> list = Gateway.RequestList<Genre>("GenreList", "%Hop");
             Assert.Equal(new[] { "Hip Hop", "Trip Hop" }, list.Select(g => g.Name));

@@ -1,5 +1,5 @@
--- Breezer database: drops and recreates every table, view and named procedure, then adds the
--- library's first tags. Run by TagService.ResetDatabase (batches end with GO).
+-- Breezer database: drops and recreates every table and view, creates the named procedures, then
+-- adds the library's first tags. Run by TagService.ResetDatabase (batches end with GO).
 DROP VIEW IF EXISTS TAGFILE
 GO
 DROP TABLE IF EXISTS TagsForFile
@@ -21,8 +21,6 @@ GO
 DROP TABLE IF EXISTS tblSoundAlias
 GO
 DROP TABLE IF EXISTS Parameters
-GO
-DROP TABLE IF EXISTS __procedures
 GO
 CREATE TABLE Parameters (Name NVARCHAR(50) PRIMARY KEY, Value NVARCHAR(200))
 GO
@@ -60,7 +58,7 @@ CREATE PROCEDURE UpdateParentOfChildTags AS UPDATE Tags SET Parent = @0 WHERE Pa
 GO
 CREATE PROCEDURE GetAnnotationsForFile AS SELECT * FROM Annotations WHERE File = @0 ORDER BY Position
 GO
-CREATE PROCEDURE USP_LISTCOMPONENTS AS SELECT type AS Component, name AS Name FROM sqlite_master WHERE name NOT LIKE 'sqlite_%' ORDER BY type, name
+CREATE PROCEDURE USP_LISTCOMPONENTS AS SELECT TABLE_TYPE AS Component, TABLE_NAME AS Name FROM INFORMATION_SCHEMA.TABLES ORDER BY TABLE_TYPE, TABLE_NAME
 GO
 INSERT INTO Tags (Name, Position, SystemTag, CreatedOn, Timestamp) VALUES ('Drums', 0, 0, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP)
 GO

@@ -6,7 +6,7 @@ namespace Ixnerix.Breezer.Services
     internal static class StoredProceduresLibrary
     {
         /// <summary>
-        /// Lists the database's tables, views and indexes.
+        /// Lists the database's tables and views.
         /// </summary>
         internal const string USP_LISTCOMPONENTS = "USP_LISTCOMPONENTS";
     }

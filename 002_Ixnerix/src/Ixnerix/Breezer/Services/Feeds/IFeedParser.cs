@@ -8,6 +8,9 @@ namespace Ixnerix.Breezer.Services.Feeds
     /// </summary>
     public interface IFeedParser
     {
+        /// <summary>
+        /// Each parser turns the feed at the given url into a list of items.
+        /// </summary>
         List<FeedItem> Parse(string url);
     }
 }
