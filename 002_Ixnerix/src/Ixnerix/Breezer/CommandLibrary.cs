@@ -238,6 +238,11 @@ namespace Ixnerix.Breezer
                                                                "Toggle tap pads window visibility", typeof (CommandLibrary));
             ExportFileListToCsv = new RoutedUICommand("Export csv", "ExportFileListToCsv", typeof (CommandLibrary));
             GoBack = new RoutedUICommand("Go back to last directory", "GoBack", typeof (CommandLibrary));
+            // The main window's Back button runs it: the history service returns to the previous
+            // search or folder, while it holds one.
+            CommandManager.RegisterClassCommandBinding(typeof (Workspace), new CommandBinding(GoBack,
+                (sender, e) => ServiceLocator.GetHistoryService().GoBack(),
+                (sender, e) => e.CanExecute = ServiceLocator.GetHistoryService().CanGoBack));
             // The trailing space in "Play all " is part of the Text and will appear in any label
             // that shows it.
             PlayAll = new RoutedUICommand("Play all ", "Play each file in queue", typeof (CommandLibrary));

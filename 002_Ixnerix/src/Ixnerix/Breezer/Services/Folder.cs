@@ -19,9 +19,6 @@ namespace Ixnerix.Breezer.Services
         public static readonly DependencyProperty HasErrorsProperty = DependencyProperty.Register("HasErrors", typeof(bool),
             typeof(Folder), new UIPropertyMetadata(false));
 
-        [NonSerialized]
-        private System.Collections.ObjectModel.ObservableCollection<Folder> subFolders = new System.Collections.ObjectModel.ObservableCollection<Folder>();
-
         #region Properties
 
         public bool ShowIcon
@@ -64,14 +61,6 @@ namespace Ixnerix.Breezer.Services
         {
             get { return (bool)GetValue(HasErrorsProperty); }
             set { SetValue(HasErrorsProperty, value); }
-        }
-
-        /// <summary>
-        /// The child folders shown under this folder in the folder tree.
-        /// </summary>
-        public System.Collections.ObjectModel.ObservableCollection<Folder> SubFolders
-        {
-            get { return subFolders; }
         }
 
         public override String FullName

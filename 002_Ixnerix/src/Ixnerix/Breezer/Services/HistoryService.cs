@@ -7,6 +7,7 @@ namespace Ixnerix.Breezer.Services
     public sealed class HistoryService : ServiceBase
     {
         private readonly Stack<HistoryEntry> navigationHistory;
+        private HistoryEntry currentEntry;
         private bool poppingItemFromHistory;
         private bool pushingItemToHistory;
 
@@ -41,7 +42,7 @@ namespace Ixnerix.Breezer.Services
             ServiceLocator.GetSearchService().SearchStarted += (this.SearchService_SearchStarted);
         }
 
-        // whenever a new search starts, it is pushed onto the history
+        // whenever a new search starts, the view it replaces is pushed onto the history
         private void SearchService_SearchStarted(object sender, SearchEventArgs e)
         {
             this.PushItemToHistory(e.SearchType);
@@ -67,6 +68,7 @@ namespace Ixnerix.Breezer.Services
                 this.poppingItemFromHistory = true;
                 // Pop throws on an empty stack; callers should check CanGoBack first.
                 HistoryEntry entry = this.navigationHistory.Pop();
+                this.currentEntry = entry;
                 // Updates stay suspended while the state is set piece by piece, so the view
                 // refreshes once, in UpdateView.
                 ServiceLocator.GetSearchService().SuspendAnyUpdate = true;
@@ -107,7 +109,14 @@ namespace Ixnerix.Breezer.Services
                 // Records the folder, query and tags current at the moment the search starts.
                 HistoryEntry entry = new HistoryEntry(this.Context.CurrentFolder, ServiceLocator.GetSearchService().CurrentSearchText, this.Context.CurrentTags.ToArray());
                 entry.SetEntryType(entryType);
-                this.History.Push(entry);
+                // The entry waits as the view on screen until the next search pushes it, so the
+                // top of the stack is always the view that Back returns to.
+                if (this.currentEntry != null)
+                {
+                    this.History.Push(this.currentEntry);
+                }
+
+                this.currentEntry = entry;
                 if (this.HistoryChanged != null)
                 {
                     this.HistoryChanged(this, EventArgs.Empty);

@@ -519,7 +519,7 @@ namespace Ixnerix.Breezer.Services
 						foreach (string file in this.EnumerateMediaFiles(root))
 						{
 							MediaFile mediaFile = null;
-							mediaFile = new MediaFile(Path.GetDirectoryName(file), Path.GetFileName(file));
+							mediaFile = this.Dispatcher.Invoke(() => new MediaFile(Path.GetDirectoryName(file), Path.GetFileName(file)));
 							addItemToListDelegate(list, mediaFile);
 							ServiceLocator.GetDatabase().RetrieveFileSystemItemShadow(mediaFile);
 						}
@@ -529,7 +529,7 @@ namespace Ixnerix.Breezer.Services
 					{
 						foreach (string path in this.EnumerateFolders(root))
 						{
-							FolderAsSearchResultNode folder = new FolderAsSearchResultNode(path);
+							FolderAsSearchResultNode folder = this.Dispatcher.Invoke(() => new FolderAsSearchResultNode(path));
 							// Folder results are added at Background priority. File results go
 							// through AddItemToCollection at ContextIdle.
 							this.Dispatcher.Invoke(DispatcherPriority.Background, addItemToListDelegate, list, folder);
@@ -855,7 +855,9 @@ namespace Ixnerix.Breezer.Services
 								}
 							}
 
-							MediaFile mf = new MediaFile(fsi);
+							// The row belongs to the window's thread, and its file is scanned in the scan queue
+							// as a listed file is; the shadow constructor would scan it on that thread.
+							MediaFile mf = this.Dispatcher.Invoke(() => new MediaFile(fsi.Folder, fsi.Filename) { Shadow = fsi });
 
 							this.Dispatcher.Invoke(DispatcherPriority.Normal, addItemToListDelegate, list, mf);
 							if (this.WeNeedToCancel())
@@ -1085,9 +1087,9 @@ namespace Ixnerix.Breezer.Services
 				if (Path.GetDirectoryName(folder) != null)
 				{
 					GoUpNode upperFolder = null;
-					upperFolder = new GoUpNode(Path.GetDirectoryName(folder));
+					upperFolder = this.Dispatcher.Invoke(() => new GoUpNode(Path.GetDirectoryName(folder)));
 					upperFolder.Name = Context.Settings.ParentFolderLabelText;
-					upperFolder.ShowIcon = false;
+					this.Dispatcher.Invoke(() => upperFolder.ShowIcon = false);
 					addItemToCollectionDelegate(list, upperFolder);
 					Workspace.ShowStatusMessage("Ready - {0}", Ixnerix.Breezer.SharedMethods.TruncatePath(parent.Path, 35));
 				}
@@ -1101,7 +1103,7 @@ namespace Ixnerix.Breezer.Services
 					}
 
 
-					Folder newFolder = new Folder(subFolder);
+					Folder newFolder = this.Dispatcher.Invoke(() => new Folder(subFolder));
 
 					addItemToCollectionDelegate(list, newFolder);
 				}
@@ -1118,7 +1120,7 @@ namespace Ixnerix.Breezer.Services
 
 					try
 					{
-						MediaFile mediaFile = new MediaFile(folder, Path.GetFileName(file));
+						MediaFile mediaFile = this.Dispatcher.Invoke(() => new MediaFile(folder, Path.GetFileName(file)));
 						files.Add(mediaFile);
 					}
 					catch (Exception ex)
@@ -1533,7 +1535,7 @@ namespace Ixnerix.Breezer.Services
 				// The cancel entry is removed on every path, so a later load starts with no cancel
 				// state left over.
 				RemoveCancel(parentFolder);
-				parentFolder.IsLoading = false;
+				this.Dispatcher.Invoke(() => parentFolder.IsLoading = false);
 			}
 		}
 
