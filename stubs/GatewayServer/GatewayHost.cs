@@ -1,7 +1,8 @@
 // Stand-in for the vendor's SOAP web gateway (gateway.asmx), which can't be had: it answers the
 // gateway client of Ixnerix.Licensing (IxnerixWebGateway) over HTTP on 127.0.0.1, with the
-// operations the program calls. Update operations answer from <data>/releases.xml and
-// <data>/files, error reports are written to <data>/reports, and every licence check is refused.
+// operations the program calls. Update operations answer from <data>/releases.xml (a release
+// is asked for by its product name or its family) and <data>/files, error reports are written to
+// <data>/reports, and every licence check is refused.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -198,7 +199,7 @@ namespace GatewayServer
         private XElement FindRelease(string product)
         {
             return XDocument.Load(Path.Combine(_dataFolder, "releases.xml")).Root.Elements("release")
-                .FirstOrDefault(r => (string)r.Attribute("product") == product);
+                .FirstOrDefault(r => (string)r.Attribute("product") == product || (string)r.Attribute("family") == product);
         }
 
         private XElement Release(string product)

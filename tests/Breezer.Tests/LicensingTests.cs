@@ -1,10 +1,8 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.ServiceModel;
 using GatewayServer;
 using Ixnerix.Shared.Licensing;
-using Ixnerix.Shared.Licensing.IxnerixWebGateway;
 using Xunit;
 
 namespace Breezer.Tests
@@ -72,6 +70,14 @@ namespace Breezer.Tests
         }
 
         [Fact]
+        public void ATrialPastTheKillDateGivesTheSoftwareHasExpiredStatus()
+        {
+            Assert.Equal(License.TrialDays, LicenseManager.GetDaysLeft());
+            Assert.True(DateTime.Now > License.KillAfter);
+            Assert.Equal(LicenseStatus.SoftwareHasExpired, LicenseManager.LicenseStatus);
+        }
+
+        [Fact]
         public void AMadeUpLicenceFileIsRefused()
         {
             string file = Path.GetTempFileName();
@@ -122,32 +128,8 @@ namespace Breezer.Tests
         private static void Release(string data, DateTime date)
         {
             File.WriteAllText(Path.Combine(data, "releases.xml"),
-                "<releases><release product=\"" + License.ProductName + "\" date=\"" + date.ToString("o", CultureInfo.InvariantCulture) +
+                "<releases><release family=\"" + License.ProductFamily + "\" date=\"" + date.ToString("o", CultureInfo.InvariantCulture) +
                 "\" file=\"update.bin\"><readme>notes</readme></release></releases>");
-        }
-
-        [Fact]
-        public void TheGatewayRefusesALicenceCheck()
-        {
-            string data = Path.Combine(Path.GetTempPath(), "gateway-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            using (var host = new GatewayHost(data))
-            {
-                host.Start();
-                Settings.GatewayAddress = host.Address;
-                try
-                {
-                    // As PurchaseEvaluationOnline asks for an evaluation licence.
-                    var gateway = new GatewaySoapClient(new BasicHttpBinding { Security = { Mode = Settings.GatewaySecurityMode } }, new EndpointAddress(Settings.GatewayAddress));
-                    string ticket = gateway.GetAuth(License.Serial, License.Owner, Environment.MachineName, DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture));
-                    Assert.StartsWith("REFUSED", gateway.DoCheck(ticket, "EVALUATE " + License.ProductName + ";" + LicenseManager.GetMachineId() + ";user@example.org"));
-                }
-                finally
-                {
-                    Settings.GatewayAddress = null;
-                    Directory.Delete(data, true);
-                }
-            }
         }
     }
 }

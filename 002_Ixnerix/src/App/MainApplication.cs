@@ -146,7 +146,11 @@ namespace App
         {
             globalExceptionHandler.Initialize();
 
+            // ValidateLicense returns false on every path: the status tells whether it shut the
+            // program down, and then the start goes no further.
             ValidateLicense();
+            if (Ixnerix.Shared.Licensing.LicenseManager.LicenseStatus != LicenseStatus.Full && Ixnerix.Shared.Licensing.LicenseManager.LicenseStatus != LicenseStatus.Trial)
+                return;
 
             if (Context.Settings.FirstRun)
             {

@@ -41,7 +41,7 @@ namespace Ixnerix.Shared.Licensing
         }
 
         /// <summary>
-        /// Why the last <see cref="ValidateLicense"/> refused the license file.
+        /// Why the last <see cref="ValidateLicense"/> refused the license file or did not activate it.
         /// </summary>
         public static string ValidationMessage
         {
@@ -153,7 +153,7 @@ namespace Ixnerix.Shared.Licensing
         /// <summary>
         /// Validates the stored license file: it must decrypt, name this product and this
         /// machine, and be serviceable for this build. On success the <see cref="License"/> takes
-        /// its values and is activated.
+        /// its values and is activated, unless this release is past its kill date.
         /// </summary>
         public static bool ValidateLicense()
         {
@@ -199,10 +199,12 @@ namespace Ixnerix.Shared.Licensing
             License.SetServiceableTill(serviceableTill);
             if (fields.TryGetValue("OwnerEmail", out value))
                 License.OwnerEmail = value;
+            if (fields.TryGetValue("ProductFamily", out value))
+                License.SetProductFamily(value);
             if (fields.TryGetValue("GeneratedOn", out value) && DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out generated))
                 License.SetLicenseGeneratedOn(generated);
-            License.SetActivated(true);
-            _validationMessage = string.Empty;
+            License.SetActivated(DateTime.Now <= License.KillAfter);
+            _validationMessage = License.Activated ? string.Empty : "This release is past its kill date.";
             return true;
         }
 

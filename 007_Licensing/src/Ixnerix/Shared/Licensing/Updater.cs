@@ -184,7 +184,7 @@ namespace Ixnerix.Shared.Licensing
 				E(Environment.MachineName),
 				E(DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffffff", CultureInfo.InvariantCulture))
 			);
-			update = gateway.HasUpdate(_tokenId, Shared.Licensing.LicenseManager.AssemblyCompilationTimestamp, License.ProductName);
+			update = gateway.HasUpdate(_tokenId, Shared.Licensing.LicenseManager.AssemblyCompilationTimestamp, License.ProductFamily);
 			return update;
 		}
 
@@ -215,16 +215,16 @@ namespace Ixnerix.Shared.Licensing
 				E(Environment.MachineName),
 				E(DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffffff", CultureInfo.InvariantCulture))
 			);
-			update = gateway.HasUpdate(_tokenId, Shared.Licensing.LicenseManager.AssemblyCompilationTimestamp, License.ProductName);
+			update = gateway.HasUpdate(_tokenId, Shared.Licensing.LicenseManager.AssemblyCompilationTimestamp, License.ProductFamily);
 
 			UpdateInfo info = null;
 			if (update)
 			{
-				// The readme request takes only the product name and no token. The date and size
+				// The readme request takes only the product family and no token. The date and size
 				// requests reuse the token obtained above.
-				string readme = gateway.GetUpdateReadme(License.ProductName);
-				DateTime date  = gateway.GetUpdateReleaseDate(_tokenId, License.ProductName);
-				int size  = gateway.GetUpdateSize(_tokenId, License.ProductName);
+				string readme = gateway.GetUpdateReadme(License.ProductFamily);
+				DateTime date  = gateway.GetUpdateReleaseDate(_tokenId, License.ProductFamily);
+				int size  = gateway.GetUpdateSize(_tokenId, License.ProductFamily);
 				info = new UpdateInfo(date, size, readme);
 			}
 			return info;
@@ -257,7 +257,7 @@ namespace Ixnerix.Shared.Licensing
 					E(Environment.MachineName),
 					E(DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffffff", CultureInfo.InvariantCulture))
 				);
-				bool update = gateway.HasUpdate(_tokenId, Shared.Licensing.LicenseManager.AssemblyCompilationTimestamp, License.ProductName);
+				bool update = gateway.HasUpdate(_tokenId, Shared.Licensing.LicenseManager.AssemblyCompilationTimestamp, License.ProductFamily);
 				if (update)
 				{
 
