@@ -146,10 +146,8 @@ namespace App
         {
             globalExceptionHandler.Initialize();
 
-            // ValidateLicense returns false on every path: the status tells whether it shut the
-            // program down, and then the start goes no further.
-            ValidateLicense();
-            if (Ixnerix.Shared.Licensing.LicenseManager.LicenseStatus != LicenseStatus.Full && Ixnerix.Shared.Licensing.LicenseManager.LicenseStatus != LicenseStatus.Trial)
+            // After the licence check has shut the program down, the start goes no further.
+            if (!ValidateLicense())
                 return;
 
             if (Context.Settings.FirstRun)
@@ -185,7 +183,7 @@ namespace App
 
         /// <summary>
         /// Shuts the application down when the identity is missing or invalid or the software has
-        /// expired. Each path returns false, including the one that succeeds.
+        /// expired. Returns true only when the licence is usable.
         /// </summary>
         internal static bool ValidateLicense()
         {
@@ -209,6 +207,7 @@ namespace App
 
                 // Reached only when the licence is usable; records the owner name in the settings.
                 Context.Settings.LicensedUserName = Ixnerix.Shared.Licensing.License.Owner;
+                return true;
             }
             catch (ApplicationException)
             {
