@@ -146,7 +146,9 @@ namespace App
         {
             globalExceptionHandler.Initialize();
 
-            ValidateLicense();
+            // After the licence check has shut the program down, the start goes no further.
+            if (!ValidateLicense())
+                return;
 
             if (Context.Settings.FirstRun)
             {
@@ -181,7 +183,7 @@ namespace App
 
         /// <summary>
         /// Shuts the application down when the identity is missing or invalid or the software has
-        /// expired. Each path returns false, including the one that succeeds.
+        /// expired. Returns true only when the licence is usable.
         /// </summary>
         internal static bool ValidateLicense()
         {
@@ -205,6 +207,7 @@ namespace App
 
                 // Reached only when the licence is usable; records the owner name in the settings.
                 Context.Settings.LicensedUserName = Ixnerix.Shared.Licensing.License.Owner;
+                return true;
             }
             catch (ApplicationException)
             {
