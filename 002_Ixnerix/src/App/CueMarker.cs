@@ -84,7 +84,7 @@ namespace App {
                 // Position is in samples; dividing by samples per millisecond gives the time
                 // shown, e.g. 88200 at 44.1 gives 2000 ms.
                 TimeSpan span = TimeSpan.FromMilliseconds((double)(Position / Media.SamplesPerMillisecond));
-                TimeText.Text = string.Format(StringTable.dz(-1674182653), span.TotalMinutes, span.Seconds, span.Milliseconds);
+                TimeText.Text = string.Format(StringTable.dz(-1674182653), (int)span.TotalMinutes, span.Seconds, span.Milliseconds);
             }
         }
     }
