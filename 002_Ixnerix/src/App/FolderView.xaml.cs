@@ -290,8 +290,8 @@ namespace App
 
 		private void CanPaste(object sender, CanExecuteRoutedEventArgs e)
 		{
-			// Paste is enabled only when the clipboard holds at least one file-drop entry.
-			if(System.Windows.Clipboard.GetFileDropList().Count == 0)
+			// Paste is enabled only when a folder is selected and the clipboard holds at least one file-drop entry.
+			if(SelectedFolder == null || System.Windows.Clipboard.GetFileDropList().Count == 0)
 			{
 				e.CanExecute = false;
 				return;
