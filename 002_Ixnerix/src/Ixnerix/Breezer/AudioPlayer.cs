@@ -60,6 +60,7 @@ namespace Ixnerix.Breezer
                 if (loopStream == null)
                 {
                     FirePlayerIssueNotification();
+                    return -1;
                 }
 
                 return loopStream.RepeatStart;
@@ -91,6 +92,7 @@ namespace Ixnerix.Breezer
                 if (loopStream == null)
                 {
                     FirePlayerIssueNotification();
+                    return;
                 }
 
                 if (loopStream.RepeatEnd != value)
@@ -551,6 +553,7 @@ namespace Ixnerix.Breezer
             {
                 Debugger.Break();
             }
+            loopStream = null;
         }
 
         void OnSampleHandler(object sender, SampleEventArgs e)
@@ -581,7 +584,7 @@ namespace Ixnerix.Breezer
                 // scaled. For example, 44.1 samples per ms at 1000 ms gives 44,100.
                 double target = Position * mediaFile.SamplesPerMillisecond;
                 var closest = mediaFile.Cues.Points.OrderBy(n => Math.Abs(n.Position - target)).First();
-                if (Math.Abs(Position - closest.Position) < mediaFile.SamplesPerMillisecond * 30)
+                if (Math.Abs(target - closest.Position) < mediaFile.SamplesPerMillisecond * 30)
                 {
                     // The handler is copied to a local so an unsubscribe between the null check
                     // and the call cannot null it.
@@ -813,7 +816,7 @@ namespace Ixnerix.Breezer
         IWavePlayer device;
         LoopStream loopStream;
         bool lastLoopPlayerFlag;
-        float lastVolume;
+        float lastVolume = 1;
         string filename;
         bool inReset;
         bool enableBeatEvent;
