@@ -39,7 +39,7 @@ namespace Ixnerix.Breezer
 			new UIPropertyMetadata(null, MediaChangedCallback));
 
 		/// <summary>
-		/// The media file the tap pad works on; set only while the window is visible
+		/// The media file the tap pad works on
 		/// </summary>
 		public MediaFile Media
 		{
@@ -49,9 +49,9 @@ namespace Ixnerix.Breezer
 			}
 			set
 			{
-				// Assignments are ignored while the window is hidden, so the value set before
+				// Assignments are also applied while the window is hidden, so the value set before
 				// showing it is kept.
-				if (this.IsVisible)	this.SetValue(MediaProperty, value);
+				this.SetValue(MediaProperty, value);
 			}
 		}
 
