@@ -68,12 +68,18 @@ namespace Ixnerix.Breezer.Controls
 
         private void WireEvents()
         {
+            palyoPlayo.MouseDown -= new System.Windows.Input.MouseButtonEventHandler(palyoPlayo_MouseDown);
             palyoPlayo.MouseDown += new System.Windows.Input.MouseButtonEventHandler(palyoPlayo_MouseDown);
-            // These player events are subscribed on every Loaded and are never removed here.
+            // These player events are subscribed on every Loaded; any earlier subscription is removed first.
+            Player.PlaybackStarted -= new EventHandler<PlayerEventArgs>(Player_PlaybackStarted);
             Player.PlaybackStarted += new EventHandler<PlayerEventArgs>(Player_PlaybackStarted);
+            Player.PlaybackStopped -= new EventHandler<PlayerEventArgs>(Player_PlaybackStopped);
             Player.PlaybackStopped += new EventHandler<PlayerEventArgs>(Player_PlaybackStopped);
+            Player.Beat -= new EventHandler<PlayerEventArgs>(Player_Beat);
             Player.Beat += new EventHandler<PlayerEventArgs>(Player_Beat);
+            tabButton.Click -= new RoutedEventHandler(tabButton_Click);
             tabButton.Click += new RoutedEventHandler(tabButton_Click);
+            resetButton.Click -= new RoutedEventHandler(resetButton_Click);
             resetButton.Click += new RoutedEventHandler(resetButton_Click);
         }
 
