@@ -56,22 +56,25 @@ namespace Ixnerix.Breezer.Controls
                 // Re-setting the same media is skipped so the collection handler is not detached
                 // and attached again for nothing.
                 if (value == Media) { return; }
-                if (Media != null)
-                {
-                    // Detaches from the previous media's tap-pad points before switching, so an
-                    // old track no longer triggers redraws here.
-                    Media.TapPadCues.Points.CollectionChanged -= Points_CollectionChanged;
-                }
                 SetValue(MediaProperty, value);
-                if (Media != null)
-                {
-                    Media.TapPadCues.Points.CollectionChanged += Points_CollectionChanged;
-                }
             }
         }
         static void MediaChangedCallback(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            ((CuePointsOverlay)obj).SyncUI();
+            CuePointsOverlay overlay = (CuePointsOverlay)obj;
+            MediaFile oldMedia = e.OldValue as MediaFile;
+            MediaFile newMedia = e.NewValue as MediaFile;
+            if (oldMedia != null)
+            {
+                // Detaches from the previous media's tap-pad points before switching, so an
+                // old track no longer triggers redraws here.
+                oldMedia.TapPadCues.Points.CollectionChanged -= overlay.Points_CollectionChanged;
+            }
+            if (newMedia != null)
+            {
+                newMedia.TapPadCues.Points.CollectionChanged += overlay.Points_CollectionChanged;
+            }
+            overlay.SyncUI();
         }
         public CuePointsOverlay()
         {
@@ -83,8 +86,8 @@ namespace Ixnerix.Breezer.Controls
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             WireEvents();
-            // The descriptor is created on Loaded, so it is null until then. DrawTapPadMarkers
-            // would throw if it ran with media before this point.
+            // The descriptor is also created with the field, so DrawTapPadMarkers can use it
+            // before this point.
             dragableCanvasLeftPropDescr = DependencyPropertyDescriptor.FromProperty(Canvas.LeftProperty, typeof(DragableCanvas));
             
         }
@@ -103,7 +106,7 @@ namespace Ixnerix.Breezer.Controls
         {
             DrawTapPadMarkers();
         }
-        private DependencyPropertyDescriptor dragableCanvasLeftPropDescr;
+        private DependencyPropertyDescriptor dragableCanvasLeftPropDescr = DependencyPropertyDescriptor.FromProperty(Canvas.LeftProperty, typeof(DragableCanvas));
         private void SyncUI()
         {
             // With no media, both canvases are emptied. The draw methods below would fail on a
