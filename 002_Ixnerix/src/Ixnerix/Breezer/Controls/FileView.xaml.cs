@@ -206,9 +206,9 @@ namespace Ixnerix.Breezer.Controls
                 HideSearchBar();
                 e.Handled = true;
             }
-            else if (e.Key == Key.Back && SearchFor.Length > 1)
+            else if (e.Key == Key.Back && SearchFor.Length > 0)
             {
-                SearchFor = SearchFor.Substring(0, SearchFor.Length - 2);
+                SearchFor = SearchFor.Substring(0, SearchFor.Length - 1);
                 e.Handled = true;
             }
             if (e.Handled)
@@ -314,7 +314,10 @@ namespace Ixnerix.Breezer.Controls
             }
 
             // Only media files are put on the clipboard; selected folders are skipped.
-            Clipboard.SetFileDropList(paths);
+            if (paths.Count > 0)
+            {
+                Clipboard.SetFileDropList(paths);
+            }
         }
 
         #endregion
@@ -409,6 +412,7 @@ namespace Ixnerix.Breezer.Controls
                 // This variable should be set
                 // in order to prevent unexpected folder selection
                 isRightMouseButtonDown = true;
+                dragStartPoint = e.GetPosition(null);
 
                 Point mousePos = Mouse.GetPosition(list);
                 DependencyObject hitTestDO = list.InputHitTest(mousePos) as DependencyObject;
@@ -430,6 +434,7 @@ namespace Ixnerix.Breezer.Controls
                 if (hitTestDO == null)
                 {
                     canDrag = false;
+                    draggingListViewItem = null;
                     return;
                 }
 
@@ -439,6 +444,7 @@ namespace Ixnerix.Breezer.Controls
 
                 var hittedItem = hitTestDO as ListViewItem;
                 hittedItem.IsSelected = true;
+                draggingListViewItem = hittedItem;
             }
             else if (e.ChangedButton == MouseButton.Left)
             {
@@ -449,9 +455,9 @@ namespace Ixnerix.Breezer.Controls
                 var mousePos = Mouse.GetPosition(list);
                 DependencyObject src = list.InputHitTest(mousePos) as DependencyObject;
 
-                while (src != null && src is Visual && !(src is ListViewItem))
+                while (src != null && !(src is ListViewItem))
                 {
-                    src = VisualTreeHelper.GetParent(src);
+                    src = src is Visual ? VisualTreeHelper.GetParent(src) : LogicalTreeHelper.GetParent(src);
                 }
 
                 if (src == null)
@@ -517,20 +523,20 @@ namespace Ixnerix.Breezer.Controls
             // another one.
             isDragging = true;
 
-            var paths = new string[list.SelectedItems.Count];
+            var paths = new List<string>();
 
             for (int i = 0; i < list.SelectedItems.Count; i++)
             {
                 if (this.list.SelectedItems[i] is MediaFile)
                 {
                     string path = ((MediaFile)list.SelectedItems[i]).FileName;
-                    paths[i] = path;
+                    paths.Add(path);
                 }
             }
 
             DataObject dataObject = null;
 
-            dataObject = new DataObject(DataFormats.FileDrop, paths);
+            dataObject = new DataObject(DataFormats.FileDrop, paths.ToArray());
 
             if (dataObject != null)
             {
