@@ -157,6 +157,7 @@ namespace Ixnerix.Breezer.Controls
 
         private void LocateInFolderBrowser_Executed(object sender, ExecutedRoutedEventArgs e)
         {
+            if (SelectedFolder == null) return;
             LocatePath(SelectedFolder.Path);
         }
 
@@ -360,8 +361,8 @@ namespace Ixnerix.Breezer.Controls
 
         public void LocatePath(string path)
         {
-            SyncView(path);
             AddRootNodesToMainView();
+            SyncView(path);
         }
 
         /// <summary>
