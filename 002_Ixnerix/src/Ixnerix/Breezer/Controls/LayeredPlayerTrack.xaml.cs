@@ -16,8 +16,8 @@ namespace Ixnerix.Breezer.Controls
     public partial class LayeredPlayerTrack : UserControl
     {
         /// <summary>
-        /// Created in UserControl_Loaded. Only Clear checks for null, so the other members need the
-        /// control to have loaded first.
+        /// Created in UserControl_Loaded. Only Clear and the volume callback check for null, so the
+        /// other members need the control to have loaded first.
         /// </summary>
         private AudioPlayer player;
         private bool isDragging;
@@ -64,11 +64,12 @@ namespace Ixnerix.Breezer.Controls
 
         /// <summary>
         /// Runs on every change, including changes from bindings, and passes the value to the
-        /// player, which must already exist.
+        /// player once it exists.
         /// </summary>
         private static void VolumeChangedCallBack(object sender, DependencyPropertyChangedEventArgs e)
         {
             var trackControl = (LayeredPlayerTrack) sender;
+            if (trackControl.player == null) return;
             trackControl.player.Volume = ((float) e.NewValue);
         }
 
