@@ -363,9 +363,9 @@ namespace Ixnerix.Breezer.Controls
         private void Next() {
             if(this.Context.CurrentFileView.Count < 1) return;
             var currentFileIndex = Context.CurrentFileView.IndexOf(this.CurrentMedia);
-            // Uses Count - 1 as the bound, so the item at the last index is never selected; e.g.
-            // with 5 items, moving from index 2 to 3 is refused.
-            if(currentFileIndex + 1 >= Context.CurrentFileView.Count - 1) return;
+            // Uses Count as the bound, so moving past the last item is refused; e.g. with 5
+            // items, moving from index 4 is refused.
+            if(currentFileIndex + 1 >= Context.CurrentFileView.Count) return;
             if(Context.CurrentFileView[currentFileIndex + 1] is MediaFile)
                 Context.CurrentFile = Context.CurrentFileView[currentFileIndex + 1] as MediaFile;            
         }
@@ -373,11 +373,11 @@ namespace Ixnerix.Breezer.Controls
         private void Previnous() {
             if(this.Context.CurrentFileView.Count < 1) return;            
             var currentFileIndex = Context.CurrentFileView.IndexOf(this.CurrentMedia);
-            // Steps back two positions and needs the target index to be at least 1; e.g. from
-            // index 4 it selects index 2, and from index 2 it does nothing.
-            if(currentFileIndex - 2 < 1) return;
-            if(Context.CurrentFileView[currentFileIndex - 2] is MediaFile)
-                Context.CurrentFile = Context.CurrentFileView[currentFileIndex - 2] as MediaFile;
+            // Steps back one position and needs the target index to be at least 0; e.g. from
+            // index 4 it selects index 3, and from index 0 it does nothing.
+            if(currentFileIndex - 1 < 0) return;
+            if(Context.CurrentFileView[currentFileIndex - 1] is MediaFile)
+                Context.CurrentFile = Context.CurrentFileView[currentFileIndex - 1] as MediaFile;
         }
         #endregion
         #endregion
