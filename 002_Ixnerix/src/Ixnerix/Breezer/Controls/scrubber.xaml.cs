@@ -258,7 +258,7 @@ namespace Ixnerix.Breezer.Controls {
       if (Media == null) return;
       // Only user drags seek here. Value changes set from code, such as position updates from the
       // player, do not feed back into the player.
-      if (dragStarted) {
+      if (dragStarted && !pSet) {
         SetPlayerPosition(e.NewValue);
       }
     }
