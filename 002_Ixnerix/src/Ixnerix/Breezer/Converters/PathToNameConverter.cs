@@ -26,11 +26,10 @@ namespace Ixnerix.Breezer.Converters
 		/// <returns></returns>
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
-			// A value that is not a Folder makes path null while value is not null, so path.Path
-			// throws.
+			// A value that is not a Folder makes path null, and it is then shown as no name.
 			Folder path = value as Folder;
 		#region Code
-			if ((value == null) || string.IsNullOrEmpty(path.Path))
+			if ((path == null) || string.IsNullOrEmpty(path.Path))
 				return "nill";
 			string result = path.Path;
 			// A length of 3 is treated as a drive root, such as "C:\". The volume label is shown
