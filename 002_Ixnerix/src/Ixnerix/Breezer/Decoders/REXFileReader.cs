@@ -313,6 +313,7 @@ namespace Ixnerix.Breezer.Decoders
                 {
                     // something has gone very wrong
                     this.initialized = false;
+                    throw;
                 }
                 finally
                 {
