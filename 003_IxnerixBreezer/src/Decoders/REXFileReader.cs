@@ -429,10 +429,11 @@ namespace Ixnerix.Breezer.Decoders
     }
 
     /// <summary>
-    /// Progress reports from the library are ignored.
+    /// Progress reports from the library are ignored, and loading always continues.
     /// </summary>
-    private static void Callback(int percentFinished, System.IntPtr userData)
+    private static REXProxy.REXCallbackResult Callback(int percentFinished, System.IntPtr userData)
     {
+      return REXProxy.REXCallbackResult.kREXCallback_Continue;
     }
 
     /// <summary>

@@ -499,11 +499,12 @@ namespace Ixnerix.Breezer.Decoders
         /// </summary>
         /// <param name="percentFinished">Percent finished.</param>
         /// <param name="userData">Data.</param>
-        private static void Callback(int percentFinished, IntPtr userData)
+        private static REXProxy.REXCallbackResult Callback(int percentFinished, IntPtr userData)
         {
             // The library invokes this during REXCreate with its progress, and the value is shown
-            // as a whole percentage.
+            // as a whole percentage. Loading always continues.
             Workspace.ShowStatusMessage(String.Format("Rex {0:N0}% read", percentFinished));
+            return REXProxy.REXCallbackResult.kREXCallback_Continue;
         }
 
         #endregion

@@ -108,7 +108,7 @@ namespace Ixnerix.Breezer.Decoders
         /// call it, or the collector can free the thunk.
         /// </summary>
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        public delegate void REXCallback(int percentFinished, IntPtr userData);
+        public delegate REXCallbackResult REXCallback(int percentFinished, IntPtr userData);
 
         /// <summary>
         /// SizeParamIndex 2 ties the marshalled buffer length to the size argument, so size must
