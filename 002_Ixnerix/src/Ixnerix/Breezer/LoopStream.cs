@@ -179,6 +179,11 @@ namespace Ixnerix.Breezer
 								// Works well most of the times, some notes are not very precise
 								Workspace.Player.Position = repeatStart;
 							}
+							else if (bytesRead < bytesRequired)
+							{
+								// The stream ended before the range end, so it rewinds to the range start
+								CurrentTime = TimeSpan.FromMilliseconds(repeatStart);
+							}
 						}
 					}
 					else
