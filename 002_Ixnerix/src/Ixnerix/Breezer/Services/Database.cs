@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -44,8 +45,8 @@ namespace Ixnerix.Breezer.Services
         private TaskFactory hashingTaskFactory = new TaskFactory(CancellationToken.None, TaskCreationOptions.None, TaskContinuationOptions.LongRunning, TaskScheduler.Default);
         private TaskFactory hashCacheTaskFactory = new TaskFactory(CancellationToken.None, TaskCreationOptions.None, TaskContinuationOptions.LongRunning, TaskScheduler.Default);
         /// <summary>
-        /// Filled by GetOrCreateFileShadow and emptied by the timer tick after a batch save; both
-        /// sides use the list without taking syncRoot.
+        /// Filled by GetOrCreateFileShadow and emptied by the timer tick before a batch save; both
+        /// sides use the list under syncRoot.
         /// </summary>
         private List<FileHash> cachedHashes  = new List<FileHash>();
         private DispatcherTimer hashCacheTimer = new DispatcherTimer(DispatcherPriority.Background);
@@ -207,11 +208,12 @@ namespace Ixnerix.Breezer.Services
             FileSystemItemShadow shadow  = null;
             shadow = RetrieveFileSystemItemShadow(folder, filename);
             
-            // Reads shadow.Folder with no null check, so a null result from the lookup throws here
-            // when the backup table is active.
-            if( Settings.IsHashingBackupTableActive) {
+            // A null result from the lookup is not cached.
+            if( Settings.IsHashingBackupTableActive && shadow != null) {
                 var cachedHash = new FileHash(shadow.Folder, shadow.Hash, shadow.Filename);
-                cachedHashes.Add(cachedHash);
+                lock(syncRoot) {
+                    cachedHashes.Add(cachedHash);
+                }
             }
 
             return shadow;
@@ -271,7 +273,7 @@ namespace Ixnerix.Breezer.Services
                     shadow.Hash = Settings.RetrieveShadowsByHash ? hash : SharedMethods.GetMD5HashFromFile(fullpath);
                     try {
                     shadow.Save();
-                    } catch(System.Exception ex) {}
+                    } catch(System.Exception) { throw; }
                     Workspace.ShowStatusMessage("Created database shadow for {0}", itemPath);
                 }
                 else {
@@ -355,10 +357,13 @@ namespace Ixnerix.Breezer.Services
             if (cachedHashes.Count == 0) return;
             Action action = () => {
                 Workspace.ShowStatusMessage("Writing cached hashes to database backup...");
-                Gateway.ExecuteBatchSave(cachedHashes, Entity.SaveOptions.DontLogErrors | Entity.SaveOptions.IgnoreUnhandledExceptions);
-                // Cleared after the save, so hashes added during the batch save may be dropped
-                // without being written.
-                cachedHashes.Clear();
+                List<FileHash> pending;
+                lock(syncRoot) {
+                    pending = new List<FileHash>(cachedHashes);
+                    cachedHashes.Clear();
+                }
+                Gateway.ExecuteBatchSave(pending, Entity.SaveOptions.DontLogErrors | Entity.SaveOptions.IgnoreUnhandledExceptions);
+                // Hashes added during the batch save stay in the list for the next tick.
                 Workspace.ShowStatusMessage("Cached hashes saved to hash backup file!");
                 return;
             };
@@ -394,7 +399,7 @@ namespace Ixnerix.Breezer.Services
             try {
                 val = Gateway.ExecuteScalarCommand("SELECT Value FROM Parameters WHERE Name= 'Schema'");
                 if( val == System.DBNull.Value ) returnVal = 0.0f;
-                else returnVal = float.Parse( Convert.ToString(val) );
+                else returnVal = float.Parse( Convert.ToString(val, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture );
             }
             catch {
                 throw new AppException("Current database does not appear to be a Breezer compatible DB");
