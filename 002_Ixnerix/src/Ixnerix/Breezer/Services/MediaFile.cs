@@ -16,10 +16,10 @@ namespace Ixnerix.Breezer.Services
         public static readonly DependencyProperty HasCuePointsProperty = DependencyProperty.Register("HasCuePoints", typeof(bool), typeof(MediaFile), new UIPropertyMetadata(false));
         public static readonly DependencyProperty ChunkDataProperty = DependencyProperty.Register("ChunkData", typeof(string), typeof(MediaFile), new UIPropertyMetadata(string.Empty));
         /// <summary>
-        /// A null default on a TimeSpan property is rejected by WPF when the type is registered,
-        /// because a value type cannot be null.
+        /// The TimeSpan property defaults to TimeSpan.Zero, because WPF rejects a null default
+        /// for a value type when the type is registered.
         /// </summary>
-        public static readonly DependencyProperty LengthProperty = DependencyProperty.Register("Length", typeof(TimeSpan), typeof(MediaFile), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty LengthProperty = DependencyProperty.Register("Length", typeof(TimeSpan), typeof(MediaFile), new UIPropertyMetadata(TimeSpan.Zero));
         public static readonly DependencyProperty SizeProperty = DependencyProperty.Register("Size", typeof(long), typeof(MediaFile), new UIPropertyMetadata((long)0));
         public static readonly DependencyProperty FormatProperty = DependencyProperty.Register("Format", typeof(String), typeof(MediaFile), new UIPropertyMetadata(string.Empty));
         public static readonly DependencyProperty TypeProperty = DependencyProperty.Register("Type", typeof(String), typeof(MediaFile), new UIPropertyMetadata(string.Empty));
