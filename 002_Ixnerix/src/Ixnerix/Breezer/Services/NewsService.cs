@@ -167,17 +167,20 @@ namespace Ixnerix.Breezer.Services
         public void SaveReadFeeds()
         {
             StringBuilder sb = new StringBuilder();
-            // Only read guids are written. Entries loaded from the file stay in the dictionary, so
-            // they are rewritten on every save.
-            foreach (var item in feedItems.Where(item => item.Value.Read))
+            lock (feedItems)
             {
-                sb.AppendLine(item.Key);
-            }
+                // Only read guids are written. Entries loaded from the file stay in the dictionary, so
+                // they are rewritten on every save.
+                foreach (var item in feedItems.Where(item => item.Value.Read))
+                {
+                    sb.AppendLine(item.Key);
+                }
 
-            // With no read items nothing is written, and the file keeps its previous contents.
-            if (sb.Length > 0)
-            {
-                File.WriteAllText(READ_FEED_FILE, sb.ToString());
+                // With no read items nothing is written, and the file keeps its previous contents.
+                if (sb.Length > 0)
+                {
+                    File.WriteAllText(READ_FEED_FILE, sb.ToString());
+                }
             }
         }
 
@@ -267,20 +270,22 @@ namespace Ixnerix.Breezer.Services
                     }
                     // The guid is the dedupe key. Guids loaded as read at startup are already
                     // present, so those items raise no event.
-                    if (!feedItems.ContainsKey(item.Guid))
+                    bool isNew = false;
+                    lock (feedItems)
                     {
-                        // Both escaped (\") and plain quotes are removed after cleaning.
-                        item.Title = Clean(item.Title).Replace("\\\"", string.Empty).Replace("\"", string.Empty);
-                        item.Description = Clean(item.Description);
-                        lock (feedItems)
+                        if (!feedItems.ContainsKey(item.Guid))
                         {
+                            // Both escaped (\") and plain quotes are removed after cleaning.
+                            item.Title = Clean(item.Title).Replace("\\\"", string.Empty).Replace("\"", string.Empty);
+                            item.Description = Clean(item.Description);
                             feedItems.Add(item.Guid, item);
+                            isNew = true;
                         }
+                    }
 
-                        if (NewFeedItem != null)
-                        {
-                            this.NewFeedItem(this, new FeedItemEventArgs<FeedItem>(item));
-                        }
+                    if (isNew && NewFeedItem != null)
+                    {
+                        this.NewFeedItem(this, new FeedItemEventArgs<FeedItem>(item));
                     }
                 }
 
