@@ -184,12 +184,9 @@ namespace Ixnerix.Breezer.Services
 					{
 						for (int i = 0; i < words.Length; i++)
 						{
-							// For example, "a b" gives .*(a).*.*|.*(b).* in this mode.
-							pattern += string.Format(@".*({0}).*", System.Text.RegularExpressions.Regex.Escape(words[i]));
-							if (i < (words.Length - 1))
-							{
-								pattern += @".*|";
-							}
+							// For example, "a b" gives (?=.*(a))(?=.*(b)) in this mode, so a name
+							// must contain every word.
+							pattern += string.Format(@"(?=.*({0}))", System.Text.RegularExpressions.Regex.Escape(words[i]));
 						}
 
 						break;
@@ -553,6 +550,7 @@ namespace Ixnerix.Breezer.Services
 			finally
 			{
 				inScan = false;
+				EndScanAction();
 			}
 		}
 
@@ -719,9 +717,9 @@ namespace Ixnerix.Breezer.Services
 
 			this.Dispatcher.Invoke(() =>
 			{
-				if (this.CurrentFileView.Count > 0)
+				if (list.Count > 0)
 				{
-					this.CurrentFileView.Clear();
+					list.Clear();
 				}
 			});
 			
@@ -744,7 +742,7 @@ namespace Ixnerix.Breezer.Services
 						queryBuilder.AppendLine(this.BuildFolderSubQueryForTags(folder.Path));
 					}
 
-					queryBuilder.Append(@" AND $DYNFILTER GROUP BY [ID], [Filename], [Filesize], [Path], [Type], [FTFOB51]");
+					queryBuilder.Append(@" AND (TagID IN (");
 					for (int i = 0; i < tags.Count; i++)
 					{
 						// Each tag identity is quoted and escaped, then joined with commas.
@@ -767,6 +765,7 @@ namespace Ixnerix.Breezer.Services
 						}
 					}
 					queryBuilder.AppendLine(@") ");
+					queryBuilder.Append(@" AND $DYNFILTER GROUP BY [ID], [Filename], [Filesize], [Path], [Type], [FTFOB51]");
 				}
 				else
 				{
@@ -783,7 +782,7 @@ namespace Ixnerix.Breezer.Services
 					{
 						queryBuilder.AppendFormat(@"'{0}'", EscapeSqlLiteral(tags[i].Identity));
 
-						if (i < tags.Count - 1 || this.SearchAlsoForChildTags)
+						if (i < tags.Count - 1)
 						{
 							queryBuilder.Append(@",");
 						}
@@ -997,8 +996,7 @@ namespace Ixnerix.Breezer.Services
 		}
 
 		/// <summary>
-		/// The same walk as BuildChildTagSubQuery, but it writes a comma after every child ID,
-		/// including the last.
+		/// The same walk as BuildChildTagSubQuery, but it writes a comma before every child ID.
 		/// </summary>
 		private void BuildChildTagInQuery(Tag parent, StringBuilder builder, int recursion = 0)
 		{
@@ -1013,8 +1011,8 @@ namespace Ixnerix.Breezer.Services
 			{
 				for (int i = 0; i < parent.Childs.Count; i++)
 				{
-					builder.AppendFormat(@"'{0}'", EscapeSqlLiteral(parent.Childs[i].Identity));
 					builder.Append(@",");
+					builder.AppendFormat(@"'{0}'", EscapeSqlLiteral(parent.Childs[i].Identity));
 				}
 
 				for (int i = 0; i < parent.Childs.Count; i++)
@@ -1060,6 +1058,7 @@ namespace Ixnerix.Breezer.Services
 		{
 			if (!BeginScanAction())
 			{
+				RemoveFolderScanState(parent);
 				return;
 			}
 
@@ -1274,6 +1273,8 @@ namespace Ixnerix.Breezer.Services
 		/// </summary>
 		private bool BeginScanAction()
 		{
+            lock (searchOperationAutoResetEvent)
+            {
             int waitCount = 0;
 
             // A running scan sees this flag and breaks out of its loops. That makes its
@@ -1312,7 +1313,9 @@ namespace Ixnerix.Breezer.Services
             // scan to end.
             searchOperationAutoResetEvent.Reset();
 
+            inScan = true;
             return true;
+            }
 		}
 
 		public void RunSystemDrivesRetrieval(Folder parentFolder, TreeView targetTreeView)
