@@ -113,8 +113,12 @@ namespace Ixnerix.Breezer {
         private void UpdateApplication() {
             if(ApplicationDeployment.IsNetworkDeployed) {
                 ApplicationDeployment ad = ApplicationDeployment.CurrentDeployment;
-                // Handlers are added on each call and never removed, so repeated checks within one
-                // process attach them again and each event fires them once per attachment.
+                // Handlers are detached before being added, so repeated checks within one
+                // process keep a single attachment and each event fires them once.
+                ad.CheckForUpdateCompleted -=
+                    new CheckForUpdateCompletedEventHandler(ad_CheckForUpdateCompleted);
+                ad.CheckForUpdateProgressChanged -=
+                    new DeploymentProgressChangedEventHandler(ad_CheckForUpdateProgressChanged);
                 ad.CheckForUpdateCompleted +=
                     new CheckForUpdateCompletedEventHandler(ad_CheckForUpdateCompleted);
                 ad.CheckForUpdateProgressChanged +=
