@@ -17,7 +17,7 @@ public static class ServiceLocator
     private static UIService uiService;
     private static HistoryService historyService;
     private static Database database;
-    private static readonly Guid App = new Guid();
+    private static readonly Guid App = Guid.NewGuid();
 
     /// <summary>
     /// Provides Database
