@@ -467,6 +467,7 @@ namespace Ixnerix.Breezer.AudioKernel
                 this.inResetMethod = true;
                 Stop(true);
 
+                MediaFile media = mediaFile;
                 UnloadFile();
 
                 // The device is disposed and nulled so the next Load builds a fresh one through
@@ -478,9 +479,9 @@ namespace Ixnerix.Breezer.AudioKernel
                     device = null;
                 }
 
-                if (mediaFile != null)
+                if (media != null)
                 {
-                    this.Load(mediaFile);
+                    this.Load(media);
                 } 
 
                 if (Resetted != null)
@@ -631,12 +632,16 @@ namespace Ixnerix.Breezer.AudioKernel
             lock (this)
             {
                 Stop();
+                CloseFile();
                 if (device != null)
                 {
                     device.Dispose();
                     device = null;
                 }
             }
+
+            if (Application.Current != null)
+                Application.Current.Exit -= Current_Exit;
 
             GC.SuppressFinalize(this);
         }
@@ -720,6 +725,7 @@ namespace Ixnerix.Breezer.AudioKernel
         private void OpenFile(string filename)
         {
             this.filename = filename;
+            CloseFile();
             CreateInputStream(filename);
             device.Init(loopStream);
             GenerateWaveformData(filename);
@@ -903,6 +909,7 @@ namespace Ixnerix.Breezer.AudioKernel
                 // The old device's stopped handler is removed so it cannot rewind the new stream
                 // or raise PlaybackStopped.
                 device.PlaybackStopped -= device_PlaybackStopped;
+                device.Dispose();
                 device = null;
             }
 
@@ -1129,9 +1136,10 @@ namespace Ixnerix.Breezer.AudioKernel
                     }
                     catch
                     {
-                        Debugger.Break();
+                        if (Debugger.IsAttached)
+                            Debugger.Break();
                         // catching a corruption while trying to read out-of-bound points. the cicle is not perfectly calculated.
-                        continue;
+                        break;
                     }
 
                     // Every per-frame peak is kept as well as the compressed points. The full list
