@@ -18,6 +18,7 @@ namespace Ixnerix.Breezer.AudioKernel
 
         private int startIndex;
         private int endIndex;
+        private bool isFull;
 
         /// <summary>
         /// Determines how many elements currently stored in circular buffer.
@@ -26,8 +27,7 @@ namespace Ixnerix.Breezer.AudioKernel
         {
             get
             {
-                // Equal indices read as empty, so an empty buffer and one whose indices have met
-                // report the same Count of 0.
+                // Equal indices mean either empty or full; the isFull flag tells the two apart.
                 if (endIndex > startIndex)
                 {
                     return endIndex - startIndex;
@@ -39,7 +39,7 @@ namespace Ixnerix.Breezer.AudioKernel
                 }
                 else
                 {
-                    return 0;
+                    return this.isFull ? innerBuffer.Length : 0;
                 }
             }
         }
@@ -87,6 +87,11 @@ namespace Ixnerix.Breezer.AudioKernel
                 Array.Copy(data, 0, this.innerBuffer, this.endIndex, data.Length);
                 this.endIndex += data.Length;
             }
+
+            if (data.Length > 0 && this.endIndex == this.startIndex)
+            {
+                this.isFull = true;
+            }
         }
 
         /// <summary>
@@ -103,6 +108,11 @@ namespace Ixnerix.Breezer.AudioKernel
             }
 
             var data = new byte[len];
+            if (!keepData && len > 0)
+            {
+                this.isFull = false;
+            }
+
             // Like Write, a read ending exactly at the array end takes this branch and moves
             // startIndex back to 0.
             if (this.startIndex + len >= this.innerBuffer.Length)
@@ -175,6 +185,7 @@ namespace Ixnerix.Breezer.AudioKernel
         public void Clear()
         {
             this.startIndex = this.endIndex = 0;
+            this.isFull = false;
         }
     }
 }
