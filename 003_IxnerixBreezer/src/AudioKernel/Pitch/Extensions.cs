@@ -21,10 +21,10 @@ namespace Ixnerix.Breezer.AudioKernel.Pitch {
             if (toBuffer == null || fromBuffer.Length == 0 || toBuffer.Length == 0) return;
 
             int fromBegin = fromStart;
-            int fromEnd = fromStart + length;
+            int fromEnd = fromStart + length - 1;
 
             int toBegin = toStart;
-            int toEnd = toStart + length;
+            int toEnd = toStart + length - 1;
 
             if (fromBegin < 0) {
                 toBegin -= fromBegin;
