@@ -206,16 +206,12 @@ namespace Ixnerix.Breezer.Decoders
             float[] _Right = (rexInfo.fChannels==2)?new float[BufferSizeInFrames]:null;
 
             BufferAddress buffer = new BufferAddress();
-            fixed (float* ptr = &_Left[0])
-            {
-              buffer.Left = ptr;
-            }
+            GCHandle leftPin = GCHandle.Alloc(_Left, GCHandleType.Pinned);
+            GCHandle rightPin = (rexInfo.fChannels == 2) ? GCHandle.Alloc(_Right, GCHandleType.Pinned) : default(GCHandle);
+            buffer.Left = (float*)leftPin.AddrOfPinnedObject().ToPointer();
             if (rexInfo.fChannels == 2)
             {
-              fixed (float* ptr = &_Right[0])
-              {
-                buffer.Right = ptr;
-              }
+              buffer.Right = (float*)rightPin.AddrOfPinnedObject().ToPointer();
             }
             else
             {
@@ -230,6 +226,11 @@ namespace Ixnerix.Breezer.Decoders
             Marshal.StructureToPtr(buffer, bufferPtr, true);
 
             error = REXProxy.REXRenderPreviewBatch(nativeHandle, BufferSizeInFrames, bufferPtr);
+            leftPin.Free();
+            if (rightPin.IsAllocated)
+            {
+              rightPin.Free();
+            }
             CheckREXAPIReturnValue(error, "REXRenderSlice");
 
             float[] arr;
