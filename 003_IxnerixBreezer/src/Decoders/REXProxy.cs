@@ -105,7 +105,7 @@ namespace Ixnerix.Breezer.Decoders
     /// Marked cdecl to match the native callback convention.
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    public delegate void REXCallback(int percentFinished, System.IntPtr userData); //REXCallbackResult(*REXCallback)(int percentFinished, void *pUserData)
+    public delegate REXCallbackResult REXCallback(int percentFinished, System.IntPtr userData); //REXCallbackResult(*REXCallback)(int percentFinished, void *pUserData)
 
     /// <summary>
     /// Values must match the native codes. NoError is 1, so default(REXError), which is 0, does not
