@@ -502,15 +502,21 @@ namespace Ixnerix.Breezer.Services
                 {
                     // The counters are checked before decrementing because ClearScanQueue may
                     // already have reset them to zero while this action was still running.
-                    if (scanQueueLength > 0)
-                        scanQueueLength--;
-                    if (queuedScans.Count > 0)
-                        queuedScans.Pop();
+                    lock (queuedScans)
+                    {
+                        if (scanQueueLength > 0)
+                            scanQueueLength--;
+                        if (queuedScans.Count > 0)
+                            queuedScans.Pop();
+                    }
                 }
             };
 
-            scanQueueLength++;
-            queuedScans.Push(this);
+            lock (queuedScans)
+            {
+                scanQueueLength++;
+                queuedScans.Push(this);
+            }
             EnqueueScanAction(action);
         }
 
@@ -573,8 +579,11 @@ namespace Ixnerix.Breezer.Services
             // enqueued later would otherwise be cancelled at once. It must come after the wait so
             // that the tasks being drained still see the cancelled token.
             CreateCancellationToken();
-            scanQueueLength = 0;
-            queuedScans.Clear();
+            lock (queuedScans)
+            {
+                scanQueueLength = 0;
+                queuedScans.Clear();
+            }
         }
 
         // Display the path.
@@ -589,6 +598,8 @@ namespace Ixnerix.Breezer.Services
         /// <param name="decodeRiffChunk">if set to <c>true</c> [decode riff chunk].</param>
         public void Rescan(bool decodeRiffChunk)
         {
+            tags.Clear();
+            cues = new CuePointCollection(this);
             ScanFile(System.IO.Path.Combine(Path, FileName), true);
         }
 
@@ -674,7 +685,7 @@ namespace Ixnerix.Breezer.Services
                         }
 
                         if (AddStartAndEndCuePoints)
-                            mediaFile.Cues.AddCuePoint((int)(SamplesPerMillisecond * Length.TotalMilliseconds), "End", "Red");
+                            mediaFile.Cues.AddCuePoint((int)((float)waveFormat.SampleRate / 1000.0f * readerStream.TotalTime.TotalMilliseconds), "End", "Red");
                     }
 
                     if (cwfr.Tags != null)
@@ -787,10 +798,13 @@ namespace Ixnerix.Breezer.Services
                     // Disposes the reader on both success and failure, so the file handle is
                     // released before any exception leaves.
                     readerStream.Dispose();
+                    readerStream = null;
                 }
             }
             catch
             {
+                if (readerStream != null)
+                    readerStream.Dispose();
                 // Marks the instance as failed, then rethrows the original exception. For queued
                 // scans it ends up in the faulted task.
                 mediaFile.Type = mediaFile.Format = MediaFile.unknown;
