@@ -389,7 +389,7 @@ namespace Ixnerix.Solvorix.Core
 
         /// <summary>
         /// Property descriptors are built once per concrete type and reused by the indexer. The
-        /// final read is outside the lock, but the entry is never removed once it has been added.
+        /// final read is done under the same lock.
         /// </summary>
         [XmlIgnore]
         public PropertyDescriptorCollection Shape
@@ -401,12 +401,12 @@ namespace Ixnerix.Solvorix.Core
                 {
                     Monitor.Enter(Entity.shapes, ref mlockTaken);
                     if (!shapes.ContainsKey(GetType())) shapes.Add(GetType(), TypeDescriptor.GetProperties(this));
+                    return shapes[GetType()];
                 }
                 finally
                 {
                     if (mlockTaken) Monitor.Exit(Entity.shapes);
                 }
-                return shapes[GetType()];
             }
         }
 
