@@ -148,10 +148,13 @@ namespace Ixnerix.Solvorix.Core
         protected override void RemoveItem(int index)
         {
             T item = this[index];
-            // Unlike InsertItem and ClearItems, this records the Delete even while tracking is
+            // Like InsertItem and ClearItems, no Delete is recorded while tracking is
             // suspended. The parent key stays null if the owner is not yet persisted.
-            ListOperation operation = new ListOperation(OperationType.Delete, owner, item.UniqueIdentifier);
-            operations.Push(operation);
+            if (!suspendTracking)
+            {
+                ListOperation operation = new ListOperation(OperationType.Delete, owner, item.UniqueIdentifier);
+                operations.Push(operation);
+            }
             owner.IsChanged = true;
             base.RemoveItem(index);
             
@@ -222,7 +225,11 @@ namespace Ixnerix.Solvorix.Core
                 return;
 
             BridgedRelation bridgedRelation = relation as BridgedRelation;
-            // Operations are popped newest first, and the stack is empty once the loop completes.
+            // The stack is reordered so operations are popped oldest first, and it is empty once the loop completes.
+            ListOperation[] pending = operations.ToArray();
+            operations.Clear();
+            foreach (ListOperation p in pending)
+                operations.Push(p);
             while (operations.Count > 0)
             {
                 ListOperation op = operations.Pop();
