@@ -158,9 +158,9 @@ namespace Ixnerix.Solvorix.Core
         /// </summary>
         public void BeginInit()
         {
-            // Only major version 6 skips starting the services; any other major version walks the
-            // installed services.
-            if (Environment.OSVersion.Version.Major == 6)
+            // Major version 6 and above skips starting the services; earlier major versions walk
+            // the installed services.
+            if (Environment.OSVersion.Version.Major >= 6)
             {
                 //We are running on Vista or later so we don't have to do anything
             }
