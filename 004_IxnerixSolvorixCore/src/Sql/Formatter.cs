@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Ixnerix.Solvorix.Core.Sql
 {
@@ -51,7 +52,7 @@ namespace Ixnerix.Solvorix.Core.Sql
 
 		/// <summary>
 		/// DBNull is returned unchanged. Strings and Guids are quoted with embedded quotes doubled,
-		/// so O'Brien becomes 'O''Brien'. Other value types use ToString.
+		/// so O'Brien becomes 'O''Brien'. DateTime values are quoted in ISO 8601 form. Other value types use ToString.
 		/// </summary>
 		public static object FormatValue(object value)
 		{
@@ -63,7 +64,7 @@ namespace Ixnerix.Solvorix.Core.Sql
 			}
 			if (type == typeof(DateTime))
 			{
-				return (value.ToString());
+				return string.Format("'{0}'", ((DateTime)value).ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fff", CultureInfo.InvariantCulture));
 			}
 			if (type.IsValueType)
 			{
