@@ -109,11 +109,15 @@ namespace Ixnerix.Solvorix.Core.Sql
 
 			sb.Append("JOIN " + joinedTable + " ON (");
 
-			// Each predicate's text is appended as is. No AND or OR is inserted between
+			// Each predicate's text is appended as is, with AND inserted between
 			// predicates.
+			bool first = true;
 			foreach (WherePredicate node in conditions)
 			{
+				if (!first)
+					sb.Append(" AND ");
 				sb.Append(node.ToString());
+				first = false;
 			}
 
 			// The trailing CRLF lets several joins be concatenated one per line.
