@@ -60,8 +60,8 @@ namespace Ixnerix.Solvorix.Core.Sql
 
 		/// <summary>
 		/// Wildcards follow ScanDirection. For pattern abc, Left gives '%abc', Right gives 'abc%'
-		/// and Both gives '%abc%'. The result has leading and trailing spaces. Negate is not read
-		/// here.
+		/// and Both gives '%abc%'. The result has leading and trailing spaces. When Negate is set
+		/// the operator is NOT LIKE.
 		/// </summary>
 		public override string ToString()
 		{
@@ -69,19 +69,20 @@ namespace Ixnerix.Solvorix.Core.Sql
 			// Single quotes are doubled so the pattern stays inside the literal. A null pattern
 			// renders as empty.
 			string pattern = rightExpression == null ? null : rightExpression.Replace("'", "''");
+			string likeOperator = negate ? "NOT LIKE" : "LIKE";
 
 			switch (ScanDirection)
 			{
 				case Direction.Left:
-					result = string.Format(" {0} LIKE '%{1}' ", LeftExpression, pattern);
+					result = string.Format(" {0} {2} '%{1}' ", LeftExpression, pattern, likeOperator);
 					break;
 
 				case Direction.Right:
-					result = string.Format(" {0} LIKE '{1}%' ", LeftExpression, pattern);
+					result = string.Format(" {0} {2} '{1}%' ", LeftExpression, pattern, likeOperator);
 					break;
 
 				case Direction.Both:
-					result = string.Format(" {0} LIKE '%{1}%' ", LeftExpression, pattern);
+					result = string.Format(" {0} {2} '%{1}%' ", LeftExpression, pattern, likeOperator);
 					break;
 
 				default:
