@@ -42,15 +42,17 @@ namespace Ixnerix.Solvorix.Core.Sql
 		public override string ToString()
 		{
 			// Zero means no limit, and the single space keeps the SELECT text separated. RowCount
-			// 10 gives "TOP 10 ", or "TOP 10 WITH TIES" when WithTies is set.
+			// 10 gives "TOP 10 ", or "TOP 10 WITH TIES " when WithTies is set.
 			if (rowCount == 0) return " ";
 			StringBuilder query = new StringBuilder();
 
 			query.Append("TOP ");
 			query.Append(rowCount);
+			if (percent)
+				query.Append(" PERCENT");
 
 			if (withTies)
-				query.Append(" WITH TIES");
+				query.Append(" WITH TIES ");
 			else
 				query.Append(" ");
 
