@@ -61,6 +61,7 @@ namespace Ixnerix.Solvorix.Core
 			trackedLists.Clear();
 			tracks.Clear();
 			tracksToBeDeleted.Clear();
+			checker.Clear();
 		}
 
 		internal static ListTrack GetListTrack(object list)
