@@ -49,7 +49,9 @@ namespace Ixnerix.Shared.Controls
 			SetupEvents();
 			
 			// We'll rebuild the tree every five seconds to keep it up to date
-			new DispatcherTimer( TimeSpan.FromSeconds( 5.0 ), DispatcherPriority.Background, TreeView_Update, this.Dispatcher );
+			DispatcherTimer timer = new DispatcherTimer( TimeSpan.FromSeconds( 5.0 ), DispatcherPriority.Background, TreeView_Update, this.Dispatcher );
+			Unloaded += ( s, args ) => timer.Stop();
+			Loaded += ( s, args ) => timer.Start();
 		}
 
 		private void SetupEvents()
@@ -206,9 +208,13 @@ namespace Ixnerix.Shared.Controls
 					// For example, label "System" and Name "C:\" give "System (C:)".
 					subItem.Header = string.Format( "{0} ({1}:)", drive.VolumeLabel, drive.Name[0] );
 
-					if( Directory.GetDirectories( drive.Name ).Length > 0 )
-						// Insert a null child item which will be replaced when the parent node is expanded
-						subItem.Items.Add( null );
+					try
+					{
+						if( Directory.GetDirectories( drive.Name ).Length > 0 )
+							// Insert a null child item which will be replaced when the parent node is expanded
+							subItem.Items.Add( null );
+					}
+					catch { }
 				}
 				else
 				{
