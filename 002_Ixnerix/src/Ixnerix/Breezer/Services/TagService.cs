@@ -688,7 +688,7 @@ namespace Ixnerix.Breezer.Services {
                 // For example, 441000 samples at 44.1 samples per millisecond is 10000 ms, or
                 // 0:10.0.
                 TimeSpan ts = TimeSpan.FromMilliseconds(annotation.Position / mediaFile.SamplesPerMillisecond);
-                sb.AppendFormat("{0}:{1}.{2} ({3})\r", ts.TotalMinutes, ts.Seconds, ts.Milliseconds, annotation.Identity);
+                sb.AppendFormat("{0}:{1}.{2} ({3})\r", (int)ts.TotalMinutes, ts.Seconds, ts.Milliseconds, annotation.Identity);
                 sb.AppendFormat("    Note by {1} at {0}: {2}\r\r", annotation.Timestamp, annotation.UserName, annotation.Text);
                 File.AppendAllText(filename, sb.ToString());
             }
