@@ -35,7 +35,7 @@ namespace Ixnerix.Breezer.AudioKernel
         private IWavePlayer device;
         private LoopStream loopStream;
         private bool lastLoopPlayerFlag;
-        private float lastVolume;
+        private float lastVolume = 1;
         private string filename;
         private MediaFile mediaFile;
         private long oldRepeatStart;
