@@ -154,6 +154,10 @@ namespace Ixnerix.Breezer.AudioKernel
                             if (innerStream.CurrentTime.TotalMilliseconds >= RepeatEnd) {
                                 CurrentTime = TimeSpan.FromMilliseconds(repeatStart);
                             }
+                            else if (readFromChildStream < bytesRequired) {
+                                // The stream ended before the range end, so it rewinds to the range start
+                                CurrentTime = TimeSpan.FromMilliseconds(repeatStart);
+                            }
                         }
                     }
                     else {
