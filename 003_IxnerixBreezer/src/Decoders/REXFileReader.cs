@@ -139,7 +139,7 @@ namespace Ixnerix.Breezer.Decoders
 
     /// <summary>
     /// Decodes every slice in one pass through the preview renderer, at the sample rate and tempo
-    /// stored by ReadMetadata. Any failure is caught and leaves initialized false.
+    /// stored by ReadMetadata. Any failure leaves initialized false and is thrown on to the reader.
     /// </summary>
     private unsafe void DecodeWaveData()
     {
@@ -275,6 +275,7 @@ namespace Ixnerix.Breezer.Decoders
         catch
         {
           this.initialized = false;
+          throw;
         }
         finally
         {
