@@ -50,7 +50,7 @@ namespace Ixnerix.Solvorix.Core.Sql
 		/// </summary>
 		public override string ToString()
 		{
-			string result = LeftExpression;
+			string result = (negate ? "NOT " : "") + LeftExpression;
 			// DateTime bounds keep only the date, as yyyyMMdd cast to SMALLDATETIME, so the time
 			// of day is dropped.
 			if ((begin.GetType() == typeof(DateTime)) && (end.GetType() == typeof(DateTime)))

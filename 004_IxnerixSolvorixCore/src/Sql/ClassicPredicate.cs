@@ -57,12 +57,12 @@ namespace Ixnerix.Solvorix.Core.Sql
 
 		/// <summary>
 		/// Builds "left operator right". A non-null RightValue is rendered as a literal through
-		/// Formatter.FormatValue; otherwise RightExpression is appended verbatim. Negate is not
-		/// read here, and an operator with no case below adds no symbol.
+		/// Formatter.FormatValue; otherwise RightExpression is appended verbatim. Negate puts NOT
+		/// before it, and an operator with no case below adds no symbol.
 		/// </summary>
 		public override string ToString()
 		{
-			string result = LeftExpression + " ";
+			string result = (negate ? "NOT " : "") + LeftExpression + " ";
 			switch (@operator)
 			{
 				case Operators.Equal:
