@@ -444,7 +444,10 @@ namespace App
                     strFilePath.Add(currentFile);
                 }
             }
-            Clipboard.SetFileDropList(strFilePath);
+            if (strFilePath.Count > 0)
+            {
+                Clipboard.SetFileDropList(strFilePath);
+            }
         }
 
         private void CopyFilePath_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -467,7 +470,10 @@ namespace App
                     strFilePath.Add(currentFile);
                 }
             }
-            Clipboard.SetFileDropList(strFilePath);
+            if (strFilePath.Count > 0)
+            {
+                Clipboard.SetFileDropList(strFilePath);
+            }
         }
 
         /// <summary>
