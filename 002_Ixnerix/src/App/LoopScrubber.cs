@@ -239,7 +239,7 @@ namespace App {
         }
 
         private void OnPlayerPropertyChanged(object d, PropertyChangedEventArgs e) {
-            if (e.PropertyName == StringTable.dz(-1674178363)) {
+            if (e.PropertyName == StringTable.dz(-1674178363) && !isDragging) {
                 SetSliderValue(Context.Player.Position);
             }
         }
