@@ -285,6 +285,9 @@ GO
             Assert.Equal(3, Gateway.ExecuteScalarCommand("SELECT COUNT(*) FROM GenreLoops INNER JOIN Loops ON Loops.Id = LoopId WHERE GenreId=@0", electronic));
 
             electronic.Loops.Remove(drone);
+            // The list's changes are saved in the order they were made: pad stays.
+            electronic.Loops.Remove(pad);
+            electronic.Loops.Add(pad);
             electronic.Save();
             Assert.Equal(2, Gateway.ExecuteScalarCommand("SELECT COUNT(*) FROM GenreLoops WHERE GenreId=@0", electronic));
 
