@@ -153,6 +153,11 @@ namespace Breezer.Tests
                 stream.FlushInternalBuffer();
                 stream.Read(buffer, 0, 8);
                 Assert.InRange(BitConverter.ToSingle(buffer, 0) * 32768f / 4 / 8000, 0.89f, 0.91f);
+
+                // A read of the whole buffer (16 blocks) fills it exactly and gets all of it.
+                stream.FlushInternalBuffer();
+                var whole = new byte[16 * 2128];
+                Assert.Equal(whole.Length, stream.Read(whole, 0, whole.Length));
             }
         }
 
