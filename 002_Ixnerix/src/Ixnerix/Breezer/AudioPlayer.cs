@@ -413,12 +413,15 @@ namespace Ixnerix.Breezer
             lock (this)
             {
                 Stop();
+                CloseFile();
                 if (device != null)
                 {
                     device.Dispose();
                     device = null;
                 }
             }
+            if (Application.Current != null)
+                Application.Current.Exit -= Current_Exit;
             GC.SuppressFinalize(this);
         }
 
@@ -551,7 +554,8 @@ namespace Ixnerix.Breezer
             }
             catch
             {
-                Debugger.Break();
+                if (Debugger.IsAttached)
+                    Debugger.Break();
             }
             loopStream = null;
         }
@@ -749,7 +753,8 @@ namespace Ixnerix.Breezer
 
         void FirePlayerIssueNotification()
         {
-            Debugger.Break();
+            if (Debugger.IsAttached)
+                Debugger.Break();
 
             // Issues are counted only when a recovery runs. The restart prompt is shown once,
             // after more than 20 of them.
@@ -1108,7 +1113,8 @@ namespace Ixnerix.Breezer
             }
             catch
             {
-                Debugger.Break();
+                if (Debugger.IsAttached)
+                    Debugger.Break();
             }
         }
 
