@@ -139,7 +139,7 @@ namespace Ixnerix.Breezer.Decoders
 
     /// <summary>
     /// Decodes every slice in one pass through the preview renderer, at the sample rate and tempo
-    /// stored by ReadMetadata. Any failure is caught and leaves initialized false.
+    /// stored by ReadMetadata. Any failure leaves initialized false and is thrown on to the reader.
     /// </summary>
     private unsafe void DecodeWaveData()
     {
@@ -206,16 +206,12 @@ namespace Ixnerix.Breezer.Decoders
             float[] _Right = (rexInfo.fChannels==2)?new float[BufferSizeInFrames]:null;
 
             BufferAddress buffer = new BufferAddress();
-            fixed (float* ptr = &_Left[0])
-            {
-              buffer.Left = ptr;
-            }
+            GCHandle leftPin = GCHandle.Alloc(_Left, GCHandleType.Pinned);
+            GCHandle rightPin = (rexInfo.fChannels == 2) ? GCHandle.Alloc(_Right, GCHandleType.Pinned) : default(GCHandle);
+            buffer.Left = (float*)leftPin.AddrOfPinnedObject().ToPointer();
             if (rexInfo.fChannels == 2)
             {
-              fixed (float* ptr = &_Right[0])
-              {
-                buffer.Right = ptr;
-              }
+              buffer.Right = (float*)rightPin.AddrOfPinnedObject().ToPointer();
             }
             else
             {
@@ -230,6 +226,11 @@ namespace Ixnerix.Breezer.Decoders
             Marshal.StructureToPtr(buffer, bufferPtr, true);
 
             error = REXProxy.REXRenderPreviewBatch(nativeHandle, BufferSizeInFrames, bufferPtr);
+            leftPin.Free();
+            if (rightPin.IsAllocated)
+            {
+              rightPin.Free();
+            }
             CheckREXAPIReturnValue(error, "REXRenderSlice");
 
             float[] arr;
@@ -274,6 +275,7 @@ namespace Ixnerix.Breezer.Decoders
         catch
         {
           this.initialized = false;
+          throw;
         }
         finally
         {
@@ -429,10 +431,11 @@ namespace Ixnerix.Breezer.Decoders
     }
 
     /// <summary>
-    /// Progress reports from the library are ignored.
+    /// Progress reports from the library are ignored, and loading always continues.
     /// </summary>
-    private static void Callback(int percentFinished, System.IntPtr userData)
+    private static REXProxy.REXCallbackResult Callback(int percentFinished, System.IntPtr userData)
     {
+      return REXProxy.REXCallbackResult.kREXCallback_Continue;
     }
 
     /// <summary>

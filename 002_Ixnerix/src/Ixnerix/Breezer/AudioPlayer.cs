@@ -60,6 +60,7 @@ namespace Ixnerix.Breezer
                 if (loopStream == null)
                 {
                     FirePlayerIssueNotification();
+                    return -1;
                 }
 
                 return loopStream.RepeatStart;
@@ -91,6 +92,7 @@ namespace Ixnerix.Breezer
                 if (loopStream == null)
                 {
                     FirePlayerIssueNotification();
+                    return;
                 }
 
                 if (loopStream.RepeatEnd != value)
@@ -411,12 +413,15 @@ namespace Ixnerix.Breezer
             lock (this)
             {
                 Stop();
+                CloseFile();
                 if (device != null)
                 {
                     device.Dispose();
                     device = null;
                 }
             }
+            if (Application.Current != null)
+                Application.Current.Exit -= Current_Exit;
             GC.SuppressFinalize(this);
         }
 
@@ -549,8 +554,10 @@ namespace Ixnerix.Breezer
             }
             catch
             {
-                Debugger.Break();
+                if (Debugger.IsAttached)
+                    Debugger.Break();
             }
+            loopStream = null;
         }
 
         void OnSampleHandler(object sender, SampleEventArgs e)
@@ -581,7 +588,7 @@ namespace Ixnerix.Breezer
                 // scaled. For example, 44.1 samples per ms at 1000 ms gives 44,100.
                 double target = Position * mediaFile.SamplesPerMillisecond;
                 var closest = mediaFile.Cues.Points.OrderBy(n => Math.Abs(n.Position - target)).First();
-                if (Math.Abs(Position - closest.Position) < mediaFile.SamplesPerMillisecond * 30)
+                if (Math.Abs(target - closest.Position) < mediaFile.SamplesPerMillisecond * 30)
                 {
                     // The handler is copied to a local so an unsubscribe between the null check
                     // and the call cannot null it.
@@ -746,7 +753,8 @@ namespace Ixnerix.Breezer
 
         void FirePlayerIssueNotification()
         {
-            Debugger.Break();
+            if (Debugger.IsAttached)
+                Debugger.Break();
 
             // Issues are counted only when a recovery runs. The restart prompt is shown once,
             // after more than 20 of them.
@@ -813,7 +821,7 @@ namespace Ixnerix.Breezer
         IWavePlayer device;
         LoopStream loopStream;
         bool lastLoopPlayerFlag;
-        float lastVolume;
+        float lastVolume = 1;
         string filename;
         bool inReset;
         bool enableBeatEvent;
@@ -1105,7 +1113,8 @@ namespace Ixnerix.Breezer
             }
             catch
             {
-                Debugger.Break();
+                if (Debugger.IsAttached)
+                    Debugger.Break();
             }
         }
 
