@@ -1,6 +1,6 @@
 /// <summary>
-/// Access to the program's hidden strings. Decoding them is not part of this build (PLAN.md
-/// "Hidden strings"): DecodeFromBase64 returns its argument as it is.
+/// Access to the program's hidden strings. Decoding them is not part of this build:
+/// DecodeFromBase64 returns its argument as it is.
 /// </summary>
 public static class StringHelper
 {

@@ -1,4 +1,4 @@
-// Stand-in for the WPFSoundVisualizationLib renderer, which is not served (PLAN.md "Outside code").
+// Stand-in for the WPFSoundVisualizationLib renderer, which is not served.
 // It holds only the members Breezer calls, and draws plainly: the spectrum analyzer draws nothing,
 // the waveform timeline draws the player's waveform points as a line.
 using System.ComponentModel;
