@@ -138,7 +138,7 @@ namespace App {
         private void RegisterCommandBindings() {
             Window window = Window.GetWindow(this);
             window.CommandBindings.Add(new CommandBinding(CommandLibrary.SnapScrubberToCuePoints, new ExecutedRoutedEventHandler(OnToggleSnap), CanExecuteCueCommand));
-            window.CommandBindings.Add(new CommandBinding(CommandLibrary.GoToPrevinousCuePoint, new ExecutedRoutedEventHandler(OnGoToPreviousCuePoint), CanExecuteCueCommand));
+            window.CommandBindings.Add(new CommandBinding(CommandLibrary.GoToPreviousCuePoint, new ExecutedRoutedEventHandler(OnGoToPreviousCuePoint), CanExecuteCueCommand));
             window.CommandBindings.Add(new CommandBinding(CommandLibrary.GoToNextCuePoint, new ExecutedRoutedEventHandler(OnGoToNextCuePoint), CanExecuteCueCommand));
             window.CommandBindings.Add(new CommandBinding(CommandLibrary.ToggleCueTicks, OnToggleCueTicks, CanExecuteCueCommand));
             window.CommandBindings.Add(new CommandBinding(CommandLibrary.ClearRepeatRange, OnClearRepeatRange, CanClearRepeatRange));

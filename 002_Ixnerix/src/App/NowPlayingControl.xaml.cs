@@ -83,7 +83,7 @@ namespace App
         }
 
         void _previousExecuted(object sender, ExecutedRoutedEventArgs e) {
-            ServiceLocator.GetContext().MovePrevinous();
+            ServiceLocator.GetContext().MovePrevious();
         }
 
         void _nextExecuted(object sender, ExecutedRoutedEventArgs e) {

@@ -24,7 +24,7 @@ namespace Ixnerix.Breezer
         public static RoutedUICommand ShowAboutBox;
         public static RoutedUICommand ShowOptionsDialog;
         public static RoutedUICommand SnapScrubberToCuePoints;
-        public static RoutedUICommand GoToPrevinousCuePoint;
+        public static RoutedUICommand GoToPreviousCuePoint;
         public static RoutedUICommand GoToNextCuePoint;
         public static RoutedUICommand CrashApplication;
         public static RoutedUICommand Search;
@@ -42,7 +42,7 @@ namespace Ixnerix.Breezer
         public static RoutedUICommand OpenWindowsMixer;
         public static RoutedUICommand OpenWindowsCalculator;
         public static RoutedUICommand NextCommand;
-        public static RoutedUICommand PrevinousCommand;
+        public static RoutedUICommand PreviousCommand;
         public static RoutedUICommand RepeatCommand;
         public static RoutedUICommand PinFolder;
         public static RoutedUICommand PinCustomFolder;
@@ -185,7 +185,7 @@ namespace Ixnerix.Breezer
             ShowOptionsDialog = new RoutedUICommand("Show Options Window", "ShowOptionsDialog", typeof (CommandLibrary));
             SnapScrubberToCuePoints = new RoutedUICommand("Snap scrubber to nearest grid mark", "SnapScrubberToCuePoints",
                                                           typeof (CommandLibrary));
-            GoToPrevinousCuePoint = new RoutedUICommand("Jump to previous grid mark", "GoToPrevinousCuePoint",
+            GoToPreviousCuePoint = new RoutedUICommand("Jump to previous grid mark", "GoToPrevinousCuePoint",
                                                         typeof (CommandLibrary));
             GoToNextCuePoint = new RoutedUICommand("Jump to next grid mark", "GoToNextCuePoint", typeof (CommandLibrary));
             CrashApplication = new RoutedUICommand("CrashApplication", "Crash Application", typeof (CommandLibrary));
@@ -209,7 +209,7 @@ namespace Ixnerix.Breezer
             // attached to any command in this file, so the keys they mention work only if a key
             // binding is registered somewhere else.
             NextCommand = new RoutedUICommand("Next (N)", "Next", typeof (CommandLibrary));
-            PrevinousCommand = new RoutedUICommand("Previous (P)", "Previous", typeof (CommandLibrary));
+            PreviousCommand = new RoutedUICommand("Previous (P)", "Previous", typeof (CommandLibrary));
             RepeatCommand = new RoutedUICommand("Repeat Single (R)", "Toggle Repeat", typeof (CommandLibrary));
             PinFolder = new RoutedUICommand("Pin Folder", "Pin Folder", typeof (CommandLibrary));
             PinCustomFolder = new RoutedUICommand("Pin Custom Folder", "Pin Custom Folder", typeof (CommandLibrary));

@@ -183,9 +183,9 @@ namespace Ixnerix.Breezer.Controls
             this.Next();
         }
 
-        private void PrevinousCommand_Executed(object sender, ExecutedRoutedEventArgs e) {            
+        private void PreviousCommand_Executed(object sender, ExecutedRoutedEventArgs e) {            
             Engine.Context.SignalUserInteraction();
-            this.Previnous();
+            this.Previous();
         }
 
         private void RepeatCommand_Executed(object sender, ExecutedRoutedEventArgs e) {
@@ -370,7 +370,7 @@ namespace Ixnerix.Breezer.Controls
                 Context.CurrentFile = Context.CurrentFileView[currentFileIndex + 1] as MediaFile;            
         }
 
-        private void Previnous() {
+        private void Previous() {
             if(this.Context.CurrentFileView.Count < 1) return;            
             var currentFileIndex = Context.CurrentFileView.IndexOf(this.CurrentMedia);
             // Steps back one position and needs the target index to be at least 0; e.g. from

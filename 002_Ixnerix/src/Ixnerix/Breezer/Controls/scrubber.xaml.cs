@@ -144,7 +144,7 @@ namespace Ixnerix.Breezer.Controls {
       // snap and tick toggles share the cue CanExecute, so both are disabled when the media has no
       // cue points.
       Application.Current.MainWindow.CommandBindings.Add(new CommandBinding(CommandLibrary.SnapScrubberToCuePoints, SnapScrubberToCuePointsCommand_Executed, GoToCuePointCommand_CanExecute));
-      Application.Current.MainWindow.CommandBindings.Add(new CommandBinding(CommandLibrary.GoToPrevinousCuePoint, GoToPrevinousCuePointCommand_Executed, GoToCuePointCommand_CanExecute));
+      Application.Current.MainWindow.CommandBindings.Add(new CommandBinding(CommandLibrary.GoToPreviousCuePoint, GoToPreviousCuePointCommand_Executed, GoToCuePointCommand_CanExecute));
       Application.Current.MainWindow.CommandBindings.Add(new CommandBinding(CommandLibrary.GoToNextCuePoint, GoToNextCuePointCommand_Executed, GoToCuePointCommand_CanExecute));
       Application.Current.MainWindow.CommandBindings.Add(new CommandBinding(CommandLibrary.ToggleCueTicks, ToggleCueTicksCommand_Executed, GoToCuePointCommand_CanExecute));
       Application.Current.MainWindow.CommandBindings.Add(new CommandBinding(CommandLibrary.ClearRepeatRange, ClearRepeatRange_Executed, ClearRepeatRange_CanExecute));
@@ -199,7 +199,7 @@ namespace Ixnerix.Breezer.Controls {
         index++;
       }
     }
-    private void GoToPrevinousCuePointCommand_Executed(object sender, ExecutedRoutedEventArgs e) {
+    private void GoToPreviousCuePointCommand_Executed(object sender, ExecutedRoutedEventArgs e) {
       var cues = Media.Cues.Points.OrderByDescending(cue => cue.Position);
 
       int index = 0;

@@ -276,7 +276,7 @@ namespace Ixnerix.Breezer.Services
         /// <summary>
         /// Makes the previous media file of the view the current file; returns false at the start.
         /// </summary>
-        public bool MovePrevinous()
+        public bool MovePrevious()
         {
             return MoveBy(-1);
         }
