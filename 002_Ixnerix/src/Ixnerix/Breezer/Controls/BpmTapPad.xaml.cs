@@ -68,8 +68,8 @@ namespace Ixnerix.Breezer.Controls
 
         private void WireEvents()
         {
-            palyoPlayo.MouseDown -= new System.Windows.Input.MouseButtonEventHandler(palyoPlayo_MouseDown);
-            palyoPlayo.MouseDown += new System.Windows.Input.MouseButtonEventHandler(palyoPlayo_MouseDown);
+            playImage.MouseDown -= new System.Windows.Input.MouseButtonEventHandler(playImage_MouseDown);
+            playImage.MouseDown += new System.Windows.Input.MouseButtonEventHandler(playImage_MouseDown);
             // These player events are subscribed on every Loaded; any earlier subscription is removed first.
             Player.PlaybackStarted -= new EventHandler<PlayerEventArgs>(Player_PlaybackStarted);
             Player.PlaybackStarted += new EventHandler<PlayerEventArgs>(Player_PlaybackStarted);
@@ -101,19 +101,19 @@ namespace Ixnerix.Breezer.Controls
 
         private void Player_PlaybackStopped(object sender, EventArgs e)
         {
-            palyoPlayo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("../Art/JumboIcons/473.png", UriKind.Relative));
-            palyoPlayo.ToolTip = "Click to start playing.";
+            playImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("../Art/JumboIcons/473.png", UriKind.Relative));
+            playImage.ToolTip = "Click to start playing.";
             tabButton.IsEnabled = false;
         }
 
         private void Player_PlaybackStarted(object sender, EventArgs e)
         {
-            palyoPlayo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("../Art/JumboIcons/478.png", UriKind.Relative));
-            palyoPlayo.ToolTip = "Click to stop.";
+            playImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("../Art/JumboIcons/478.png", UriKind.Relative));
+            playImage.ToolTip = "Click to stop.";
             tabButton.IsEnabled = true;
         }
 
-        private void palyoPlayo_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void playImage_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             // One image toggles playback. Its icon and the tap button's enabled state follow the
             // player's started and stopped events, not this handler.
