@@ -73,8 +73,8 @@ namespace Ixnerix.Breezer
         public static RoutedUICommand AddTagToLibrary;
         public static RoutedUICommand DeleteTagFromLibrary;
         public static RoutedUICommand DeleteFileSystemItem;
-        public static RoutedUICommand CopySelectionToClipborad;
-        public static RoutedUICommand CutSelectionToClipborad;
+        public static RoutedUICommand CopySelectionToClipboard;
+        public static RoutedUICommand CutSelectionToClipboard;
         public static RoutedUICommand Paste;
         public static RoutedUICommand ChangeTagColor;
         public static RoutedUICommand RenameTag;
@@ -262,9 +262,9 @@ namespace Ixnerix.Breezer
             AddTagToLibrary = new RoutedUICommand("Add category to library", "AddTagToLibrary", typeof (CommandLibrary));
             DeleteTagFromLibrary = new RoutedUICommand("Delete category", "DeleteTagFromLibrary", typeof (CommandLibrary));
             DeleteFileSystemItem = new RoutedUICommand("Delete", "DeleteFileSystemItem", typeof (CommandLibrary));
-            CopySelectionToClipborad = new RoutedUICommand("Copy selection to clipboard", "Copy selection to clipboard",
+            CopySelectionToClipboard = new RoutedUICommand("Copy selection to clipboard", "Copy selection to clipboard",
                                                            typeof (CommandLibrary));
-            CutSelectionToClipborad = new RoutedUICommand("Cut selection to clipboard", "Cut selection to clipboard",
+            CutSelectionToClipboard = new RoutedUICommand("Cut selection to clipboard", "Cut selection to clipboard",
                                                           typeof (CommandLibrary));
             Paste = new RoutedUICommand("Paste clipboard", "Paste clipboard", typeof (CommandLibrary));
             ChangeTagColor = new RoutedUICommand("Change category color", "ChangeTagColor", typeof (CommandLibrary));

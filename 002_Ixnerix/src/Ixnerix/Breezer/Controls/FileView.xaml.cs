@@ -298,9 +298,9 @@ namespace Ixnerix.Breezer.Controls
         }
         #endregion
 
-        #region CopySelectionToClipborad_Executed
+        #region CopySelectionToClipboard_Executed
 
-        private void CopySelectionToClipborad_Executed(object sender, ExecutedRoutedEventArgs e)
+        private void CopySelectionToClipboard_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             var paths = new StringCollection();
 
@@ -322,9 +322,9 @@ namespace Ixnerix.Breezer.Controls
 
         #endregion
 
-        #region CopySelectionToClipborad_CanExecute
+        #region CopySelectionToClipboard_CanExecute
 
-        private void CopySelectionToClipborad_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+        private void CopySelectionToClipboard_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = list.SelectedItems.Count > 0;
         }
