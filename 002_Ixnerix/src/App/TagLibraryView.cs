@@ -553,8 +553,8 @@ namespace App
             else
                 endItem = e.OriginalSource as DependencyObject;
 
-            var droppedOnItem = FindAnchestor(endItem);
-            // FindAnchestor returns null when nothing under the pointer belongs to a TreeViewItem,
+            var droppedOnItem = FindAncestor(endItem);
+            // FindAncestor returns null when nothing under the pointer belongs to a TreeViewItem,
             // and reading Header then throws before the try block.
             var droppedOnTag = droppedOnItem.Header as Tag;
 
@@ -671,7 +671,7 @@ namespace App
                 else
                     endItem = e.OriginalSource as DependencyObject;
 
-                var tryingToDropOnThisTag = FindAnchestor(endItem);
+                var tryingToDropOnThisTag = FindAncestor(endItem);
                 var droppedOnTag = tryingToDropOnThisTag.Header as Tag;
 
                 if (e.Data.GetDataPresent(DataFormats.Serializable))
@@ -721,9 +721,9 @@ namespace App
                                 var newTag = TagService.CreateTag(selectedTag.Name, TagService.GetRandomColor(), true, droppedOnTag);
                                 var copyCount = 0;
 
-                                void CopyTagRecursive(Tag coopy, Tag parent)
+                                void CopyTagRecursive(Tag tagToCopy, Tag parent)
                                 {
-                                    foreach (var t in coopy.Childs)
+                                    foreach (var t in tagToCopy.Childs)
                                     {
                                         copyCount++;
                                         CopyTagRecursive(t, parent);
@@ -1102,7 +1102,7 @@ namespace App
         }
 
         //------------------------------------------------------------------------
-        private static T FindAnchestor<T>(DependencyObject child)
+        private static T FindAncestor<T>(DependencyObject child)
           where T: class
         {
             // Starts from the parent, so a child that is itself a T is never returned; the loop
@@ -1123,7 +1123,7 @@ namespace App
         }
 
         //-------------------------------------------------------------------------
-        private TreeViewItem FindAnchestor(DependencyObject current)
+        private TreeViewItem FindAncestor(DependencyObject current)
         {
             // Climbs from the hit element to the nearest TreeViewItem, starting with the element
             // itself; returns null when there is none.
@@ -1204,11 +1204,11 @@ namespace App
                             // Every TreeViewItem above a hit is expanded, from the nearest
                             // ancestor up to the root, so the match is visible after
                             // CollapseAllNodes has folded the tree.
-                            var item = FindAnchestor<TreeViewItem>(d);
+                            var item = FindAncestor<TreeViewItem>(d);
                             item.IsExpanded = true;
                             while (item != null)
                             {
-                                item = FindAnchestor<TreeViewItem>(item);
+                                item = FindAncestor<TreeViewItem>(item);
                                 if (item != null)
                                     item.IsExpanded = true;
                             }
