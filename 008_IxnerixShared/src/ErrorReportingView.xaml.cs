@@ -122,7 +122,7 @@ namespace Ixnerix.Shared
             ErrorReportingView.shown = false;
         }
 
-        void OnSendButtClick(object sender, EventArgs e)
+        void OnSendButtonClick(object sender, EventArgs e)
         {
             try
             {
@@ -131,8 +131,8 @@ namespace Ixnerix.Shared
             catch (Exception)
             {
                 MessageBox.Show("An error has occurred. I can not send the report. That may be a problem with a firewall or other security suite which prevents any HTTP traffic from the application to the outside.", "Error reporting");
-                this.sendButt.IsEnabled = true;
-                this.sendButt.Content = "Send";
+                this.sendButton.IsEnabled = true;
+                this.sendButton.Content = "Send";
             }
         }
 
@@ -222,7 +222,7 @@ namespace Ixnerix.Shared
                                        }, TaskScheduler.FromCurrentSynchronizationContext ());
         }
 
-        private void OnDontSentSendButtClick (object sender, EventArgs e)
+        private void OnDontSendButtonClick (object sender, EventArgs e)
         {
             this.Close ();
         }
