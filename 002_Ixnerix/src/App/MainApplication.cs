@@ -70,7 +70,7 @@ namespace App
 
             // A second instance does not start services; it brings the existing window forward,
             // then saves settings and shuts itself down.
-            if (!doingMaintenenceOnly) { PreventMultipleInstance(); if (!isFirstInstance) { ShutdownServices(); return; } }
+            if (!doingMaintenanceOnly) { PreventMultipleInstance(); if (!isFirstInstance) { ShutdownServices(); return; } }
 
             ApplicationFileChecker.SetProductPath("Files.xml");
 
@@ -92,7 +92,7 @@ namespace App
         }
 
         static SplashScreen splashScreen;
-        bool doingMaintenenceOnly;
+        bool doingMaintenanceOnly;
         static bool consoleMode = false;
         static bool isFirstInstance;
         bool _contentLoaded;
@@ -298,7 +298,7 @@ namespace App
             for (int i = 1; i < commandLineArgs.Length; i++)
             {
                 // Maintenance mode skips the single-instance check in the constructor.
-                if (commandLineArgs[i] == "-maintenance") { doingMaintenenceOnly = true; }
+                if (commandLineArgs[i] == "-maintenance") { doingMaintenanceOnly = true; }
                 else if (commandLineArgs[i] == "-console") { consoleMode = true; }
                 else if (commandLineArgs[i] == "-firstruntest") { }
                 else if (commandLineArgs[i] == "-firstrun")
@@ -345,7 +345,7 @@ namespace App
             // message loop starts.
             MainApplication app = new MainApplication();
             // A second instance has already handed over to the first one and shut down.
-            if (!isFirstInstance && !app.doingMaintenenceOnly) return;
+            if (!isFirstInstance && !app.doingMaintenanceOnly) return;
             app.LoadComponents();
             app.Run();
         }
