@@ -42,7 +42,7 @@ namespace Ixnerix.Solvorix.Core
         /// Used with GetPrimaryKeyColumnName method to check if there is a primary key defined on a 
         /// given table.
         /// </summary>
-        private const string primaryKeyRetrivialQuery = "SELECT COLUMN_NAME FROM INFORMATION_SCHEMA.CONSTRAINT_COLUMN_USAGE AS a WHERE EXISTS (SELECT CONSTRAINT_CATALOG, CONSTRAINT_SCHEMA, CONSTRAINT_NAME, TABLE_CATALOG, TABLE_SCHEMA, TABLE_NAME,         CONSTRAINT_TYPE, IS_DEFERRABLE, INITIALLY_DEFERRED FROM   INFORMATION_SCHEMA.TABLE_CONSTRAINTS AS b WHERE  (CONSTRAINT_TYPE = 'PRIMARY KEY') AND (a.CONSTRAINT_NAME = CONSTRAINT_NAME)) AND (TABLE_NAME = @TableName)";
+        private const string primaryKeyRetrievalQuery = "SELECT COLUMN_NAME FROM INFORMATION_SCHEMA.CONSTRAINT_COLUMN_USAGE AS a WHERE EXISTS (SELECT CONSTRAINT_CATALOG, CONSTRAINT_SCHEMA, CONSTRAINT_NAME, TABLE_CATALOG, TABLE_SCHEMA, TABLE_NAME,         CONSTRAINT_TYPE, IS_DEFERRABLE, INITIALLY_DEFERRED FROM   INFORMATION_SCHEMA.TABLE_CONSTRAINTS AS b WHERE  (CONSTRAINT_TYPE = 'PRIMARY KEY') AND (a.CONSTRAINT_NAME = CONSTRAINT_NAME)) AND (TABLE_NAME = @TableName)";
 
         /// <summary>
         /// Caches primary keys that have already been retrieved in order to 
@@ -401,7 +401,7 @@ namespace Ixnerix.Solvorix.Core
                 IDbCommand command = Rosetta.GetCommand();
                 // On SQL Server Compact the query reads KEY_COLUMN_USAGE in place of
                 // CONSTRAINT_COLUMN_USAGE.
-                command.CommandText = Rosetta.RunsOnSQLCe ? primaryKeyRetrivialQuery.Replace(@"CONSTRAINT_COLUMN_USAGE", @"KEY_COLUMN_USAGE") : primaryKeyRetrivialQuery;
+                command.CommandText = Rosetta.RunsOnSQLCe ? primaryKeyRetrievalQuery.Replace(@"CONSTRAINT_COLUMN_USAGE", @"KEY_COLUMN_USAGE") : primaryKeyRetrievalQuery;
 
                 if (Rosetta.RunsOnSQLCe)
                     command.Parameters.Add(new SqlCeParameter("@TableName", tableName));

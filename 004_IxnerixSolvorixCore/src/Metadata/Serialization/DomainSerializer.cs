@@ -1072,13 +1072,13 @@ Set here the cache pooling interval (in seconds)
 		/// Serializes the properties.
 		/// </summary>
 		/// <param name="writer">A text xml document that will contain the xml represantation of the Property Map</param>
-		/// <param name="propertiesMep">The (instance of) Property Map being serialized in its xml represantation</param>
-		public static void SerializeProperties(XmlWriter writer, PropertyMapCollection propertiesMep)
+		/// <param name="propertiesMap">The (instance of) Property Map being serialized in its xml represantation</param>
+		public static void SerializeProperties(XmlWriter writer, PropertyMapCollection propertiesMap)
 		{
 			// Begin properties node
 			writer.WriteStartElement("properties");
 
-			foreach(PropertyMap propertyMap in propertiesMep)
+			foreach(PropertyMap propertyMap in propertiesMap)
 			{
 				// Begin property node
 				writer.WriteStartElement("property");
