@@ -334,8 +334,7 @@ internal sealed class ProxyLauncher
 
             // A reply that is not a bool throws InvalidCastException, which the catch turns into
             // false, the same as any failure.
-            var retVal = (bool)proxy.SendCommand(StringHelper.DecodeFromBase64("Q29tbWFuZFR5cGVeUGxheQ=="));
-            return retVal;
+            return (bool)proxy.SendCommand(StringHelper.DecodeFromBase64("Q29tbWFuZFR5cGVeUGxheQ=="));
         }
         catch (Exception)
         {
