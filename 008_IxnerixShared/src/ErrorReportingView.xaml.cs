@@ -227,17 +227,17 @@ namespace Ixnerix.Shared
             this.Close ();
         }
 
-        private void Hyperlink_RequestNavigate (object sender, RoutedEventArgs e)
+        private void OnPrivacyPolicyClick (object sender, RoutedEventArgs e)
         {
             Process.Start ("http://www.vendor.example/support/privacy");
         }
 
-        private void Hyperlink_RequestNavigate_2 (object sender, RoutedEventArgs e)
+        private void OnFeedbackPageClick (object sender, RoutedEventArgs e)
         {
             Process.Start ("http://www.vendor.example/feedbacks/home");
         }
 
-        private void Hyperlink_RequestNavigate_1 (object sender, RoutedEventArgs e)
+        private void OnViewReportClick (object sender, RoutedEventArgs e)
         {
             this.Topmost = false;
             Process.Start ("notepad.exe", this.filePath);
