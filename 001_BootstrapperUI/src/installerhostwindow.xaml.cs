@@ -309,7 +309,7 @@ namespace BootstrapperUI
         /// </summary>
         void UpdateProgressMessage(string message)
         {
-            this.Dispatcher.Invoke(new Action(() => { parogressText.Text = message; }));
+            this.Dispatcher.Invoke(new Action(() => { progressText.Text = message; }));
         }
 
         /// <summary>
