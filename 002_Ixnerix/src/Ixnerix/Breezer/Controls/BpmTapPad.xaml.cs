@@ -77,8 +77,8 @@ namespace Ixnerix.Breezer.Controls
             Player.PlaybackStopped += new EventHandler<PlayerEventArgs>(Player_PlaybackStopped);
             Player.Beat -= new EventHandler<PlayerEventArgs>(Player_Beat);
             Player.Beat += new EventHandler<PlayerEventArgs>(Player_Beat);
-            tabButton.Click -= new RoutedEventHandler(tabButton_Click);
-            tabButton.Click += new RoutedEventHandler(tabButton_Click);
+            tapButton.Click -= new RoutedEventHandler(tapButton_Click);
+            tapButton.Click += new RoutedEventHandler(tapButton_Click);
             resetButton.Click -= new RoutedEventHandler(resetButton_Click);
             resetButton.Click += new RoutedEventHandler(resetButton_Click);
         }
@@ -94,7 +94,7 @@ namespace Ixnerix.Breezer.Controls
             Media.TapPadCues.Points.Clear();
         }
 
-        private void tabButton_Click(object sender, RoutedEventArgs e)
+        private void tapButton_Click(object sender, RoutedEventArgs e)
         {
             Mark();
         }
@@ -103,14 +103,14 @@ namespace Ixnerix.Breezer.Controls
         {
             playImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("../Art/JumboIcons/473.png", UriKind.Relative));
             playImage.ToolTip = "Click to start playing.";
-            tabButton.IsEnabled = false;
+            tapButton.IsEnabled = false;
         }
 
         private void Player_PlaybackStarted(object sender, EventArgs e)
         {
             playImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("../Art/JumboIcons/478.png", UriKind.Relative));
             playImage.ToolTip = "Click to stop.";
-            tabButton.IsEnabled = true;
+            tapButton.IsEnabled = true;
         }
 
         private void playImage_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
