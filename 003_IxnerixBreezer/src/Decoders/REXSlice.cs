@@ -71,13 +71,13 @@ namespace Ixnerix.Breezer.Decoders
     /// <summary>
     /// Gets the sample position (NOT the bytes position!) of this particular slice
     /// </summary>
-    private int GetSamplePostion(uint handle)
+    private int GetSamplePosition(uint handle)
     {
       // convert tempo from integer scale to real number, i.e. 120000 to 120.00
       double tempo = (double)info.fTempo / (double)1000;
 
       // REX2 tempo is always calculated for 15360 resolution (ppq), SampleOne format
-      double REX_PPQ_resolution_tempo = 15360d;
+      double REX_PPQ_resolution_tempo = REXFileReader.PPQResolution;
 
       double sample_rate = (double)info.fSampleRate;
       double poscal1 = (double)(this.slice.fPPQPos * sample_rate) / REX_PPQ_resolution_tempo / tempo * 60d;
@@ -115,7 +115,7 @@ namespace Ixnerix.Breezer.Decoders
       double tempo = (double)info.fTempo / (double)1000;
 
       // REX2 tempo is always calculated for 15360 resolution (ppq), SampleOne format
-      double REX_PPQ_resolution_tempo = 15360d;
+      double REX_PPQ_resolution_tempo = REXFileReader.PPQResolution;
 
       double sample_rate = (double)info.fSampleRate;
       double calc1 = (SuccLength * sample_rate / REX_PPQ_resolution_tempo) / tempo;
