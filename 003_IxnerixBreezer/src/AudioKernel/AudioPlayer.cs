@@ -809,9 +809,7 @@ namespace Ixnerix.Breezer.AudioKernel
                 var mixer = WaveFormatConversionStream.CreatePcmStream(inputStream);
 
                 var blockAlignedStream = new BlockAlignReductionStream(mixer);
-                LoopStream ls = new LoopStream(blockAlignedStream, blockAlignedStream.WaveFormat.Channels, blockAlignedStream.WaveFormat.SampleRate);
-
-                return ls;
+                return new LoopStream(blockAlignedStream, blockAlignedStream.WaveFormat.Channels, blockAlignedStream.WaveFormat.SampleRate);
 
             }
             catch
@@ -833,8 +831,7 @@ namespace Ixnerix.Breezer.AudioKernel
                     inputStream = WaveFormatConversionStream.CreatePcmStream(inputStream);
                     inputStream = new BlockAlignReductionStream(inputStream);
                 }
-                LoopStream ls = new LoopStream(inputStream, inputStream.WaveFormat.Channels, inputStream.WaveFormat.SampleRate);
-                return ls;
+                return new LoopStream(inputStream, inputStream.WaveFormat.Channels, inputStream.WaveFormat.SampleRate);
             }
             catch
             {
@@ -849,8 +846,7 @@ namespace Ixnerix.Breezer.AudioKernel
 
             try
             {
-                LoopStream ls = new LoopStream(inputStream, inputStream.WaveFormat.Channels, inputStream.WaveFormat.SampleRate);
-                return ls;
+                return new LoopStream(inputStream, inputStream.WaveFormat.Channels, inputStream.WaveFormat.SampleRate);
             }
             catch
             {
@@ -864,8 +860,7 @@ namespace Ixnerix.Breezer.AudioKernel
 
             try
             {
-                LoopStream ls = new LoopStream(inputStream, inputStream.WaveFormat.Channels, inputStream.WaveFormat.SampleRate);
-                return ls;
+                return new LoopStream(inputStream, inputStream.WaveFormat.Channels, inputStream.WaveFormat.SampleRate);
             }
             catch
             {
@@ -879,8 +874,7 @@ namespace Ixnerix.Breezer.AudioKernel
 
             try
             {
-                LoopStream ls = new LoopStream(inputStream, inputStream.WaveFormat.Channels, inputStream.WaveFormat.SampleRate);
-                return ls;
+                return new LoopStream(inputStream, inputStream.WaveFormat.Channels, inputStream.WaveFormat.SampleRate);
             }
             catch
             {

@@ -213,7 +213,7 @@ namespace Ixnerix.Breezer
         /// </summary>
         private static MessageBoxResult Ask(string message, MessageBoxImage image)
         {
-            return (MessageBoxResult)Application.Current.Dispatcher.Invoke((Func<MessageBoxResult>)(() => MessageBox.Show(message, Context.BrandingOptions.ProductName, MessageBoxButton.YesNo, image)));
+            return Application.Current.Dispatcher.Invoke((Func<MessageBoxResult>)(() => MessageBox.Show(message, Context.BrandingOptions.ProductName, MessageBoxButton.YesNo, image)));
         }
     }
 }

@@ -48,8 +48,7 @@ namespace Ixnerix.Breezer.Services
         /// </summary>
         public int GetCuePositionInMilliseconds(CuePoint point)
         {
-            var position = (int) (point.Position/media.SamplesPerMillisecond);
-            return position;
+            return (int) (point.Position/media.SamplesPerMillisecond);
         }
      }
 

@@ -12,7 +12,7 @@ namespace Ixnerix.Breezer.Services
         {
             if (source.CheckAccess())
                 return func();
-            return (T)source.Dispatcher.Invoke(func);
+            return source.Dispatcher.Invoke(func);
         }
 
         public static void Dispatch<TSource>(this TSource source, Action<TSource> action) where TSource : DispatcherObject

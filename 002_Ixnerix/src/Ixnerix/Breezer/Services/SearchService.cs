@@ -1678,8 +1678,7 @@ namespace Ixnerix.Breezer.Services
 
 		private IEnumerable<string> GetFoldersInFolder(string path)
 		{
-			string[] subFolders = Directory.GetDirectories(path);
-			return subFolders;
+			return Directory.GetDirectories(path);
 		}
 
 		/// <summary>
