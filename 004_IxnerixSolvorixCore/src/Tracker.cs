@@ -37,7 +37,7 @@ namespace Ixnerix.Solvorix.Core
 			get { return trackedLists.Count; }
 		}
 
-		internal static int TrackedEntitities
+		internal static int TrackedEntities
 		{
 			get { return trackedEntities.Count; }
 		}

@@ -472,9 +472,9 @@ namespace App
                     Context.ConfigureExternalSettings();
                     Context.Player.TryReset();
                 }
-                catch (Exception exxx)
+                catch (Exception ex)
                 {
-                    ServiceLocator.GetUIService().ShowErrorBox(LocalizedStrings.Global.Notifications[4], exxx);
+                    ServiceLocator.GetUIService().ShowErrorBox(LocalizedStrings.Global.Notifications[4], ex);
                     requestRestart = true;
                 }
             }
@@ -538,7 +538,7 @@ namespace App
                 AppHelpers.OpenSupportPage(true);
         }
 
-        private void lnkBrezerFeaturesPage_Click(object sender, RoutedEventArgs e)
+        private void lnkBreezerFeaturesPage_Click(object sender, RoutedEventArgs e)
         {
             // The options window closes before the wizard opens, so the wizard is not owned by it.
             Close();

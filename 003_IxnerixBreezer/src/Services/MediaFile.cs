@@ -909,20 +909,20 @@ namespace Ixnerix.Breezer.Services
 
             stringBuilder.AppendFormat("{0} slices. unknown: {1},{2},{3},{4},{5},{6}\r\n", slices, unk1, unk2, unk3, unk4,
                                    unk5, unk6);
-            int headroffset = 28;
+            int headerOffset = 28;
             // A record list cut short ends the loop silently, keeping the lines already written
             // for earlier slices.
             try
             {
                 for (int i = 0; i < slices; i++)
                 {
-                    int sliceid = BitConverter.ToInt32(data, headroffset);
-                    int unknown1 = BitConverter.ToInt32(data, headroffset + 4);
-                    long position = BitConverter.ToInt64(data, headroffset + 8);
-                    long length = BitConverter.ToInt64(data, headroffset + 16);
-                    int unknown2 = BitConverter.ToInt32(data, headroffset + 24);
-                    int unknown3 = BitConverter.ToInt32(data, headroffset + 28);
-                    headroffset += 32;
+                    int sliceid = BitConverter.ToInt32(data, headerOffset);
+                    int unknown1 = BitConverter.ToInt32(data, headerOffset + 4);
+                    long position = BitConverter.ToInt64(data, headerOffset + 8);
+                    long length = BitConverter.ToInt64(data, headerOffset + 16);
+                    int unknown2 = BitConverter.ToInt32(data, headerOffset + 24);
+                    int unknown3 = BitConverter.ToInt32(data, headerOffset + 28);
+                    headerOffset += 32;
 
                     // Only position, length, slice id and the first trailing value are printed.
                     // unknown1 and unknown3 are read but not shown.

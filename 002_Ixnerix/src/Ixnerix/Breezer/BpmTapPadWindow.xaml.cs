@@ -69,7 +69,7 @@ namespace Ixnerix.Breezer
 			source.SyncUI();
 		}
 
-		void ChangeTapPadWindowOpacity_Executed(Object seander, ExecutedRoutedEventArgs e)
+		void ChangeTapPadWindowOpacity_Executed(Object sender, ExecutedRoutedEventArgs e)
 		{
 			// The CommandParameter strings in the XAML are parsed with the invariant culture, so
 			// "0.75" works in comma-decimal locales.

@@ -102,21 +102,21 @@ namespace Ixnerix.Breezer
 				throw new ArgumentException("Metering Stream expects 32 bit floating point audio", "stream");
 			maxSamples = new float[this.WaveFormat.Channels];
 			// calculate how many samples between each notification
-			int calcuatedSpn;
+			int calculatedSpn;
 
-			calcuatedSpn = stream.WaveFormat.SampleRate / fps; // sample rate is fixed but do the math again as the user could have changed the fps (not an UI feature, for now)
+			calculatedSpn = stream.WaveFormat.SampleRate / fps; // sample rate is fixed but do the math again as the user could have changed the fps (not an UI feature, for now)
 			// The performance level overrides the fps-based value. For example, at 44100 Hz, level
 			// 0 gives 1470 frames (30 per second) and level 4 gives 4410 (10 per second). Levels
 			// outside 0–4 keep SampleRate / fps.
 			switch (ServiceBase.Settings.MachinePerformanceLevel)
 			{
-				case 0: calcuatedSpn = stream.WaveFormat.SampleRate / 30; break;
-				case 1: calcuatedSpn = stream.WaveFormat.SampleRate / 25; break;
-				case 2: calcuatedSpn = stream.WaveFormat.SampleRate / 20; break;
-				case 3: calcuatedSpn = stream.WaveFormat.SampleRate / 15; break;
-				case 4: calcuatedSpn = stream.WaveFormat.SampleRate / 10; break;
+				case 0: calculatedSpn = stream.WaveFormat.SampleRate / 30; break;
+				case 1: calculatedSpn = stream.WaveFormat.SampleRate / 25; break;
+				case 2: calculatedSpn = stream.WaveFormat.SampleRate / 20; break;
+				case 3: calculatedSpn = stream.WaveFormat.SampleRate / 15; break;
+				case 4: calculatedSpn = stream.WaveFormat.SampleRate / 10; break;
 			}
-			this.SamplesPerNotification = calcuatedSpn;
+			this.SamplesPerNotification = calculatedSpn;
 			#endregion
 		}
 

@@ -442,9 +442,9 @@ namespace Ixnerix.Breezer.Controls
                 // menu acts on that row.
                 canDrag = true;
 
-                var hittedItem = hitTestDO as ListViewItem;
-                hittedItem.IsSelected = true;
-                draggingListViewItem = hittedItem;
+                var hitItem = hitTestDO as ListViewItem;
+                hitItem.IsSelected = true;
+                draggingListViewItem = hitItem;
             }
             else if (e.ChangedButton == MouseButton.Left)
             {

@@ -34,7 +34,7 @@ namespace Ixnerix.Breezer.Controls
         /// <summary>
         /// backing variable for IsLayeredPlayerTopMost
         /// </summary>
-        public static readonly DependencyProperty IsLayeredPlayerTopMostProperty = DependencyProperty.Register("IsLayeredPlayerTopMost", typeof(bool), typeof(LayeredPlayerStack), new UIPropertyMetadata(false, IsLayeredPlayerTopMostPropertyChaged));
+        public static readonly DependencyProperty IsLayeredPlayerTopMostProperty = DependencyProperty.Register("IsLayeredPlayerTopMost", typeof(bool), typeof(LayeredPlayerStack), new UIPropertyMetadata(false, IsLayeredPlayerTopMostPropertyChanged));
 
         /// <summary>
         /// get/set if layered player is top-most rather than subservient to host window
@@ -50,7 +50,7 @@ namespace Ixnerix.Breezer.Controls
         /// </summary>
         /// <param name="sender">sender</param>
         /// <param name="e">e</param>
-        private static void IsLayeredPlayerTopMostPropertyChaged(object sender, DependencyPropertyChangedEventArgs e)
+        private static void IsLayeredPlayerTopMostPropertyChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // The parent must be a Window. The cast throws otherwise.
             LayeredPlayerStack ls = sender as LayeredPlayerStack;

@@ -131,11 +131,11 @@ namespace Ixnerix.Breezer.Controls
             if(this.ActualWidth < 320) {
                 this.volumeControl.SetValue(Grid.RowProperty, 1);
                 this.volumeControl.SetValue(Grid.ColumnProperty, 0);                
-                this.playoStack.SetValue(Grid.ColumnProperty, 0);
+                this.playStack.SetValue(Grid.ColumnProperty, 0);
             } else {                
                 this.volumeControl.SetValue(Grid.RowProperty, 0);
                 this.volumeControl.SetValue(Grid.ColumnProperty, 1);                
-                this.playoStack.SetValue(Grid.ColumnProperty, 2);
+                this.playStack.SetValue(Grid.ColumnProperty, 2);
             }
             this.labelsStack.Visibility = this.ActualWidth < 500 ? Visibility.Collapsed : Visibility.Visible;
         }

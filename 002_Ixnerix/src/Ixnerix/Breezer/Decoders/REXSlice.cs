@@ -57,7 +57,7 @@ namespace Ixnerix.Breezer.Decoders
             this.Position = position;
         }
 
-        private int GetSamplePostion(uint handle)
+        private int GetSamplePosition(uint handle)
         {
             var samplesPerMilliseconds = info.fTempo/1000d;
             double blockLengthInPPQ = 15360d;

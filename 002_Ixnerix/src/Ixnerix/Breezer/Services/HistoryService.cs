@@ -11,8 +11,8 @@ namespace Ixnerix.Breezer.Services
         private bool poppingItemFromHistory;
         private bool pushingItemToHistory;
 
-        public HistoryService(Context contex)
-            : base(contex)
+        public HistoryService(Context context)
+            : base(context)
         {
             this.WireEvents();
             // The stack must exist before any SearchStarted arrives through the handler wired just

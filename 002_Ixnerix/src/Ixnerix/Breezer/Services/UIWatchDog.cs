@@ -122,10 +122,10 @@ namespace Ixnerix.Breezer.Services
             // thread answers, ten seconds pass, or a stop is signalled.
             while (!(waitForUiThreadResponseOp.Status == DispatcherOperationStatus.Completed) && !this.stopWatchdogEvent.WaitOne(0))
             {
-                var ellapsedMilliseconds = DateTime.Now - testUiThreadBeginTime;
+                var elapsed = DateTime.Now - testUiThreadBeginTime;
                 // One failure is logged per check. If the UI thread stays hung, a new check is
                 // queued a second later, and it logs again ten seconds after that.
-                if (ellapsedMilliseconds >= UIWatchDog.MaxUIThreadHangTime)
+                if (elapsed >= UIWatchDog.MaxUIThreadHangTime)
                 {
                     ValidationFailure("WatchDog timer has expired. Looks like the application is hung or locked up.");
                     return;
