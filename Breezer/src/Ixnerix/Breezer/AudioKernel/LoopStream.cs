@@ -151,11 +151,9 @@ namespace Ixnerix.Breezer.AudioKernel
                     //read the data from the start again if the end position is reached
                     if ((RepeatEnd != -1) && (RepeatStart != -1)) {
                         if (innerStream != null) {
-                            if (innerStream.CurrentTime.TotalMilliseconds >= RepeatEnd) {
-                                CurrentTime = TimeSpan.FromMilliseconds(repeatStart);
-                            }
-                            else if (readFromChildStream < bytesRequired) {
-                                // The stream ended before the range end, so it rewinds to the range start
+                            // A short read means the stream ended before the range end, so it
+                            // rewinds to the range start too.
+                            if (innerStream.CurrentTime.TotalMilliseconds >= RepeatEnd || readFromChildStream < bytesRequired) {
                                 CurrentTime = TimeSpan.FromMilliseconds(repeatStart);
                             }
                         }
