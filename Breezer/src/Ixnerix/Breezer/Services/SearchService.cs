@@ -1579,9 +1579,7 @@ namespace Ixnerix.Breezer.Services
 
 		private IEnumerable<string> GetFolders(string parentFolderPath)
 		{
-			string[] lstSubFolders = Directory.GetDirectories(parentFolderPath);
-
-			return lstSubFolders;
+			return Directory.GetDirectories(parentFolderPath);
 		}
 
 		private IEnumerable<string> GetSystemDrives(string parentFolderPath)
