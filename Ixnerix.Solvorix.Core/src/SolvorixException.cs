@@ -120,11 +120,20 @@ namespace Ixnerix.Solvorix.Core
 				StackTrace trace = new StackTrace(this);
 
 				// StackTrace(this) reflects where the exception was thrown. When reached from the
-				// constructor nothing has been thrown yet, so no frames are listed.
-				for (int i = 0; i < trace.FrameCount; i++)
+				// constructor nothing has been thrown yet, so the frames are those of the code that
+				// creates the exception, after the frames of this report and the constructors.
+				int first = 0;
+				if (trace.FrameCount == 0)
+				{
+					trace = new StackTrace(true);
+					while (first < trace.FrameCount && typeof(SolvorixException).IsAssignableFrom(trace.GetFrame(first).GetMethod().DeclaringType))
+						first++;
+				}
+
+				for (int i = first; i < trace.FrameCount; i++)
 				{
 					StackFrame frame = trace.GetFrame(i);
-					builder.AppendFormat("Frame {0:N0} Method Name:{1}\r\n", i, GetTargetMethodFormat(frame.GetMethod()))
+					builder.AppendFormat("Frame {0:N0} Method Name:{1}\r\n", i - first, GetTargetMethodFormat(frame.GetMethod()))
 						.AppendFormat("\t\tFile Name: {0}\r\n", frame.GetFileName())
 						.AppendFormat("\t\tColumn & Line: {0},{1}\r\n", frame.GetFileColumnNumber(), frame.GetFileLineNumber())
 						.AppendFormat("\t\tCIL Offset: {0}\r\n", frame.GetILOffset())

@@ -269,6 +269,30 @@ GO
         }
 
         [Fact]
+        public void ASavedDomainLoadsBackWithItsRelationsAndOrder()
+        {
+            string copy = Path.Combine(folder, "saved.conf");
+            Ixnerix.Solvorix.Core.Metadata.Serialization.DomainSerializer.Serialize(copy, server.MetadataStore);
+            server.LoadConfiguration(copy);
+            server.ConnectionString = "Data Source=" + Path.Combine(folder, "loops.sdf");
+
+            var techno = new Genre("Techno");
+            techno.Save();
+            techno.Loops.Add(NewLoop("Kick", 130));
+            techno.Loops.Add(NewLoop("Clap", 130));
+            techno.Save();
+            server.FlushCache();
+            Assert.Equal(new[] { "Clap", "Kick" }, Gateway.RequestEntity<Genre>(techno.Identity).Loops.Select(l => l.Title));
+        }
+
+        [Fact]
+        public void AnErrorReportBuiltBeforeTheThrowListsTheCreatingCode()
+        {
+            string report = new SolvorixException("no such loop").ToString();
+            Assert.Contains("Frame 0 Method Name:[Breezer.Tests] Breezer.Tests.SolvorixTests.AnErrorReportBuiltBeforeTheThrowListsTheCreatingCode", report);
+        }
+
+        [Fact]
         public void RelationsAreSavedWithTheParentAndLoadedBack()
         {
             var electronic = new Genre("Electronic");

@@ -257,7 +257,7 @@ namespace Ixnerix.Solvorix.Core.Sql
 		{
 			StringBuilder result = new StringBuilder();
 
-			for (int i = 0; i < columns.Count; i++)
+			for (int i = 0; i < Columns.Count; i++)
 			{
 				result.Append(columns[i]);
 				if (i < columns.Count - 1)

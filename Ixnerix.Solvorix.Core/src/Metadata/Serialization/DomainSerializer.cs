@@ -1019,9 +1019,10 @@ Set here the cache pooling interval (in seconds)
 				// be read back without it.
 				writer.WriteAttributeString("property", relation.PropertyName);
 
-				// Write namespace-qualified name of the related entity
+				// Write namespace-qualified name of the related entity with its assembly, which the
+				// reader's Type.GetType needs for a type outside this assembly
 				if (relation.RelatedEntitiesType != null)
-					writer.WriteAttributeString("relatedEntityType", relation.RelatedEntitiesType.FullName);
+					writer.WriteAttributeString("relatedEntityType", relation.RelatedEntitiesType.FullName + ", " + relation.RelatedEntitiesType.Assembly.GetName().Name);
 
 				switch(relation.RelationType)
 				{
@@ -1029,6 +1030,8 @@ Set here the cache pooling interval (in seconds)
 				// default false.
 				case RelationType.OneToOne: // 'parent/child' node
 					writer.WriteAttributeString("type", parentChildRelationTypeAttributeName);
+					// The column holding the parent's key; the reader otherwise takes the property name.
+					writer.WriteAttributeString("column", ((ParentChildRelation) relation).ColumnName);
 
 					if(((ParentChildRelation) relation).Virtual)
 						writer.WriteAttributeString("virtual", ((ParentChildRelation) relation).Virtual.ToString());
@@ -1052,13 +1055,17 @@ Set here the cache pooling interval (in seconds)
 					writer.WriteAttributeString("parentObjectColumnName",
 						((BridgedRelation) relation).ParentObjectColumnName);
 
+					// The reader takes a bridged relation's select query from inside the bridge node
+					if(relation.SelectQuery != null)
+						QuerySerializer.Serialize(writer, relation.SelectQuery);
+
 					// End the bridge node
 					writer.WriteEndElement();
 					break;
 				}
 
-				// Serializes the select query
-				if(relation.SelectQuery != null)
+				// Serializes the select query (a bridged relation's is in its bridge node)
+				if(relation.SelectQuery != null && relation.RelationType != RelationType.Bridged)
 					QuerySerializer.Serialize(writer, relation.SelectQuery);
 
 				// End the relation element

@@ -211,6 +211,8 @@ namespace Ixnerix.Solvorix.Core.Metadata.Serialization
 				case QueryType.Save:
 					writer.WriteAttributeString("type", Namespace, "save");
 					writer.WriteAttributeString("outputInserted", Namespace, ((SaveCommand)q).OutputInserted.ToString());
+					// forUpdate tells the update command from the insert command on load.
+					writer.WriteAttributeString("forUpdate", Namespace, ((SaveCommand)q).ForUpdate.ToString());
 					break;
 			}
 			// description is written after the type-specific children, so for readers it follows
@@ -253,7 +255,9 @@ namespace Ixnerix.Solvorix.Core.Metadata.Serialization
 			}
 			else if (typeof(ClassicPredicate) == predicate.GetType()) {
 				writer.WriteAttributeString("type", Namespace, "classic");
-				writer.WriteAttributeString("rightValue", Namespace, ((ClassicPredicate)predicate).RightValue.ToString());
+				// rightValue is written only when set, matching the optional read.
+				if (((ClassicPredicate)predicate).RightValue != null)
+					writer.WriteAttributeString("rightValue", Namespace, ((ClassicPredicate)predicate).RightValue.ToString());
 				writer.WriteAttributeString("rightExpression", Namespace, ((ClassicPredicate)predicate).RightExpression);
 				writer.WriteAttributeString("trueIf", Namespace, (((ClassicPredicate)predicate)).Operator.ToString());
 			}
