@@ -91,7 +91,7 @@ namespace Ixnerix.Solvorix.Core
 			if (list == null) throw new SolvorixException("Parameter validation failed. Supplied list is null, can't register the list.");
 			int key = list.GetHashCode();
 			if (!trackedLists.ContainsKey(key))
-				trackedLists.Add(key, new ListTrack((object)list as ObservableCollection<Entity>, query, parameters));
+				trackedLists.Add(key, new ListTrack(list, query, parameters));
 		}
 
 		internal static void KeepTrackOfListItems<T>(ObservableCollection<T> list, IList entities) where T : Entity
