@@ -2498,11 +2498,15 @@ namespace Ixnerix.Solvorix.Core
             if (EnableTransactions)
                 ts = new TransactionScope(TransactionScopeOption.RequiresNew, TimeSpan.FromMinutes(5));
         
-            foreach (Entity entity in list)
-                RequestEntityDelete(entity);
+            // Disposing the completed scope commits it; a scope left open rolls back at its timeout.
+            using (ts)
+            {
+                foreach (Entity entity in list)
+                    RequestEntityDelete(entity);
 
-            if (EnableTransactions && ts != null)
-                ts.Complete();
+                if (EnableTransactions && ts != null)
+                    ts.Complete();
+            }
         }
 
         /// <summary>
