@@ -1156,7 +1156,7 @@ namespace App
                 // The capture group keeps the matched pieces in the output of Split. Searching
                 // "drum" in "Kick Drum" gives "Kick ", "Drum" and "", and the matched part keeps
                 // its original casing.
-                _regex = new Regex(@"(" + SearchBarPath + ")", RegexOptions.IgnoreCase);
+                _regex = new Regex(@"(" + Regex.Escape(SearchBarPath) + ")", RegexOptions.IgnoreCase);
 
                 TextBlock textBlock = data as TextBlock;
 
