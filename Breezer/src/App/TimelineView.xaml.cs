@@ -114,9 +114,6 @@ namespace App
 			this.Loaded -= OnLoaded;
 
 			bindSizeChanged();
-
-			// The tap-pad and annotation updates call dpd, so it must exist before they run.
-			this.dpd = DependencyPropertyDescriptor.FromProperty(Canvas.LeftProperty, typeof(TimelinePanel));
 		}
 
 		private void bindSizeChanged()
@@ -365,7 +362,9 @@ namespace App
 
 		private double _millisecondsToPixelsRatio;
 
-		private DependencyPropertyDescriptor dpd;
+		// The tap-pad and annotation updates call dpd, so it must exist before they run, also
+		// when Media is set before Loaded.
+		private DependencyPropertyDescriptor dpd = DependencyPropertyDescriptor.FromProperty(Canvas.LeftProperty, typeof(TimelinePanel));
 
 		#endregion
 
