@@ -212,6 +212,10 @@ namespace Ixnerix.Breezer.Controls
         /// <param name="e">routed info</param>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            // Detached on first use so the tracks are added and events wired only once, even if
+            // Loaded fires again.
+            this.Loaded -= UserControl_Loaded;
+
             // takes care of some timer consumption refresher thing
             WireEvents();
 
@@ -294,8 +298,7 @@ namespace Ixnerix.Breezer.Controls
         /// </summary>
         private void WireEvents()
         {
-            // These handlers are attached in Loaded, so they are attached again each time Loaded
-            // fires.
+            // These handlers are attached in Loaded, which runs only once.
             this.cpuUsageUpdaterTimer.Tick += new EventHandler(this.poolTimer_Tick);
             this.dragAllTarget.PreviewMouseDown += new MouseButtonEventHandler(dragAllTarget_PreviewMouseDown);
             this.dragAllTarget.PreviewMouseMove += new MouseEventHandler(dragAllTarget_PreviewMouseMove);
@@ -394,11 +397,11 @@ namespace Ixnerix.Breezer.Controls
             {
                 if (this.Muted)
                 {
-                    lpt.Unmute();
+                    lpt.Mute();
                 }
                 else
                 {
-                    lpt.Mute();
+                    lpt.Unmute();
                 }
             }
             
@@ -459,8 +462,10 @@ namespace Ixnerix.Breezer.Controls
         /// </summary>
         public void PlayOrRestart()
         {
-            // track the volume in entire app/setting
-            this.StandardPlayerVolume = Workspace.Player.Volume;
+            // track the volume in entire app/setting; while the standard player is muted its
+            // volume is 0, and the volume saved by the mute is kept for the unmute
+            if (!this.MuteStandardPlayer)
+                this.StandardPlayerVolume = Workspace.Player.Volume;
 
             // are we enabled and loaded?
             if (this.enabled)
