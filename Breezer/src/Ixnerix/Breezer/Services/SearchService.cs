@@ -868,12 +868,11 @@ namespace Ixnerix.Breezer.Services
 				});
 				itemsShadow.CollectionChanged += itemsHandler;
 
+				// The fill runs in the task, so its continuation follows the last row.
 				var task = Task.Factory.StartNew(() => 
 				{
-					
+					Gateway.RequestListFillAsync<FileSystemItemShadow>(itemsShadow, queryBuilder.ToString(), token);
 				}, token);
-
-				Gateway.RequestListFillAsync<FileSystemItemShadow>(itemsShadow, queryBuilder.ToString(), token);
 
 				Task cont = task.ContinueWith((prevTask) =>
 				{
