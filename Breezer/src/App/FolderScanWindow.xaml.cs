@@ -203,26 +203,30 @@ namespace App
                     }
                 }
 
-                for (int i = 0; i < _iPadding; i++)
-                    _txb.AppendFormat(StringTable.dz(-1674140637));
-
-                if (tagsFolder.Count == 0)
+                // The UI thread reads the log while it grows, so both hold its lock.
+                lock (_txb)
                 {
-                    _txb.AppendFormat(StringTable.dz(-1674140631), d.Name);
-                }
-                else
-                {
-                    _txb.AppendFormat(StringTable.dz(-1674140605), d.Name);
-                    foreach (Tag tag in tagsFolder)
-                        _txb.AppendFormat(StringTable.dz(-1674140556), tag.Name);
-                }
+                    for (int i = 0; i < _iPadding; i++)
+                        _txb.AppendFormat(StringTable.dz(-1674140637));
 
-                // Drops the two trailing characters left after the last appended item. The length
-                // guard keeps a short builder from going negative.
-                if (_txb.Length > 2)
-                    _txb.Remove(_txb.Length - 2, 2);
+                    if (tagsFolder.Count == 0)
+                    {
+                        _txb.AppendFormat(StringTable.dz(-1674140631), d.Name);
+                    }
+                    else
+                    {
+                        _txb.AppendFormat(StringTable.dz(-1674140605), d.Name);
+                        foreach (Tag tag in tagsFolder)
+                            _txb.AppendFormat(StringTable.dz(-1674140556), tag.Name);
+                    }
 
-                _txb.AppendLine();
+                    // Drops the two trailing characters left after the last appended item. The length
+                    // guard keeps a short builder from going negative.
+                    if (_txb.Length > 2)
+                        _txb.Remove(_txb.Length - 2, 2);
+
+                    _txb.AppendLine();
+                }
 
                 // After each folder, the whole log is copied into the text box on the UI thread.
                 Dispatcher.BeginInvoke((Action)_Dispatcher_output);
@@ -243,7 +247,8 @@ namespace App
 
         void _Dispatcher_output()
         {
-            this.logBox.Text = _txb.ToString();
+            lock (_txb)
+                this.logBox.Text = _txb.ToString();
         }
 
         /// <summary>
