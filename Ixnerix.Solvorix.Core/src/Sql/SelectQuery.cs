@@ -259,8 +259,8 @@ namespace Ixnerix.Solvorix.Core.Sql
 
 			for (int i = 0; i < Columns.Count; i++)
 			{
-				result.Append(columns[i]);
-				if (i < columns.Count - 1)
+				result.Append(Columns[i]);
+				if (i < Columns.Count - 1)
 					result.Append(",");
 			}
 
