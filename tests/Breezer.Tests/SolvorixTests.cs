@@ -83,6 +83,7 @@ namespace Breezer.Tests
         /// <summary>By identity (@0): read, delete, insert and update.</summary>
         private const string EntityQueries = @"      <queries>
         <q:query q:type=""reader""><q:condition q:type=""classic"" q:leftExpression=""Id"" /></q:query>
+        <q:query q:name=""Named"" q:type=""reader""><q:condition q:type=""like"" q:leftExpression=""Name"" q:rightExpression=""Hop"" /></q:query>
         <q:query q:type=""delete""><q:condition q:type=""classic"" q:leftExpression=""Id"" /></q:query>
         <q:query q:type=""save"" q:forUpdate=""false"" />
         <q:query q:type=""save"" q:forUpdate=""true"" />
@@ -99,8 +100,9 @@ namespace Breezer.Tests
       <caching lifeTime=""00:10:00"" />
       <properties>
         <property name=""Name"" />
-        <property name=""Rank"" nullable=""true"" />
+        <property name=""Rank"" nullable=""true"" clrType=""System.Int32"" defaultValue=""1"" />
       </properties>
+      <indexes><index name=""ByName""><column name=""Name"" /></index></indexes>
       <relations>
         <relation type=""parentChild"" property=""Parent"" column=""ParentId"" />
         <relation type=""list"" property=""Children"" relatedEntityType=""Breezer.Tests.SolvorixTests+Genre, Breezer.Tests"">
@@ -283,6 +285,11 @@ GO
             techno.Save();
             server.FlushCache();
             Assert.Equal(new[] { "Clap", "Kick" }, Gateway.RequestEntity<Genre>(techno.Identity).Loops.Select(l => l.Title));
+            var genre = server.MetadataStore.Shadows.Values.Single(s => s.EntityName == "Genre");
+            Assert.Equal("Name", genre.Indexes.Single().Columns.Single());
+            var rank = genre.PropertiesMap.Single(p => p.PropertyName == "Rank");
+            Assert.Equal(new object[] { "System.Int32", "1" }, new[] { rank.DataType, rank.DefaultValue });
+            Assert.Equal("Hop", ((Ixnerix.Solvorix.Core.Sql.LikePredicate)server.MetadataStore.Queries["Genre"].SelectQueries[1].WhereExpression.Conditions[0]).RightExpression);
         }
 
         [Fact]

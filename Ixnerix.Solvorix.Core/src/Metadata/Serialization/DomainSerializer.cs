@@ -961,6 +961,9 @@ Set here the cache pooling interval (in seconds)
 			// Serialize relations, if exists
 			SerializeRelations(writer, shadow.Relations);
 
+			// Serialize indexes, if exists
+			SerializeIndexes(writer, shadow.Indexes);
+
 			// Serialize all custom queries
 			SerializeQueries(writer, domain.Queries[shadow.EntityName]);
 
@@ -1076,6 +1079,39 @@ Set here the cache pooling interval (in seconds)
 		}
 
 		/// <summary>
+		/// Serializes the indexes.
+		/// </summary>
+		/// <param name="writer">A text xml document that will contain the xml represantation of the indexes</param>
+		/// <param name="indexes">The indexes of the shadow</param>
+		internal static void SerializeIndexes(XmlWriter writer, List<Index> indexes)
+		{
+			// With no indexes, no element is written, as the reader treats a missing one as none.
+			if(indexes.Count == 0)
+				return;
+
+			writer.WriteStartElement("indexes");
+
+			foreach(Index index in indexes)
+			{
+				writer.WriteStartElement("index");
+				writer.WriteAttributeString("name", index.IndexName);
+				if(index.Unique)
+					writer.WriteAttributeString("unique", index.Unique.ToString());
+
+				foreach(string column in index.Columns)
+				{
+					writer.WriteStartElement("column");
+					writer.WriteAttributeString("name", column);
+					writer.WriteEndElement();
+				}
+
+				writer.WriteEndElement();
+			}
+
+			writer.WriteEndElement();
+		}
+
+		/// <summary>
 		/// Serializes the properties.
 		/// </summary>
 		/// <param name="writer">A text xml document that will contain the xml represantation of the Property Map</param>
@@ -1113,6 +1149,15 @@ Set here the cache pooling interval (in seconds)
 
 				if(!string.IsNullOrEmpty(propertyMap.SqlType))
 					writer.WriteAttributeString("sqlType", propertyMap.SqlType);
+
+				if(!string.IsNullOrEmpty(propertyMap.DataType))
+					writer.WriteAttributeString("clrType", propertyMap.DataType);
+
+				if(propertyMap.DefaultValue != null)
+					writer.WriteAttributeString("defaultValue", propertyMap.DefaultValue.ToString());
+
+				if(propertyMap.ClrObject)
+					writer.WriteAttributeString("clrObject", propertyMap.ClrObject.ToString());
 
 				// Write 'text' children elements of the property element
 				if(!string.IsNullOrEmpty(propertyMap.Description))

@@ -266,6 +266,7 @@ namespace Ixnerix.Solvorix.Core.Metadata.Serialization
 			}
 			else if (typeof(LikePredicate) == predicate.GetType()) {
 				writer.WriteAttributeString("type", Namespace, "like");
+				writer.WriteAttributeString("rightExpression", Namespace, ((LikePredicate)predicate).RightExpression);
 			}
 			writer.WriteAttributeString("leftExpression", Namespace, predicate.LeftExpression);
 			// negate is written only when true, matching the optional read.

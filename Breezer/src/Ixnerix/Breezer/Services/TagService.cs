@@ -163,10 +163,8 @@ namespace Ixnerix.Breezer.Services {
                     Action<Tag> recurse = null;
                     recurse = (childTag) => {
                         maxRecursion++;
-                        // Past the limit only the current branch stops; tags collected so far are
-                        // still deleted below.
+                        // Past the limit the walk stops; the check after it cancels the delete.
                         if (maxRecursion > maxDepth * 1000) {
-                            ServiceLocator.GetUIService().ShowErrorBox("It appears you are delete tags in a circle, so this operation will now cancel");
                             return;
                         }
                         // Parents are added before their own children, so the list runs from the
@@ -179,6 +177,16 @@ namespace Ixnerix.Breezer.Services {
 
                     foreach (Tag child in tag.Childs) {
                         recurse(child);
+                    }
+
+                    // Cancelling puts the detached tag back where it was, so nothing is deleted.
+                    if (maxRecursion > maxDepth * 1000) {
+                        ServiceLocator.GetUIService().ShowErrorBox("It appears you are delete tags in a circle, so this operation will now cancel");
+                        this.ChangeParent(tag, oldParent, true);
+                        if (oldParent == null) {
+                            this.rootTags.Add(tag);
+                        }
+                        return;
                     }
                     }
 
@@ -193,8 +201,9 @@ namespace Ixnerix.Breezer.Services {
                     if (tag.Childs.Count > 0) {
                         if (oldParent == null) {
                             // The deleted tag was a root tag, so its children become root tags;
-                            // this loop only reads Childs, so a forward loop is fine.
-                            foreach (var tagAddMe in tag.Childs) {
+                            // the loop walks a copy because ChangeParent removes each from Childs.
+                            foreach (var tagAddMe in tag.Childs.ToList()) {
+                                this.ChangeParent(tagAddMe, null, false);
                                 this.rootTags.Add(tagAddMe);
                             }
                         } else {
