@@ -124,9 +124,8 @@ namespace Ixnerix.Solvorix.Core
         }
 
         /// <summary>
-        /// Every exception while the cache tag and relation lists are set up is swallowed, so a new
-        /// instance can end up with a null cacheTag or some relation lists missing. LifeTime,
-        /// CacheTag and Dispose then depend on what actually ran.
+        /// An exception while the cache tag and relation lists are set up is thrown on as a
+        /// SolvorixException, so no instance is made without its metadata or relation lists.
         /// </summary>
         public Entity()
         {
@@ -139,8 +138,9 @@ namespace Ixnerix.Solvorix.Core
 
                 CreateRelationLists();
             }
-            catch
+            catch (Exception exception)
             {
+                throw new SolvorixException("Can't set up the cache tag and relation lists of a new entity.", exception);
             }
         }
 

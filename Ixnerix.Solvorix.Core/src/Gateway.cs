@@ -268,14 +268,20 @@ namespace Ixnerix.Solvorix.Core
                 command.WhereExpressionParameters.Add(SqlConstants.PrimaryKeyParameterDefaultName, SolvorixServer.GetUniqueIdentifier(entity));
 
                 // Build the connection bits.
-                SqlConnection sqlConnection = new SqlConnection(ContextServer.ConnectionString);
-                SqlTransaction sqlTransaction = null;
+                IDbConnection sqlConnection = Rosetta.GetConnection(ContextServer.ConnectionString);
+                IDbTransaction sqlTransaction = null;
                 if (EnableTransactions)
+                {
+                    sqlConnection.Open();
                     sqlTransaction = sqlConnection.BeginTransaction();
+                }
 
                 try
                 {
-                    ExecuteSaveCore(command, sqlConnection, sqlTransaction);
+                    // The read-back reader is closed before the commit, which an open reader blocks.
+                    using (ExecuteSaveCore(command, sqlConnection, sqlTransaction)) { }
+                    if (sqlTransaction != null)
+                        sqlTransaction.Commit();
                 }
                 catch
                 {
@@ -289,7 +295,7 @@ namespace Ixnerix.Solvorix.Core
             catch (Exception exception)
             {
                 // Every failure is wrapped with the property name.
-                throw new SolvorixException(String.Format(CultureInfo.CurrentCulture, Messages.CanNotSaveDirectProperty, propertyName), exception);
+                throw new SolvorixException(String.Format(CultureInfo.CurrentCulture, Messages.CanNotSaveDirectProperty, propertyName, entityType.Name), exception);
             }
         }
 
@@ -326,7 +332,7 @@ namespace Ixnerix.Solvorix.Core
                     }
                     catch (Exception exception)
                     {
-                        throw new SolvorixException(String.Format(CultureInfo.CurrentCulture, Messages.CanNotGetDirectProperty, propertyName), exception);
+                        throw new SolvorixException(String.Format(CultureInfo.CurrentCulture, Messages.CanNotGetDirectProperty, propertyName, entityType.Name), exception);
                     }
                 }
             }
@@ -362,7 +368,7 @@ namespace Ixnerix.Solvorix.Core
                     }
                     catch (Exception exception)
                     {
-                        throw new SolvorixException(String.Format(CultureInfo.CurrentCulture, Messages.CanNotGetDirectProperty, propertyName), exception);
+                        throw new SolvorixException(String.Format(CultureInfo.CurrentCulture, Messages.CanNotGetDirectProperty, propertyName, entityType.Name), exception);
                     }
                 }
             }
@@ -582,6 +588,10 @@ namespace Ixnerix.Solvorix.Core
                     // so that it takes this parent's key, and nothing is added to this command.
                     if (relation.Virtual)
                     {
+                        // Without a child there is no link to store.
+                        if (child == null)
+                            continue;
+
                         // The child gets this parent as its virtual key parent.
                         child.VirtualKeyParentObject = parent;
 
@@ -895,9 +905,11 @@ namespace Ixnerix.Solvorix.Core
                 IDbConnection conn = Rosetta.GetSharedConnection();
                 IDbCommand command = Rosetta.GetCommand(query, conn);
                 PopulateCommand(ref command, parameters);
-                IDataReader records = command.ExecuteReader();
-                if (records.Read())
-                    return CreateFromDataReader<T>(records);
+                using (IDataReader records = command.ExecuteReader())
+                {
+                    if (records.Read())
+                        return CreateFromDataReader<T>(records);
+                }
                 return null;
             }
             catch
@@ -2339,7 +2351,8 @@ namespace Ixnerix.Solvorix.Core
                 try
                 {
                     string entityName = entity.GetType().Name;
-                    IDbConnection connection = Rosetta.GetConnection();
+                    using (IDbConnection connection = Rosetta.GetConnection())
+                    {
                     IDbCommand command = Rosetta.GetCommand(MetadataStore.Queries[entityName].SelectQueries[0].ToString(), connection);
 
                     if (Rosetta.RunsOnSQLCe)
@@ -2348,14 +2361,16 @@ namespace Ixnerix.Solvorix.Core
                         ((SqlCommand)command).Parameters.AddWithValue("@0", SolvorixServer.GetUniqueIdentifier(entity));
 
                     connection.Open();
-                    IDataReader result = command.ExecuteReader();
-
+                    using (IDataReader result = command.ExecuteReader())
+                    {
                     // RequestEntityPopulate locks the same entity again on this thread, which lock
                     // allows. It also reloads relations. A missing row throws.
                     if (result.Read())
                         RequestEntityPopulate(entity, result);
                     else
                         throw new SolvorixException();
+                    }
+                    }
 
                     // The record is reloaded every time, so its cache time stamp is reset.
                     entity.CacheTag.ResetTimeStamp();
@@ -2615,11 +2630,11 @@ namespace Ixnerix.Solvorix.Core
         {
             StringBuilder sb = new StringBuilder();
 
-            // On SQL Server Compact the script is split on lines that read "GO". A batch runs only
-            // when a GO line follows it, so text after the last GO is not executed.
+            // On SQL Server Compact the script is split on lines that read "GO". A batch runs when
+            // a GO line follows it; a closing GO is added, so text after the last GO runs too.
             if (Rosetta.RunsOnSQLCe)
             {
-                using (StringReader sr = new StringReader(script))
+                using (StringReader sr = new StringReader(script + Environment.NewLine + "GO"))
                 {
                     string line = String.Empty;
 
@@ -2633,6 +2648,10 @@ namespace Ixnerix.Solvorix.Core
                             if (line.Equals("GO", StringComparison.OrdinalIgnoreCase))
                             {
                                 if (line.Equals(Environment.NewLine))
+                                    continue;
+                                // An empty batch, such as the one the closing GO ends after a
+                                // script that ends with GO, has nothing to run.
+                                if (sb.ToString().Trim().Length == 0)
                                     continue;
 
                                 IDbCommand command = Rosetta.GetCommand(sb.ToString(), cn);

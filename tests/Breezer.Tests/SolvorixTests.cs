@@ -69,6 +69,7 @@ namespace Breezer.Tests
             public DateTime Created { get { return created; } set { created = value; } }
             public LoopKind Kind { get { return kind; } set { kind = value; } }
             public bool Looped { get { return looped; } set { looped = value; } }
+            public Genre Owner { get; set; }
             public BridgeRelationList<Genre> Genres
             {
                 get
@@ -79,6 +80,9 @@ namespace Breezer.Tests
                 }
             }
         }
+
+        /// <summary>An entity that the domain does not map.</summary>
+        public class Unmapped : Entity { }
 
         /// <summary>By identity (@0): read, delete, insert and update.</summary>
         private const string EntityQueries = @"      <queries>
@@ -130,6 +134,7 @@ namespace Breezer.Tests
         <property name=""Looped"" />
       </properties>
       <relations>
+        <relation type=""parentChild"" property=""Owner"" column=""LoopId"" virtual=""true"" />
         <relation type=""bridged"" property=""Genres"" relatedEntityType=""Breezer.Tests.SolvorixTests+Genre, Breezer.Tests"">
           <bridge bridgeTableName=""GenreLoops"" parentObjectColumnName=""LoopId"" childObjectColumnName=""GenreId"">
             <q:query q:type=""reader"" q:table=""Genres"" q:columns=""Genres.*"">
@@ -190,16 +195,17 @@ GO
             var error = Assert.Throws<SolvorixException>(() => other.LoadConfiguration(Path.Combine(folder, "none.conf")));
             Assert.IsType<SolvorixSerializationException>(error.InnerException);
             Assert.Contains("none.conf", error.InnerException.Message);
+            Assert.Throws<SolvorixException>(() => new Unmapped());
         }
 
         [Fact]
-        public void AScriptRunsEachBatchThatAGoLineEndsAndRollsBackOnAFailure()
+        public void AScriptRunsEachBatchAndRollsBackOnAFailure()
         {
             Gateway.ExecuteScript("INSERT INTO Genres DEFAULT VALUES\r\n  go\r\n-- INSERT INTO Genres DEFAULT VALUES\r\nINSERT INTO Genres DEFAULT VALUES\r\nGO\r\nINSERT INTO Genres DEFAULT VALUES", true);
-            Assert.Equal(2, Gateway.ExecuteScalarCommand("SELECT COUNT(*) FROM Genres"));
+            Assert.Equal(3, Gateway.ExecuteScalarCommand("SELECT COUNT(*) FROM Genres"));
 
             Assert.Throws<System.Data.SqlServerCe.SqlCeException>(() => Gateway.ExecuteScript("INSERT INTO Genres DEFAULT VALUES\r\nGO\r\nINSERT INTO NoSuchTable DEFAULT VALUES\r\nGO\r\n", true));
-            Assert.Equal(2, Gateway.ExecuteScalarCommand("SELECT COUNT(*) FROM Genres"));
+            Assert.Equal(3, Gateway.ExecuteScalarCommand("SELECT COUNT(*) FROM Genres"));
         }
 
         [Fact]
@@ -225,6 +231,15 @@ GO
             Assert.All(batch, g => Assert.True(g.Identity > 0 && g.Persisted));
             Assert.Equal(3, Gateway.ExecuteScalarCommand("SELECT COUNT(*) FROM Genres"));
             Assert.Equal("House", Gateway.ExecuteScalarCommand("SELECT Name FROM Genres WHERE Id=@0", house));
+
+            Gateway.EnableTransactions = true;
+            try { Gateway.RequestDirectPropertySet(house, "Name", "Acid House"); }
+            finally { Gateway.EnableTransactions = false; }
+            Assert.Equal("Acid House", Gateway.ExecuteScalarCommand("SELECT Name FROM Genres WHERE Id=@0", house));
+
+            var guidInsert = new Ixnerix.Solvorix.Core.Sql.SaveCommand("Genres") { PrimaryKeyIsUniqueIdentifier = true };
+            guidInsert.Values.Add("Id", "@solvorix_guid");
+            Assert.Contains("@solvorix_guid = NEWID()", guidInsert.Text);
         }
 
         [Fact]

@@ -220,8 +220,10 @@ namespace Ixnerix.Solvorix.Core.Sql
 
 				if ( primaryKeyIsUniqueIdentifier )
 				{
-					// The Guid is inserted as quoted text ahead of the insert. No scope-identity
-					// query is added in this branch.
+					// The Guid is inserted as quoted text ahead of the insert; one that was never
+					// set is generated with NEWID(). No scope-identity query is added in this branch.
+					if (uniqueIdentifier == Guid.Empty)
+						return string.Format(uniqueIdentifierUndefinedWrapper, builtString);
 					return string.Format(uniqueIdentifierDefinedWrapper, uniqueIdentifier,  builtString);
 				}
 				else
