@@ -120,8 +120,8 @@ namespace App
             {
                 return;
             }
-            // The file is deleted only if it exists and the user confirms; either way the entry is
-            // then dropped from the list.
+            // The file is deleted only if it exists and the user confirms; either way, and also
+            // when the file is in use or read-only and stays, the entry is then dropped from the list.
             if (databaseEntry.Exists && ServiceLocator.GetUIService().AskForConfirmation(@"Do you also want to delete the database file permanently?", new object[]
             {
                 databaseEntry.Filename
@@ -129,7 +129,14 @@ namespace App
             {
                 if (databaseEntry.Exists)
                 {
-                    File.Delete(databaseEntry.Filename);
+                    try
+                    {
+                        File.Delete(databaseEntry.Filename);
+                    }
+                    catch (Exception ex)
+                    {
+                        ServiceLocator.GetUIService().ShowErrorBox(@"The database file could not be deleted.", ex);
+                    }
                 }
             }
             // With the first entry removed, the one after it becomes active; otherwise the one

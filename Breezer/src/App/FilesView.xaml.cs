@@ -1629,12 +1629,12 @@ namespace App
                 {
                     FileSystemItem selectedItem = ((FileSystemItem)fileList.SelectedItems[i]);
                     draggedItems[i] = selectedItem;
-                        selection[i] = Path.Combine(selectedItem.Path, selectedItem.Name); 
+                    selection[i] = selectedItem.FullName;
                 }
             }
 
             DataObject data = null;
-            // FileDrop carries full paths built from Path and Name for other applications.
+            // FileDrop carries the items' full paths (a folder's is its Path) for other applications.
             // Serializable carries the items themselves for drops inside the program.
             data = new DataObject(DataFormats.FileDrop, selection);
 

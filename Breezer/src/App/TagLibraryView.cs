@@ -721,12 +721,18 @@ namespace App
                                 var newTag = TagService.CreateTag(selectedTag.Name, TagService.GetRandomColor(), true, droppedOnTag);
                                 var copyCount = 0;
 
+                                // Each child is copied under the copy of its parent. The new copy is
+                                // passed over, as it stands inside the copied tree when dropped on one
+                                // of its own children.
                                 void CopyTagRecursive(Tag tagToCopy, Tag parent)
                                 {
+                                    var copy = TagService.CreateTag(tagToCopy.Name, TagService.GetRandomColor(), true, parent);
                                     foreach (var t in tagToCopy.Childs)
                                     {
+                                        if (t == newTag)
+                                            continue;
                                         copyCount++;
-                                        CopyTagRecursive(t, parent);
+                                        CopyTagRecursive(t, copy);
                                     }
                                 }
 
@@ -745,11 +751,11 @@ namespace App
                     }
                     else if (draggedData is Array)
                     {
-                        // The working status is entered before the loop and exited after it; an
-                        // exception inside the loop skips ExitWorkingStatus, and the status is
-                        // left as it was.
+                        // The working status is entered before the loop and exited after it, also
+                        // when an exception ends the loop.
                         Workspace.EnterWorkingStatus(null);
-                        
+                        try
+                        {
                         var items = draggedData as object[];
 
                         for (var i = 0; i < items.Length; i++)
@@ -794,8 +800,11 @@ namespace App
 
                             file.Shadow.Save(Entity.SaveOptions.AcceptInvalid);
                         }
-
-                        Workspace.ExitWorkingStatus();
+                        }
+                        finally
+                        {
+                            Workspace.ExitWorkingStatus();
+                        }
                     }
                     else if (draggedData is Folder)
                     {
@@ -1064,7 +1073,7 @@ namespace App
                 else
                 {
                     subItem = (TreeViewItem)view.ItemContainerGenerator.ContainerFromIndex(i);
-                    subItem.BringIntoView();
+                    subItem?.BringIntoView();
                 }
 
                 // Containers that are still not generated are skipped, so an item under one of

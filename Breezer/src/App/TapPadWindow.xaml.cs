@@ -35,8 +35,8 @@ namespace App
         public double ComputeInterval()
         {
             var tempMPB = 60000.0;
-            // Works out to 240000 / CalculatedBPM, rounded to a whole number, which is beats of
-            // 60000 / CalculatedBPM ms times 240; at 120 BPM it gives 2000. Zero BPM divides to
+            // Works out to 240000 / CalculatedBPM, rounded to a whole number, which is a bar of
+            // four beats of 60000 / CalculatedBPM ms; at 120 BPM it gives 2000. Zero BPM divides to
             // infinity.
             return Math.Round(tempMPB/CalculatedBPM*0.004*1000);
         }
@@ -227,7 +227,7 @@ namespace App
                 Media.TapPadCues.Points.Remove(cue);
 
             //STEP tempo
-            var barTempo = 60000.0/CalculatedBPM*1000/1000;
+            var barTempo = ComputeInterval();
             //Issue beat points
             for (var counter = 0; counter < Media.Length.TotalMilliseconds/barTempo; counter++)
             {
@@ -253,7 +253,7 @@ namespace App
                 Media.TapPadCues.Points.Remove(cue);
 
             //STEP tempo
-            var beatTempo = ComputeInterval();
+            var beatTempo = 60000.0/CalculatedBPM*1000/1000;
 
             //Issue beat points
             for (var counter = 0; counter < Media.Length.TotalMilliseconds/beatTempo; counter++)

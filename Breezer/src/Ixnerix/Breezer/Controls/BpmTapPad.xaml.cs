@@ -167,8 +167,9 @@ namespace Ixnerix.Breezer.Controls
             int i = 0;
             int firstPosition = 0;
             // Points are sorted by position because taps and dragged markers may not be in time
-            // order in the collection.
-            foreach (CuePoint cue in Media.TapPadCues.Points.OrderBy(point => point.Position))
+            // order in the collection. The seeded End marks the track's end, not a tapped beat,
+            // so it is left out.
+            foreach (CuePoint cue in Media.TapPadCues.Points.Where(point => point.Label != "End").OrderBy(point => point.Position))
             {
                 // The earliest point is the reference. Each later point counts as one more beat
                 // after it.

@@ -766,9 +766,9 @@ namespace Ixnerix.Breezer.Services
                     try
                     {
                         mediaFile.BitsPerSample = waveFormat.BitsPerSample;
-                        // Stores the format's average bytes per second, e.g. 176400 for 44100 Hz,
-                        // 16-bit, stereo PCM (44100 × 2 × 2).
-                        mediaFile.BitsPerSecond = waveFormat.AverageBytesPerSecond;
+                        // Stores the format's average bits per second, e.g. 1411200 for 44100 Hz,
+                        // 16-bit, stereo PCM (44100 × 2 × 2 bytes × 8).
+                        mediaFile.BitsPerSecond = waveFormat.AverageBytesPerSecond * 8;
                         mediaFile.SamplesPerSecond = waveFormat.SampleRate;
                         mediaFile.Channels = waveFormat.Channels;
                     }
