@@ -2647,8 +2647,6 @@ namespace Ixnerix.Solvorix.Core
                             line = line.Trim(); // some GO commands may come with leading spaces.
                             if (line.Equals("GO", StringComparison.OrdinalIgnoreCase))
                             {
-                                if (line.Equals(Environment.NewLine))
-                                    continue;
                                 // An empty batch, such as the one the closing GO ends after a
                                 // script that ends with GO, has nothing to run.
                                 if (sb.ToString().Trim().Length == 0)
